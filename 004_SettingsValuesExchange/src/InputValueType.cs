@@ -1,0 +1,13 @@
+namespace SettingsValuesExchange
+{
+	/// <summary>
+	/// Kinds of number that input can be parsed as.
+	/// </summary>
+	public enum InputValueType
+	{
+		Float,
+		Int,
+		UnsignedInt,
+		HexValue
+	}
+}

@@ -1,0 +1,12 @@
+namespace SettingsValuesExchange
+{
+	/// <summary>
+	/// Severity of an event log message.
+	/// </summary>
+	public enum LogMessageType
+	{
+		Info,
+		Warning,
+		Error
+	}
+}
