@@ -51,7 +51,10 @@ namespace ConfiguratorXmlData
     {
         ReadWrite,
         ReadOnly,
-        ReadConfiguration
+        ReadConfiguration,
+        Lpg,
+        NotAuthorized,
+        OpenedForAll
     }
 
     public enum ConfigurationState

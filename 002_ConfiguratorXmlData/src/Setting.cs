@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using ConfiguratorXmlData.SettingTypes;
 
 // ReSharper disable InconsistentNaming
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using ConfiguratorXmlData.SettingTypes;
 
 namespace ConfiguratorXmlData
 {
