@@ -61,7 +61,9 @@ namespace ConfiguratorXmlData
     {
         Allowed,
         Forbidden,
-        Unknown
+        Unknown,
+        Running,
+        Stopped
     }
 
     public enum ProjectType

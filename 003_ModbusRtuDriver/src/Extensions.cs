@@ -135,7 +135,7 @@ namespace ModbusRtuDriver
         /// <param name="separator">Строка-разделитель для выводимых элементов.</param>
         /// <param name="encoding">Выбор системы кодирования строки-результата.</param>>
         /// <returns>Строку, сформированную из преобразованных элементов массива, разделённых выбранным разделителем в выбранной системе кодирования.</returns>
-        public static string ConvertBytesIntoString(this byte[] bytes, string separator, EncodingType encoding)
+        public static string ConvertBytesIntoString(this byte[] bytes, string separator = "", EncodingType encoding = EncodingType.Hex)
         {
             var strBuilder = new StringBuilder();
             // The separator goes only between elements, so an empty array gives an empty string.

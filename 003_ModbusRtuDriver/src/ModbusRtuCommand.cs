@@ -80,7 +80,7 @@ namespace ModbusRtuDriver
             return res.ToArray();
         }
 
-        public string GetMessageString(EncodingType encoding, string separator)
+        public string GetMessageString(EncodingType encoding = EncodingType.Hex, string separator = "")
         {
             // Each call rebuilds the frame and recomputes its CRC.
             var bytes = GetMessageBytes();

@@ -62,7 +62,7 @@ namespace SettingsValuesExchange
                     _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                         new ComLogArguments(LogEntryType.WriteIntoCom,
                             command.GetMessageString(ModbusRtuDriver.EncodingType.Hex, String.Empty),
-                            command.GetMessageString(ModbusRtuDriver.EncodingType.Decimal, " "),
+                            command.GetMessageString(ModbusRtuDriver.EncodingType.Dec, " "),
                             "Запрос на чтение адреса устройства \"" + _deviceName + "\"", false, _com.PortName));
                     // Bytes arrive in pieces, so each pass appends to what came before and the
                     // whole buffer is validated again. A reply split over three passes is checked
@@ -174,7 +174,7 @@ namespace SettingsValuesExchange
                     _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                         new ComLogArguments(LogEntryType.WriteIntoCom,
                             command.GetMessageString(ModbusRtuDriver.EncodingType.Hex, String.Empty),
-                            command.GetMessageString(ModbusRtuDriver.EncodingType.Decimal, " "), "Установка адреса \"" + _deviceAddress + "\" для опроса устройства \"" + _deviceName + "\" по протоколу Modbus",
+                            command.GetMessageString(ModbusRtuDriver.EncodingType.Dec, " "), "Установка адреса \"" + _deviceAddress + "\" для опроса устройства \"" + _deviceName + "\" по протоколу Modbus",
                             false, _com.PortName));
                     var totalBytes = new byte[] { };
                     var response = String.Empty;

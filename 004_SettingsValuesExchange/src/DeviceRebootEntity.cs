@@ -57,7 +57,7 @@ namespace SettingsValuesExchange
 
 					_worker.ReportProgress(1,
 						new ComLogArguments(LogEntryType.WriteIntoCom,
-							message.GetMessageString(EncodingType.Ascii, ""),
+							message.GetMessageString(EncodingType.Dec, ""),
 							message.GetMessageString(EncodingType.Hex, " "),
 							"Отправка команды на перезагрузку устройства " + _deviceName,
 							false,

@@ -108,7 +108,7 @@ namespace SettingsValuesExchange
                         // still reaches the end when reads fail.
                         _worker.ReportProgress(3);
 
-                        if (_lstSettings[i].ValueState == SettingValueState.Exclamation)
+                        if (_lstSettings[i].ValueState == SettingValueState.Bad)
                         {
                             _worker.ReportProgress(4, _lstSettings[i].Description + ": " + _lstSettings[i].ValueStatus);
                         }
@@ -154,7 +154,7 @@ namespace SettingsValuesExchange
 
             try
             {
-                if (setting.Type == SettingValueType.Uint16Array)
+                if (setting.Type == SettingValueType.Uint16ArrayType)
                 {
                     var s = setting as Uint16ArraySetting;
                     success = GetArray16SettingValue(ref s);
@@ -166,7 +166,7 @@ namespace SettingsValuesExchange
                     return success;
                 }
 
-                if (setting.Type == SettingValueType.Uint8Array)
+                if (setting.Type == SettingValueType.Uint8ArrayType)
                 {
                     var s = setting as Uint8ArraySetting;
                     success = GetArray8SettingValue(ref s);
@@ -175,7 +175,7 @@ namespace SettingsValuesExchange
                     return success;
                 }
 
-                if (setting.Type == SettingValueType.String)
+                if (setting.Type == SettingValueType.StringType)
                 {
                     var s = setting as StringSetting;
                     success = GetStringSettingValue(ref s);
@@ -194,7 +194,7 @@ namespace SettingsValuesExchange
                 byte[] messageBytes = command.GetMessageBytes();
 
                 _com.Write(messageBytes, 0, messageBytes.Length);
-                _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(), command.GetMessageString(EncodingType.Ascii, " "), "Запрос на чтение " + setting.Name, false, _com.PortName));
+                _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(), command.GetMessageString(EncodingType.Dec, " "), "Запрос на чтение " + setting.Name, false, _com.PortName));
 
                 byte[] receivedBytes = new byte[0];
                 // The reply is collected over several polls. Bytes keep piling up across attempts
@@ -227,7 +227,7 @@ namespace SettingsValuesExchange
                             // failed. The value returned by the method therefore follows
                             // result.IsSuccessful, not ValueState.
                             setting.ValueStatus = "Ок";
-                            setting.ValueState = SettingValueState.Ok;
+                            setting.ValueState = SettingValueState.Good;
 
                             success = result.IsSuccessful;
 
@@ -243,7 +243,7 @@ namespace SettingsValuesExchange
                         {
                             // bad answer
                             setting.ValueStatus = errorMessage;
-                            setting.ValueState = SettingValueState.Exclamation;
+                            setting.ValueState = SettingValueState.Bad;
                         }
                     }
                 }
@@ -252,7 +252,7 @@ namespace SettingsValuesExchange
                 // bytes at all the device is reported as not answering; otherwise the last
                 // validation message stays as the status.
                 success = false;
-                setting.ValueState = SettingValueState.Exclamation;
+                setting.ValueState = SettingValueState.Bad;
 
                 if (receivedBytes.Length == 0)
                 {
@@ -276,7 +276,7 @@ namespace SettingsValuesExchange
                 _worker.ReportProgress(1, new ComLogArguments(LogEntryType.Message, "", "", "Ошибка чтения значений настройки \"" + setting.Name + "\": " + ex.Message, true, "COM"));
                 _worker.ReportProgress(0, new EventLogArguments(LogMessageType.Error, "Ошибка чтения значений настройки \"" + setting.Name + "\": " + ex.Message));
                 setting.ValueStatus = "Ошибка";
-                setting.ValueState = SettingValueState.Exclamation;
+                setting.ValueState = SettingValueState.Bad;
 
                 if (_com != null)
                 {
@@ -387,7 +387,7 @@ namespace SettingsValuesExchange
                 byte[] messageBytes = command.GetMessageBytes();
 
                 _com.Write(messageBytes, 0, messageBytes.Length);
-                _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(), command.GetMessageString(EncodingType.Ascii, " "), "Запрос на чтение " + arraySetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
+                _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(), command.GetMessageString(EncodingType.Dec, " "), "Запрос на чтение " + arraySetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
 
                 byte[] receivedBytes = new byte[0];
                 for (int i = 0; i < ReadAttempts; ++i)
@@ -408,7 +408,7 @@ namespace SettingsValuesExchange
                             _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" "), result.ResultMessage, !result.IsSuccessful, _com.PortName));
 
                             arraySetting.ValueStatus = "Ок";
-                            arraySetting.ValueState = SettingValueState.Ok;
+                            arraySetting.ValueState = SettingValueState.Good;
 
                             success = result.IsSuccessful;
 
@@ -421,13 +421,13 @@ namespace SettingsValuesExchange
                         else
                         {
                             arraySetting.ValueStatus = errorMessage;
-                            arraySetting.ValueState = SettingValueState.Exclamation;
+                            arraySetting.ValueState = SettingValueState.Bad;
                         }
                     }
                 }
 
                 success = false;
-                arraySetting.ValueState = SettingValueState.Exclamation;
+                arraySetting.ValueState = SettingValueState.Bad;
 
                 if (receivedBytes.Length == 0)
                 {
@@ -452,7 +452,7 @@ namespace SettingsValuesExchange
                 _worker.ReportProgress(0, new EventLogArguments(LogMessageType.Error, "Ошибка получения значения настройки - части массива: " + ex.Message));
 
                 arraySetting.ValueStatus = "Ошибка";
-                arraySetting.ValueState = SettingValueState.Exclamation;
+                arraySetting.ValueState = SettingValueState.Bad;
 
                 if (_com != null)
                 {
@@ -521,7 +521,7 @@ namespace SettingsValuesExchange
                 byte[] messageBytes = command.GetMessageBytes();
 
                 _com.Write(messageBytes, 0, messageBytes.Length);
-                _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(), command.GetMessageString(EncodingType.Ascii, " "), "Запрос на чтение " + arraySetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
+                _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(), command.GetMessageString(EncodingType.Dec, " "), "Запрос на чтение " + arraySetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
 
                 byte[] receivedBytes = new byte[0];
                 for (int i = 0; i < ReadAttempts; ++i)
@@ -545,7 +545,7 @@ namespace SettingsValuesExchange
                             _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" "), result.ResultMessage, !result.IsSuccessful, _com.PortName));
 
                             arraySetting.ValueStatus = "Ок";
-                            arraySetting.ValueState = SettingValueState.Ok;
+                            arraySetting.ValueState = SettingValueState.Good;
 
                             success = result.IsSuccessful;
 
@@ -559,13 +559,13 @@ namespace SettingsValuesExchange
                         {
                             // bad answer
                             arraySetting.ValueStatus = errorMessage;
-                            arraySetting.ValueState = SettingValueState.Exclamation;
+                            arraySetting.ValueState = SettingValueState.Bad;
                         }
                     }
                 }
 
                 success = false;
-                arraySetting.ValueState = SettingValueState.Exclamation;
+                arraySetting.ValueState = SettingValueState.Bad;
 
                 if (receivedBytes.Length == 0)
                 {
@@ -587,7 +587,7 @@ namespace SettingsValuesExchange
                 _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, "", "", ex.Message, true, _com.PortName));
                 _worker.ReportProgress(0, new EventLogArguments(LogMessageType.Error, ex.Message));
                 arraySetting.ValueStatus = "Ошибка";
-                arraySetting.ValueState = SettingValueState.Exclamation;
+                arraySetting.ValueState = SettingValueState.Bad;
 
                 if (_com != null)
                 {
@@ -665,7 +665,7 @@ namespace SettingsValuesExchange
                 byte[] messageBytes = command.GetMessageBytes();
 
                 _com.Write(messageBytes, 0, messageBytes.Length);
-                _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(), command.GetMessageString(EncodingType.Ascii, " "), "Запрос на чтение " + stringSetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
+                _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(), command.GetMessageString(EncodingType.Dec, " "), "Запрос на чтение " + stringSetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
 
                 byte[] receivedBytes = new byte[0];
                 for (int i = 0; i < ReadAttempts; ++i)
@@ -689,7 +689,7 @@ namespace SettingsValuesExchange
                             _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" "), result.ResultMessage, !result.IsSuccessful, _com.PortName));
 
                             stringSetting.ValueStatus = "Ок";
-                            stringSetting.ValueState = SettingValueState.Ok;
+                            stringSetting.ValueState = SettingValueState.Good;
 
                             success = result.IsSuccessful;
 
@@ -703,13 +703,13 @@ namespace SettingsValuesExchange
                         {
                             // bad answer
                             stringSetting.ValueStatus = errorMessage;
-                            stringSetting.ValueState = SettingValueState.Exclamation;
+                            stringSetting.ValueState = SettingValueState.Bad;
                         }
                     }
                 }
 
                 success = false;
-                stringSetting.ValueState = SettingValueState.Exclamation;
+                stringSetting.ValueState = SettingValueState.Bad;
 
                 if (receivedBytes.Length == 0)
                 {
@@ -738,7 +738,7 @@ namespace SettingsValuesExchange
                 }
 
                 stringSetting.ValueStatus = "Ошибка";
-                stringSetting.ValueState = SettingValueState.Exclamation;
+                stringSetting.ValueState = SettingValueState.Bad;
                 return false;
             }
         }

@@ -29,14 +29,14 @@ namespace SettingsValuesExchange
         {
             _protectionFlagAddress = protectionFlagAddress;
             _deviceName = deviceName;
-            // ReadingError is the value held until a read succeeds.
-            _tempConfigurationState = ConfigurationState.ReadingError;
+            // Unknown is the value held until a read succeeds.
+            _tempConfigurationState = ConfigurationState.Unknown;
             _protectionSetResult = false;
         }
 
         /// <summary>
         /// Reads one coil and maps it as follows: set gives Running, clear gives Stopped. No
-        /// answer, a bad reply or an exception gives ReadingError.
+        /// answer, a bad reply or an exception gives Unknown.
         /// </summary>
         private void ReadingProtectionFlagProcedure(object sender, DoWorkEventArgs args)
         {
@@ -59,7 +59,7 @@ namespace SettingsValuesExchange
                     _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                         new ComLogArguments(LogEntryType.WriteIntoCom,
                             command.GetMessageString(ModbusRtuDriver.EncodingType.Hex, String.Empty),
-                            command.GetMessageString(ModbusRtuDriver.EncodingType.Decimal, " "), "Запрос на чтение состояния флага защиты регистров устройства " + _deviceName, 
+                            command.GetMessageString(ModbusRtuDriver.EncodingType.Dec, " "), "Запрос на чтение состояния флага защиты регистров устройства " + _deviceName, 
                             false, _com.PortName));
                     var totalBytes = new byte[] { };
                     var response = String.Empty;
@@ -100,7 +100,7 @@ namespace SettingsValuesExchange
                         _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                             new ComLogArguments(LogEntryType.Message, String.Empty, String.Empty,
                                 "Не удалось прочитать значение флага защиты регистров: устройство не отвечает", true, "COM"));
-                        _tempConfigurationState = ConfigurationState.ReadingError;
+                        _tempConfigurationState = ConfigurationState.Unknown;
                     }
                     else
                     {
@@ -109,7 +109,7 @@ namespace SettingsValuesExchange
                                 totalBytes.ConvertBytesIntoString(String.Empty, ModbusRtuDriver.EncodingType.Hex),
                                 totalBytes.ConvertBytesIntoString(), "Не удалось прочитать значение флага защиты регистров: " + response,
                                 true, _com.PortName));
-                        _tempConfigurationState = ConfigurationState.ReadingError;
+                        _tempConfigurationState = ConfigurationState.Unknown;
                     }
 
                     // One more wait after a failed read lets a late reply arrive before it is
@@ -126,7 +126,7 @@ namespace SettingsValuesExchange
                         "Не удалось прочитать значение флага защиты регистров: " + exception.Message, true, "COM"));
                 _worker.ReportProgress((int)ExchangeType.WriteToEventLog,
                     new EventLogArguments(LogMessageType.Error, exception.Message));
-                _tempConfigurationState = ConfigurationState.ReadingError;
+                _tempConfigurationState = ConfigurationState.Unknown;
             }
             finally
             {
@@ -167,7 +167,7 @@ namespace SettingsValuesExchange
                     _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                         new ComLogArguments(LogEntryType.WriteIntoCom,
                             command.GetMessageString(ModbusRtuDriver.EncodingType.Hex, String.Empty),
-                            command.GetMessageString(ModbusRtuDriver.EncodingType.Decimal, " "), "Установка флага защиты регистров утройства " + _deviceName,
+                            command.GetMessageString(ModbusRtuDriver.EncodingType.Dec, " "), "Установка флага защиты регистров утройства " + _deviceName,
                             false, _com.PortName));
                     var totalBytes = new byte[] { };
                     var response = String.Empty;
@@ -238,13 +238,13 @@ namespace SettingsValuesExchange
         }
  
         /// <summary>
-        /// Blocks the caller, pumping UI messages, until the read worker ends. Returns ReadingError
+        /// Blocks the caller, pumping UI messages, until the read worker ends. Returns Unknown
         /// unless a valid reply was parsed.
         /// </summary>
         public ConfigurationState GetProtectionFlagValue()
         {
             // Reset before each run so a state from an earlier call is never returned.
-            _tempConfigurationState = ConfigurationState.ReadingError;
+            _tempConfigurationState = ConfigurationState.Unknown;
             _worker = new BackgroundWorker()
             {
                 WorkerReportsProgress = true,

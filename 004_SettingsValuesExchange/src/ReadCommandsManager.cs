@@ -5,6 +5,7 @@ using System.Text;
 using ModbusRtuDriver;
 using ModbusRtuDriver.CommandTypes;
 using ConfiguratorXmlData;
+using ConfiguratorXmlData.SettingTypes;
 
 namespace SettingsValuesExchange
 {
@@ -20,45 +21,45 @@ namespace SettingsValuesExchange
         {
             switch (setting.Type)
             {
-                case SettingValueType.Uint8:
-                case SettingValueType.Uint16:
-                case SettingValueType.Sint8:
-                case SettingValueType.Sint16:
-                case SettingValueType.Bit8Mask:
-                case SettingValueType.Bit16Mask:
-                case SettingValueType.Uint8Array:
+                case SettingValueType.Uint8Type:
+                case SettingValueType.Uint16Type:
+                case SettingValueType.Sint8Type:
+                case SettingValueType.Sint16Type:
+                case SettingValueType.Bit8MaskType:
+                case SettingValueType.Bit16MaskType:
+                case SettingValueType.Uint8ArrayType:
                     {
                         if (setting.ReadModbusCommand == 4) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 1);
                         else if (setting.ReadModbusCommand == 3) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 1);
                         return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 1);//0
                     }
                 // Every type in this group fits in two 16-bit registers (32 bits).
-                case SettingValueType.Uint32:
-                case SettingValueType.Sint32:
-                case SettingValueType.Float:
+                case SettingValueType.Uint32Type:
+                case SettingValueType.Sint32Type:
+                case SettingValueType.FloatType:
                 case SettingValueType.UnixTimestamp:
-                case SettingValueType.Ip:
+                case SettingValueType.IpType:
                     {
                         if (setting.ReadModbusCommand == 4) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 2);
                         else if (setting.ReadModbusCommand == 3) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 2);
                         return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 2);//0
                     }
-                case SettingValueType.DateTime:
+                case SettingValueType.DateTimeType:
                     {
                         if (setting.ReadModbusCommand == 4) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 2);
                         else if (setting.ReadModbusCommand == 3) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 2);
                         return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 2);//0
                     }
                 // Four registers, which is 64 bits.
-                case SettingValueType.Uint64:
-                case SettingValueType.Sint64:
+                case SettingValueType.Uint64Type:
+                case SettingValueType.Sint64Type:
                     {
                         if (setting.ReadModbusCommand == 4) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 4);
                         else if (setting.ReadModbusCommand == 3) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 4);
                         return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 4);//0
                     }
                 // Six registers, which is 96 bits.
-                case SettingValueType.Uint96:
+                case SettingValueType.Uint96Type:
                     {
                         if (setting.ReadModbusCommand == 4) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 6);
                         else if (setting.ReadModbusCommand == 3) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 6);
@@ -66,7 +67,7 @@ namespace SettingsValuesExchange
                     }
                 // Bool reads bits rather than registers. Code 1 gives coils, 2 gives discrete
                 // inputs, and any other code falls back to coils.
-                case SettingValueType.Bool:
+                case SettingValueType.BoolType:
                     {
                         if (setting.ReadModbusCommand == 1) return new ReadCoilsCommand(slaveId, setting.ModbusAddress, 1);
                         else if (setting.ReadModbusCommand == 2) return new ReadDiscreteInputsCommand(slaveId, setting.ModbusAddress, 1);
@@ -231,42 +232,42 @@ namespace SettingsValuesExchange
             {
                 switch (setting.Type)
                 {
-                    case SettingValueType.Float: 
+                    case SettingValueType.FloatType: 
                         return GetSettingValueFromDeviceAnswer_FloatType(ref setting, answer, command);
-                    case SettingValueType.Uint8:
+                    case SettingValueType.Uint8Type:
                     // Uint8Array goes through the single-byte decoder, so only the low byte of the
                     // first register is stored.
-                    case SettingValueType.Uint8Array:
+                    case SettingValueType.Uint8ArrayType:
                         return GetSettingValueFromDeviceAnswer_Uint8Type(ref setting, answer, command);
-                    case SettingValueType.Uint16: 
+                    case SettingValueType.Uint16Type: 
                         return GetSettingValueFromDeviceAnswer_Uint16Type(ref setting, answer, command);
-                    case SettingValueType.Uint32:
+                    case SettingValueType.Uint32Type:
                         return GetSettingValueFromDeviceAnswer_Uint32Type(ref setting, answer, command);
-                    case SettingValueType.Uint64:
+                    case SettingValueType.Uint64Type:
                         return GetSettingValueFromDeviceAnswer_Uint64Type(ref setting, answer, command);
-                    case SettingValueType.Sint8:
+                    case SettingValueType.Sint8Type:
                         return GetSettingValueFromDeviceAnswer_Sint8Type(ref setting, answer, command);
-                    case SettingValueType.Sint16:
+                    case SettingValueType.Sint16Type:
                         return GetSettingValueFromDeviceAnswer_Sint16Type(ref setting, answer, command);
-                    case SettingValueType.Sint32:
+                    case SettingValueType.Sint32Type:
                         return GetSettingValueFromDeviceAnswer_Sint32Type(ref setting, answer, command);
-                    case SettingValueType.Sint64:
+                    case SettingValueType.Sint64Type:
                         return GetSettingValueFromDeviceAnswer_Sint64Type(ref setting, answer, command);
-                    case SettingValueType.Bool:
+                    case SettingValueType.BoolType:
                         return GetSettingValueFromDeviceAnswer_BoolType(ref setting, answer, command);
-                    case SettingValueType.DateTime: 
+                    case SettingValueType.DateTimeType: 
                         return GetSettingValueFromDeviceAnswer_DateTimeType(ref setting, answer, command);
                     case SettingValueType.UnixTimestamp:
                         return GetSettingValueFromDeviceAnswer_UnixTimestamp(ref setting, answer, command);
-                    case SettingValueType.String:
+                    case SettingValueType.StringType:
                         return GetSettingValueFromDeviceAnswer_StringType(ref setting, answer, command);
-                    case SettingValueType.Uint96:
+                    case SettingValueType.Uint96Type:
                         return GetSettingValueFromDeviceAnswer_Uint96Type(ref setting, answer, command);
-                    case SettingValueType.Ip:
+                    case SettingValueType.IpType:
                         return GetSettingValueFromDeviceAnswer_IpType(ref setting, answer, command);
-                    case SettingValueType.Bit8Mask:
+                    case SettingValueType.Bit8MaskType:
                         return GetSettingValueFromDeviceAnswer_Bit8MaskType(ref setting, answer, command);
-                    case SettingValueType.Bit16Mask:
+                    case SettingValueType.Bit16MaskType:
                         return GetSettingValueFromDeviceAnswer_Bit16MaskType(ref setting, answer, command); 
                     default: 
                         return new AnswerParsingResult("Тип данных не распознан", false);

@@ -404,8 +404,8 @@ namespace SettingsValuesExchange
 					return false;
 				}
 				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom,
-					   command.GetMessageString(EncodingType.HEX, ""),
-					   command.GetMessageString(EncodingType.ASCII, " "),
+					   command.GetMessageString(EncodingType.Hex, ""),
+					   command.GetMessageString(EncodingType.Dec, " "),
 					   "Проверка адреса \"" + slaveId + "\", порт: " + port.PortName,
 					   portName: port.PortName));
 				_worker.ReportProgress(5, string.Format("{0}, адрес {1}", port.PortName, slaveId));
@@ -442,8 +442,8 @@ namespace SettingsValuesExchange
 								value = (ushort)(command as ReadHoldingRegistersCommand).GetValue(answerBytes, 0);
 
 							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom,
-								answerBytes.ConvertBytesIntoString("", EncodingType.HEX),
-								answerBytes.ConvertBytesIntoString(" ", EncodingType.ASCII),
+								answerBytes.ConvertBytesIntoString("", EncodingType.Hex),
+								answerBytes.ConvertBytesIntoString(" ", EncodingType.Dec),
 								"Тип устройства распознан: " + value.ToString("X").PadLeft(4, '0'),
 								portName: _port.PortName));
 							// Ids are the list index at insertion, so they run 0, 1, 2 in
@@ -458,8 +458,8 @@ namespace SettingsValuesExchange
 				if (answerBytes.Length != 0)
 				{
 					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom,
-						answerBytes.ConvertBytesIntoString("", EncodingType.HEX),
-						answerBytes.ConvertBytesIntoString(" ", EncodingType.ASCII),
+						answerBytes.ConvertBytesIntoString("", EncodingType.Hex),
+						answerBytes.ConvertBytesIntoString(" ", EncodingType.Dec),
 						valError, true, port.PortName));
 				}
 				// Extra pause after a failed address so that late bytes are less likely to be read
@@ -499,8 +499,8 @@ namespace SettingsValuesExchange
 					return false;
 				}
 				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom,
-					   command.GetMessageString(EncodingType.HEX, ""),
-					   command.GetMessageString(EncodingType.ASCII, " "),
+					   command.GetMessageString(EncodingType.Hex, ""),
+					   command.GetMessageString(EncodingType.Dec, " "),
 					   "Проверка адреса \"" + slaveId + "\", порт: " + port.PortName,
 					   portName: port.PortName));
 				_worker.ReportProgress(5, string.Format("{0}, адрес {1}", port.PortName, slaveId));
@@ -525,8 +525,8 @@ namespace SettingsValuesExchange
 						if (string.IsNullOrEmpty(valError))
 						{
 							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom,
-								answerBytes.ConvertBytesIntoString("", EncodingType.HEX),
-								answerBytes.ConvertBytesIntoString(" ", EncodingType.ASCII),
+								answerBytes.ConvertBytesIntoString("", EncodingType.Hex),
+								answerBytes.ConvertBytesIntoString(" ", EncodingType.Dec),
 								"Обнаружено устройство с адресом " + slaveId,
 								portName: port.PortName));
 							int newId = _lstRecognizedDevices.Count;
@@ -542,8 +542,8 @@ namespace SettingsValuesExchange
 				if (answerBytes.Length != 0)
 				{
 					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom,
-						answerBytes.ConvertBytesIntoString("", EncodingType.HEX),
-						answerBytes.ConvertBytesIntoString(" ", EncodingType.ASCII),
+						answerBytes.ConvertBytesIntoString("", EncodingType.Hex),
+						answerBytes.ConvertBytesIntoString(" ", EncodingType.Dec),
 						valError, true, port.PortName));
 				}
 				Thread.Sleep(RecognizeReadTimeout);		// RecognizeReadTimeout

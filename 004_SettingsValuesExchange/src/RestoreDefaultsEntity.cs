@@ -167,7 +167,7 @@ namespace SettingsValuesExchange
                 byte[] cmd, ans;
 
                 //Если это массив WORD'ов
-                if (setting.Type == SettingValueType.Array16)
+                if (setting.Type == SettingValueType.Uint16ArrayType)
                 {
                     var arraySetting = setting as Uint16ArraySetting;
 
@@ -177,7 +177,7 @@ namespace SettingsValuesExchange
                 }
 
                 //Если это массив BYTE'ов
-                if (setting.Type == SettingValueType.Array8)
+                if (setting.Type == SettingValueType.Uint8ArrayType)
                 {
                     var arraySetting = setting as Uint8ArraySetting;
 
@@ -185,7 +185,7 @@ namespace SettingsValuesExchange
                 }
 
                 //Если это строка
-                if (setting.Type == SettingValueType.String)
+                if (setting.Type == SettingValueType.StringType)
                 {
                     var stringSetting = setting as StringSetting;
 
@@ -202,7 +202,7 @@ namespace SettingsValuesExchange
                     new ComLogArguments(
                         LogEntryType.WriteIntoCom,
                         writeCommand.GetMessageString(EncodingType.Hex, ""),
-                        writeCommand.GetMessageString(EncodingType.Ascii, " "),
+                        writeCommand.GetMessageString(EncodingType.Dec, " "),
                         String.Format("Востановление значения по умолчанию настройки \"{0}\": {1}",
                             setting.Name, defaultValue),
                         false,
@@ -254,14 +254,14 @@ namespace SettingsValuesExchange
                             new ComLogArguments(
                                 LogEntryType.ReadFromCom,
                                 ans.ConvertBytesIntoString("", EncodingType.Hex),
-                                ans.ConvertBytesIntoString(" ", EncodingType.Ascii),
+                                ans.ConvertBytesIntoString(" ", EncodingType.Dec),
                                 ("Запись значения по умолчанию успешна"),
                                 false,
                                 _com.PortName
                                 )
                             );
                             setting.ValueStatus = "Ок";
-                            setting.ValueState = SettingValueState.Ok;
+                            setting.ValueState = SettingValueState.Good;
 
                             success = true;
 
@@ -276,7 +276,7 @@ namespace SettingsValuesExchange
                             // A failed validation is stored as the status but does not stop the
                             // loop, because later bytes may complete the frame.
                             setting.ValueStatus = outputMessage;
-                            setting.ValueState = SettingValueState.Error;
+                            setting.ValueState = SettingValueState.Bad;
                         }
                     }
                 }
@@ -285,7 +285,7 @@ namespace SettingsValuesExchange
                 // last validation message stays as the status and the raw reply is logged.
                 success = false;
 
-                setting.ValueState = SettingValueState.Error;
+                setting.ValueState = SettingValueState.Bad;
                 if (ans.Length == 0)
                 {
                     setting.ValueStatus = "Устройство не отвечает";
@@ -297,7 +297,7 @@ namespace SettingsValuesExchange
                             new ComLogArguments(
                                 LogEntryType.ReadFromCom,
                                 ans.ConvertBytesIntoString("", EncodingType.Hex),
-                                ans.ConvertBytesIntoString(" ", EncodingType.Ascii),
+                                ans.ConvertBytesIntoString(" ", EncodingType.Dec),
                                 setting.ValueStatus,
                                 true,
                                 _com.PortName
@@ -323,7 +323,7 @@ namespace SettingsValuesExchange
                 );
 
                 setting.ValueStatus = "Ошибка";
-                setting.ValueState = SettingValueState.Error;
+                setting.ValueState = SettingValueState.Bad;
 
                 return false;
             }
@@ -380,17 +380,17 @@ namespace SettingsValuesExchange
         /// <returns></returns>
         object GetDefaultValue(Setting setting )
         {
-            if (setting.Type == SettingValueType.TorrelorNexusDateTime)
+            if (setting.Type == SettingValueType.DateTimeType)
             {
                 var dateTimeSetting = setting as DateTimeSetting;
 
                 var dateDefaultValueType = dateTimeSetting.DefaultValueType;
 
-                if (dateDefaultValueType == DateTimeDefaultValueType.CurrentTime)
+                if (dateDefaultValueType == DateTimeDefaultValueType.Current)
                 {
                     return new TorrelorNexusDateTime(DateTime.Now);
                 }
-                else if (dateDefaultValueType == DateTimeDefaultValueType.Custom)
+                else if (dateDefaultValueType == DateTimeDefaultValueType.Selected)
                 {
                     return new TorrelorNexusDateTime(dateTimeSetting.DefaulDateTimeValue);
                 }
@@ -411,13 +411,13 @@ namespace SettingsValuesExchange
                 // local UTC offset. The value is a double that can carry fractional seconds.
                 var unixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
 
-                if (dateDefaultValueType == DateTimeDefaultValueType.CurrentTime)
+                if (dateDefaultValueType == DateTimeDefaultValueType.Current)
                 {
                     var date = DateTime.Now;
 
                     return (date - unixEpoch).TotalSeconds;
                 }
-                else if (dateDefaultValueType == DateTimeDefaultValueType.Custom)
+                else if (dateDefaultValueType == DateTimeDefaultValueType.Selected)
                 {
 
                     var date = dateTimeSetting.DefaulDateTimeValue;
@@ -429,22 +429,22 @@ namespace SettingsValuesExchange
                     return null;
                 }
             }
-            else if (setting.Type == SettingValueType.Int8)
+            else if (setting.Type == SettingValueType.Sint8Type)
             {
                 // Signed defaults are reinterpreted bit for bit as unsigned values of the same
                 // width for the register write. Example: sbyte -1 becomes byte 255, and short -2
                 // becomes 65534.
                 return (byte) (sbyte) setting.DefaultValue;
             }
-            else if (setting.Type == SettingValueType.Int16)
+            else if (setting.Type == SettingValueType.Sint16Type)
             {
                 return (ushort) (short) setting.DefaultValue;
             }
-            else if (setting.Type == SettingValueType.Int32)
+            else if (setting.Type == SettingValueType.Sint32Type)
             {
                 return (uint) (int) setting.DefaultValue;
             }
-            else if (setting.Type == SettingValueType.Int64)
+            else if (setting.Type == SettingValueType.Sint64Type)
             {
                 return (ulong) (long) setting.DefaultValue;
             }
@@ -617,7 +617,7 @@ namespace SettingsValuesExchange
                         new ComLogArguments(
                             LogEntryType.WriteIntoCom,
                             writeCommand.GetMessageString(EncodingType.Hex, ""),
-                            writeCommand.GetMessageString(EncodingType.Ascii, " "),
+                            writeCommand.GetMessageString(EncodingType.Dec, " "),
                             String.Format("Запись в настройку {0} значений по умолчанию для {1}...{2}",
                                 arraySetting.Name, startIndex, stopIndex),
                             false,
@@ -659,14 +659,14 @@ namespace SettingsValuesExchange
                                 new ComLogArguments(
                                     LogEntryType.ReadFromCom,
                                     ans.ConvertBytesIntoString("", EncodingType.Hex),
-                                    ans.ConvertBytesIntoString(" ", EncodingType.Ascii),
+                                    ans.ConvertBytesIntoString(" ", EncodingType.Dec),
                                     ("Запись значения по умолчанию успешна"),
                                     false,
                                     _com.PortName
                                     )
                                 );
                                 arraySetting.ValueStatus = "Ок";
-                                arraySetting.ValueState = SettingValueState.Ok;
+                                arraySetting.ValueState = SettingValueState.Good;
 
                                 success = true;
 
@@ -675,14 +675,14 @@ namespace SettingsValuesExchange
                             else
                             {
                                 arraySetting.ValueStatus = outputMessage;
-                                arraySetting.ValueState = SettingValueState.Error;
+                                arraySetting.ValueState = SettingValueState.Bad;
                             }
                         }
                     }
 
                     success = false;
 
-                    arraySetting.ValueState = SettingValueState.Error;
+                    arraySetting.ValueState = SettingValueState.Bad;
                     if (ans.Length == 0)
                     {
                         arraySetting.ValueStatus = "Устройство не отвечает";
@@ -694,7 +694,7 @@ namespace SettingsValuesExchange
                                 new ComLogArguments(
                                     LogEntryType.ReadFromCom,
                                     ans.ConvertBytesIntoString("", EncodingType.Hex),
-                                    ans.ConvertBytesIntoString(" ", EncodingType.Ascii),
+                                    ans.ConvertBytesIntoString(" ", EncodingType.Dec),
                                     arraySetting.ValueStatus,
                                     true,
                                     _com.PortName
@@ -728,7 +728,7 @@ namespace SettingsValuesExchange
                     );
 
                 arraySetting.ValueStatus = "Ошибка";
-                arraySetting.ValueState = SettingValueState.Error;
+                arraySetting.ValueState = SettingValueState.Bad;
             }
             finally
             {
@@ -872,7 +872,7 @@ namespace SettingsValuesExchange
                         new ComLogArguments(
                             LogEntryType.WriteIntoCom,
                             writeCommand.GetMessageString(EncodingType.Hex, ""),
-                            writeCommand.GetMessageString(EncodingType.Ascii, " "),
+                            writeCommand.GetMessageString(EncodingType.Dec, " "),
                             String.Format("Запись в настройку {0} значений по умолчанию для {1}...{2}",
                                 arraySetting.Name, startIndex, stopIndex),
                             false,
@@ -911,14 +911,14 @@ namespace SettingsValuesExchange
                                 new ComLogArguments(
                                     LogEntryType.ReadFromCom,
                                     ans.ConvertBytesIntoString("", EncodingType.Hex),
-                                    ans.ConvertBytesIntoString(" ", EncodingType.Ascii),
+                                    ans.ConvertBytesIntoString(" ", EncodingType.Dec),
                                     ("Запись значения по умолчанию успешна"),
                                     false,
                                     _com.PortName
                                     )
                                 );
                                 arraySetting.ValueStatus = "Ок";
-                                arraySetting.ValueState = SettingValueState.Ok;
+                                arraySetting.ValueState = SettingValueState.Good;
 
                                 success = true;
 
@@ -927,14 +927,14 @@ namespace SettingsValuesExchange
                             else
                             {
                                 arraySetting.ValueStatus = outputMessage;
-                                arraySetting.ValueState = SettingValueState.Error;
+                                arraySetting.ValueState = SettingValueState.Bad;
                             }
                         }
                     }
 
                     success = false;
 
-                    arraySetting.ValueState = SettingValueState.Error;
+                    arraySetting.ValueState = SettingValueState.Bad;
                     if (ans.Length == 0)
                     {
                         arraySetting.ValueStatus = "Устройство не отвечает";
@@ -946,7 +946,7 @@ namespace SettingsValuesExchange
                                 new ComLogArguments(
                                     LogEntryType.ReadFromCom,
                                     ans.ConvertBytesIntoString("", EncodingType.Hex),
-                                    ans.ConvertBytesIntoString(" ", EncodingType.Ascii),
+                                    ans.ConvertBytesIntoString(" ", EncodingType.Dec),
                                     arraySetting.ValueStatus,
                                     true,
                                     _com.PortName
@@ -976,7 +976,7 @@ namespace SettingsValuesExchange
                     );
 
                 arraySetting.ValueStatus = "Ошибка";
-                arraySetting.ValueState = SettingValueState.Error;
+                arraySetting.ValueState = SettingValueState.Bad;
             }
             finally
             {
@@ -1124,7 +1124,7 @@ namespace SettingsValuesExchange
                         new ComLogArguments(
                             LogEntryType.WriteIntoCom,
                             writeCommand.GetMessageString(EncodingType.Hex, ""),
-                            writeCommand.GetMessageString(EncodingType.Ascii, " "),
+                            writeCommand.GetMessageString(EncodingType.Dec, " "),
                             String.Format("Запись в настройку {0} значений {1}...{2}",
                                 stringSetting.Name, startIndex, stopIndex),
                             false,
@@ -1163,14 +1163,14 @@ namespace SettingsValuesExchange
                                 new ComLogArguments(
                                     LogEntryType.ReadFromCom,
                                     ans.ConvertBytesIntoString("", EncodingType.Hex),
-                                    ans.ConvertBytesIntoString(" ", EncodingType.Ascii),
+                                    ans.ConvertBytesIntoString(" ", EncodingType.Dec),
                                     ("Запись значения по умолчанию успешна"),
                                     false,
                                     _com.PortName
                                     )
                                 );
                                 stringSetting.ValueStatus = "Ок";
-                                stringSetting.ValueState = SettingValueState.Ok;
+                                stringSetting.ValueState = SettingValueState.Good;
 
                                 success = true;
 
@@ -1179,14 +1179,14 @@ namespace SettingsValuesExchange
                             else
                             {
                                 stringSetting.ValueStatus = outputMessage;
-                                stringSetting.ValueState = SettingValueState.Error;
+                                stringSetting.ValueState = SettingValueState.Bad;
                             }
                         }
                     }
 
                     success = false;
 
-                    stringSetting.ValueState = SettingValueState.Error;
+                    stringSetting.ValueState = SettingValueState.Bad;
                     if (ans.Length == 0)
                     {
                         stringSetting.ValueStatus = "Устройство не отвечает";
@@ -1198,7 +1198,7 @@ namespace SettingsValuesExchange
                                 new ComLogArguments(
                                     LogEntryType.ReadFromCom,
                                     ans.ConvertBytesIntoString("", EncodingType.Hex),
-                                    ans.ConvertBytesIntoString(" ", EncodingType.Ascii),
+                                    ans.ConvertBytesIntoString(" ", EncodingType.Dec),
                                     stringSetting.ValueStatus,
                                     true,
                                     _com.PortName
@@ -1230,7 +1230,7 @@ namespace SettingsValuesExchange
                     );
 
                 stringSetting.ValueStatus = "Ошибка";
-                stringSetting.ValueState = SettingValueState.Error;
+                stringSetting.ValueState = SettingValueState.Bad;
             }
             finally
             {

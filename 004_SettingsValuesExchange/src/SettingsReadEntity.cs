@@ -266,7 +266,7 @@ namespace SettingsValuesExchange
 				ReadInputRegistersCommand command = new ReadInputRegistersCommand(_slaveId, (ushort)(arraySetting.ModbusAddress + startIndex), (ushort)(stopIndex - startIndex + 1));
 				byte[] commandBytes = command.GetMessageBytes();
 				_com.Write(commandBytes, 0, commandBytes.Length);
-				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Utf8, ""), command.GetMessageString(EncodingType.Hexadecimal, " "), "Запрос на чтение " + arraySetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
+				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Dec, ""), command.GetMessageString(EncodingType.Hex, " "), "Запрос на чтение " + arraySetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
 
 				// Reply bytes accumulate across attempts. A frame that arrives in pieces is
 				// validated again as each piece is appended. The total wait is at most
@@ -284,9 +284,9 @@ namespace SettingsValuesExchange
 						if (String.IsNullOrEmpty(validateResult))
 						{
 							AnswerParsingResult parsingResult = _readCommandsManager.GetSettingArray16ValuePartFromDeviceAnswer(ref arraySetting, devResponse, command, startIndex, stopIndex - startIndex + 1);
-							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Utf8), devResponse.ConvertBytesIntoString(" ", EncodingType.Hexadecimal), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
+							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
 							arraySetting.ValueStatus = "Ок";
-							arraySetting.ValueState = SettingValueState.Ok;
+							arraySetting.ValueState = SettingValueState.Good;
 							operationResult = parsingResult.IsSuccessful;
 							// Wait for trailing bytes, then clear both buffers so leftovers from
 							// this exchange are not taken as the start of the next reply.
@@ -301,13 +301,13 @@ namespace SettingsValuesExchange
 							// A failed validation is kept as the status. Reading continues, in
 							// case the rest of the frame arrives on a later attempt.
 							arraySetting.ValueStatus = validateResult;
-							arraySetting.ValueState = SettingValueState.Error;
+							arraySetting.ValueState = SettingValueState.Bad;
 						}
 					}
 				}
 
 				operationResult = false;
-				arraySetting.ValueState = SettingValueState.Error;
+				arraySetting.ValueState = SettingValueState.Bad;
 				// No bytes at all means no reply. Otherwise the invalid bytes are logged with the
 				// last validation message.
 				if (devResponse.Length == 0)
@@ -316,7 +316,7 @@ namespace SettingsValuesExchange
 				}
 				else
 				{
-					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Utf8), devResponse.ConvertBytesIntoString(" ", EncodingType.Hexadecimal), arraySetting.ValueStatus, true, _com.PortName));
+					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), arraySetting.ValueStatus, true, _com.PortName));
 				}
 				Thread.Sleep(ReadTimeout);
 				_com.DiscardInBuffer();
@@ -329,7 +329,7 @@ namespace SettingsValuesExchange
 				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, "", "", e.Message, true, _com.PortName));
 				_worker.ReportProgress(0, new EventLogArguments(LogMessageType.Error, "Ошибка получения значения настройки - части массива: " + e.Message));
 				arraySetting.ValueStatus = "Ошибка";
-				arraySetting.ValueState = SettingValueState.Error;
+				arraySetting.ValueState = SettingValueState.Bad;
 				
 				return false;
 			}
@@ -396,7 +396,7 @@ namespace SettingsValuesExchange
 				ReadInputRegistersCommand command = new ReadInputRegistersCommand(_slaveId, (ushort)(arraySetting.ModbusAddress + questionStartIndex), (ushort)(questionStopIndex - questionStartIndex + 1));
 				byte[] commandBytes = command.GetMessageBytes();
 				_com.Write(commandBytes, 0, commandBytes.Length);
-				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Utf8, ""), command.GetMessageString(EncodingType.Hexadecimal, " "), "Запрос на чтение " + arraySetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
+				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Dec, ""), command.GetMessageString(EncodingType.Hex, " "), "Запрос на чтение " + arraySetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
 
 				byte[] devResponse = new byte[] { };
 				for (int i = 0; i < ReadAttempts; i++)
@@ -411,9 +411,9 @@ namespace SettingsValuesExchange
 						if (String.IsNullOrEmpty(validateResult))
 						{
 							AnswerParsingResult parsingResult = _readCommandsManager.GetSettingArray8ValuePartFromDeviceAnswer(ref arraySetting, devResponse, command, startIndex, stopIndex - startIndex);
-							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Utf8), devResponse.ConvertBytesIntoString(" ", EncodingType.Hexadecimal), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
+							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
 							arraySetting.ValueStatus = "Ок";
-							arraySetting.ValueState = SettingValueState.Ok;
+							arraySetting.ValueState = SettingValueState.Good;
 							operationResult = parsingResult.IsSuccessful;
 							Thread.Sleep(ReadTimeout);
 							_com.DiscardInBuffer();
@@ -424,20 +424,20 @@ namespace SettingsValuesExchange
 						else
 						{
 							arraySetting.ValueStatus = validateResult;
-							arraySetting.ValueState = SettingValueState.Error;
+							arraySetting.ValueState = SettingValueState.Bad;
 						}
 					}
 				}
 
 				operationResult = false;
-				arraySetting.ValueState = SettingValueState.Error;
+				arraySetting.ValueState = SettingValueState.Bad;
 				if (devResponse.Length == 0)
 				{
 					arraySetting.ValueStatus = "Устройство не отвечает";
 				}
 				else
 				{
-					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Utf8), devResponse.ConvertBytesIntoString(" ", EncodingType.Hexadecimal), arraySetting.ValueStatus, true, _com.PortName));
+					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), arraySetting.ValueStatus, true, _com.PortName));
 				}
 				Thread.Sleep(ReadTimeout);
 				_com.DiscardInBuffer();
@@ -450,7 +450,7 @@ namespace SettingsValuesExchange
 				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, "", "", e.Message, true, _com.PortName));
 				_worker.ReportProgress(0, new EventLogArguments(LogMessageType.Error, "Ошибка получения значения настройки - части массива: " + e.Message));
 				arraySetting.ValueStatus = "Ошибка";
-				arraySetting.ValueState = SettingValueState.Error;
+				arraySetting.ValueState = SettingValueState.Bad;
 
 				return false;
 			}
@@ -517,7 +517,7 @@ namespace SettingsValuesExchange
 				ReadInputRegistersCommand command = new ReadInputRegistersCommand(_slaveId, (ushort)(stringSetting.ModbusAddress + questionStartIndex), (ushort)(questionStopIndex - questionStartIndex + 1));
 				byte[] commandBytes = command.GetMessageBytes();
 				_com.Write(commandBytes, 0, commandBytes.Length);
-				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Utf8, ""), command.GetMessageString(EncodingType.Hexadecimal, " "), "Запрос на чтение " + stringSetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
+				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Dec, ""), command.GetMessageString(EncodingType.Hex, " "), "Запрос на чтение " + stringSetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
 
 				byte[] devResponse = new byte[] { };
 				for (int i = 0; i < ReadAttempts; i++)
@@ -534,9 +534,9 @@ namespace SettingsValuesExchange
 							// The parser reports through hasNullSymbol whether this part held the
 							// terminator. The caller uses it to stop requesting further parts.
 							AnswerParsingResult parsingResult = _readCommandsManager.GetSettingStringValuePartFromDeviceAnswer(ref stringSetting, devResponse, command, startIndex, stopIndex - startIndex, out hasNullSymbol);
-							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Utf8), devResponse.ConvertBytesIntoString(" ", EncodingType.Hexadecimal), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
+							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
 							stringSetting.ValueStatus = "Ок";
-							stringSetting.ValueState = SettingValueState.Ok;
+							stringSetting.ValueState = SettingValueState.Good;
 							operationResult = parsingResult.IsSuccessful;
 							Thread.Sleep(ReadTimeout);
 							_com.DiscardInBuffer();
@@ -547,20 +547,20 @@ namespace SettingsValuesExchange
 						else
 						{
 							stringSetting.ValueStatus = validateResult;
-							stringSetting.ValueState = SettingValueState.Error;
+							stringSetting.ValueState = SettingValueState.Bad;
 						}
 					}
 				}
 
 				operationResult = false;
-				stringSetting.ValueState = SettingValueState.Error;
+				stringSetting.ValueState = SettingValueState.Bad;
 				if (devResponse.Length == 0)
 				{
 					stringSetting.ValueStatus = "Устройство не отвечает";
 				}
 				else
 				{
-					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Utf8), devResponse.ConvertBytesIntoString(" ", EncodingType.Hexadecimal), stringSetting.ValueStatus, true, _com.PortName));
+					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), stringSetting.ValueStatus, true, _com.PortName));
 				}
 				Thread.Sleep(ReadTimeout);
 				_com.DiscardInBuffer();
@@ -573,7 +573,7 @@ namespace SettingsValuesExchange
 				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, "", "", e.Message, true, _com.PortName));
 				_worker.ReportProgress(0, new EventLogArguments(LogMessageType.Error, e.Message));
 				stringSetting.ValueStatus = "Ошибка";
-				stringSetting.ValueState = SettingValueState.Error;
+				stringSetting.ValueState = SettingValueState.Bad;
 				
 				return false;
 			}
@@ -595,7 +595,7 @@ namespace SettingsValuesExchange
 			{
 				// Arrays and strings need several requests and are handed to the part readers.
 				// Only scalar types use the single request below.
-				if (setting.Type == SettingValueType.Uint16_array)
+				if (setting.Type == SettingValueType.Uint16ArrayType)
 				{
 					Uint16ArraySetting arraySetting = setting as Uint16ArraySetting;
 					operationResult = GetArray16SettingValue(ref arraySetting);
@@ -606,7 +606,7 @@ namespace SettingsValuesExchange
 
 					return operationResult;
 				}
-				else if (setting.Type == SettingValueType.Uint8_array)
+				else if (setting.Type == SettingValueType.Uint8ArrayType)
 				{
 					Uint8ArraySetting arraySetting = setting as Uint8ArraySetting;
 					operationResult = GetArray8SettingValue(ref arraySetting);
@@ -615,7 +615,7 @@ namespace SettingsValuesExchange
 
 					return operationResult;
 				}
-				else if (setting.Type == SettingValueType.String)
+				else if (setting.Type == SettingValueType.StringType)
 				{
 					StringSetting stringSetting = setting as StringSetting;
 					operationResult = GetStringSettingValue(ref stringSetting);
@@ -631,7 +631,7 @@ namespace SettingsValuesExchange
 
 				byte[] commandBytes = command.GetMessageBytes();
 				_com.Write(commandBytes, 0, commandBytes.Length);
-				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Utf8, ""), command.GetMessageString(EncodingType.Hexadecimal, " "), "Запрос на чтение " + setting.Name, false, _com.PortName));
+				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Dec, ""), command.GetMessageString(EncodingType.Hex, " "), "Запрос на чтение " + setting.Name, false, _com.PortName));
 
 				byte[] devResponse = new byte[] { };
 				for (int i = 0; i < ReadAttempts; i++)
@@ -646,9 +646,9 @@ namespace SettingsValuesExchange
 						if (String.IsNullOrEmpty(validateResult))
 						{
 							AnswerParsingResult parsingResult = _readCommandsManager.GetSettingValueFromDeviceAnswer(ref setting, devResponse, command);
-							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Utf8), devResponse.ConvertBytesIntoString(" ", EncodingType.Hexadecimal), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
+							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
 							setting.ValueStatus = "Ок";
-							setting.ValueState = SettingValueState.Ok;
+							setting.ValueState = SettingValueState.Good;
 							operationResult = parsingResult.IsSuccessful;
 							Thread.Sleep(ReadTimeout);
 							_com.DiscardInBuffer();
@@ -659,20 +659,20 @@ namespace SettingsValuesExchange
 						else
 						{
 							setting.ValueStatus = validateResult;
-							setting.ValueState = SettingValueState.Error;
+							setting.ValueState = SettingValueState.Bad;
 						}
 					}
 				}
 
 				operationResult = false;
-				setting.ValueState = SettingValueState.Error;
+				setting.ValueState = SettingValueState.Bad;
 				if (devResponse.Length == 0)
 				{
 					setting.ValueStatus = "Устройство не отвечает";
 				}
 				else
 				{
-					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Utf8), devResponse.ConvertBytesIntoString(" ", EncodingType.Hexadecimal), setting.ValueStatus, true, _com.PortName));
+					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), setting.ValueStatus, true, _com.PortName));
 				}
 				Thread.Sleep(ReadTimeout);
 				_com.DiscardInBuffer();
@@ -685,7 +685,7 @@ namespace SettingsValuesExchange
 				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, "", "", e.Message, true, _com.PortName));
 				_worker.ReportProgress(0, new EventLogArguments(LogMessageType.Error, "Ошибка получения значения настройки: " + e.Message));
 				setting.ValueStatus = "Ошибка";
-				setting.ValueState = SettingValueState.Error;
+				setting.ValueState = SettingValueState.Bad;
 				// After an exception the method waits as long as a full unanswered exchange would
 				// take, so the pacing on the line stays the same.
 				Thread.Sleep(ReadTimeout * ReadAttempts);

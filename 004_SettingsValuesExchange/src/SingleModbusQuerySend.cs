@@ -86,7 +86,7 @@ namespace SettingsValuesExchange
                     byte[] bytes = _command == null ? _bytesForWrite : _command.GetMessageBytes();
                     _com.Write(bytes, 0, bytes.Length);
 
-                    _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, "", _command == null ? _bytesForWrite.ConvertBytesIntoString(" ", EncodingType.Ascii) : _command.GetMessageString(EncodingType.Ascii, " "), "Команда отправлена", false, _com.PortName));
+                    _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, "", _command == null ? _bytesForWrite.ConvertBytesIntoString(" ", EncodingType.Dec) : _command.GetMessageString(EncodingType.Dec, " "), "Команда отправлена", false, _com.PortName));
                     var answer = new byte[0];
                     var errorMessage = string.Empty;
 
@@ -111,7 +111,7 @@ namespace SettingsValuesExchange
 
                         if (string.IsNullOrEmpty(errorMessage))
                         {
-                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answer.ConvertBytesIntoString("", EncodingType.Hex), answer.ConvertBytesIntoString(" ", EncodingType.Ascii), "Отправка команды успешна", false, _com.PortName));
+                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answer.ConvertBytesIntoString("", EncodingType.Hex), answer.ConvertBytesIntoString(" ", EncodingType.Dec), "Отправка команды успешна", false, _com.PortName));
                             _com.DiscardInBuffer();
                             _com.DiscardOutBuffer();
                             return;
@@ -127,11 +127,11 @@ namespace SettingsValuesExchange
                     {
                         if (_command == null)
                         {
-                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answer.ConvertBytesIntoString("", EncodingType.Hex), answer.ConvertBytesIntoString(" ", EncodingType.Ascii), "Получен ответ", false, _com.PortName));
+                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answer.ConvertBytesIntoString("", EncodingType.Hex), answer.ConvertBytesIntoString(" ", EncodingType.Dec), "Получен ответ", false, _com.PortName));
                         }
                         else
                         {
-                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answer.ConvertBytesIntoString("", EncodingType.Hex), answer.ConvertBytesIntoString(" ", EncodingType.Ascii), errorMessage, true, _com.PortName));
+                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answer.ConvertBytesIntoString("", EncodingType.Hex), answer.ConvertBytesIntoString(" ", EncodingType.Dec), errorMessage, true, _com.PortName));
                              
                         }
                     }

@@ -96,20 +96,20 @@ namespace SettingsValuesExchange
             try
             {
                 //если это массив, вынесем его запись в отдельную процедуру
-                if (_setting.Type == SettingValueType.Uint16Array)
+                if (_setting.Type == SettingValueType.Uint16ArrayType)
                 {
                     var arraySetting = _setting as Uint16ArraySetting;
                     SetUint16ArraySettingValueProcedure(arraySetting);
                     return;
                 }
-                if (_setting.Type == SettingValueType.Uint8Array)
+                if (_setting.Type == SettingValueType.Uint8ArrayType)
                 {
                     var arraySetting = _setting as Uint8ArraySetting;
                     SetUint8ArraySettingValueProcedure(arraySetting);
                     return;
                 }
                 //если это строка, вынесем её запись в отдельную процедуру
-                if (_setting.Type == SettingValueType.String)
+                if (_setting.Type == SettingValueType.StringType)
                 {
                     var stringSetting = _setting as StringSetting;
                     SetStringSettingValueProcedure(stringSetting);
@@ -126,8 +126,8 @@ namespace SettingsValuesExchange
                     _com.Write(commandBytes, 0, commandBytes.Length);
 
                     _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom,
-                        writeCommand.GetMessageString(EncodingType.HEX, ""),
-                        writeCommand.GetMessageString(EncodingType.HEXHumanReadable, " "),
+                        writeCommand.GetMessageString(EncodingType.Hex, ""),
+                        writeCommand.GetMessageString(EncodingType.Hex, " "),
                         string.Format("Запись в настройку {0} значения {1}",_setting.Name,GetStringValueForShowingInLog(_valueForWrite)), false, _com.PortName));
 
                     // Reply bytes accumulate across attempts, so a reply that arrives in pieces is
@@ -154,11 +154,11 @@ namespace SettingsValuesExchange
                                 _setting.SetCurrentValue(_valueForWrite);
                                 _setting.LastTimeUpdate = DateTime.Now;
                                 _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom,
-                                    bytes.ConvertBytesIntoString("", EncodingType.HEX),
-                                    bytes.ConvertBytesIntoString(" ", EncodingType.HEXHumanReadable),
+                                    bytes.ConvertBytesIntoString("", EncodingType.Hex),
+                                    bytes.ConvertBytesIntoString(" ", EncodingType.Hex),
                                     "Запись успешна", false, _com.PortName));
                                 _setting.ValueStatus = "Ок";
-                                _setting.ValueState = SettingValueState.Enabled;
+                                _setting.ValueState = SettingValueState.Good;
                                 _writeResult = true;
                                 //попросим COM-порт очистить входной и выходной буфера
                                 _com.DiscardInBuffer();
@@ -168,12 +168,12 @@ namespace SettingsValuesExchange
                             else
                             {
                                 _setting.ValueStatus = validationResult;
-                                _setting.ValueState = SettingValueState.LastReadingCorrupt;
+                                _setting.ValueState = SettingValueState.Bad;
                             }
                         }
                     }
                     _writeResult = false;//если мы дошли до этого момента, контроллер не сказал ничего по делу, запись не прошла
-                    _setting.ValueState = SettingValueState.LastReadingCorrupt;
+                    _setting.ValueState = SettingValueState.Bad;
                     // An empty buffer after all attempts means no reply at all. This case gets its
                     // own status and is not logged as received data.
                     if (bytes.Length == 0)// если ничего не пришло за несколько попыток, скорее всего устройство не выбрано на плате где несколько устройств
@@ -183,8 +183,8 @@ namespace SettingsValuesExchange
                     else
                     {
                         _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom,
-                            bytes.ConvertBytesIntoString("", EncodingType.HEX),
-                            bytes.ConvertBytesIntoString(" ", EncodingType.HEXHumanReadable),
+                            bytes.ConvertBytesIntoString("", EncodingType.Hex),
+                            bytes.ConvertBytesIntoString(" ", EncodingType.Hex),
                             _setting.ValueStatus, true, _com.PortName));
                     }
                     // Waiting one more interval before discarding drops any reply bytes that
@@ -200,7 +200,7 @@ namespace SettingsValuesExchange
                 _worker.ReportProgress(1, new ComLogArguments(LogEntryType.Message, "", "", "Ошибка записи значения настройки: " + ex.Message, true, "COM"));
                 _worker.ReportProgress(0, new EventLogArguments(LogMessageType.Error, "Ошибка записи значения настройки: " + ex.Message));
                 _setting.ValueStatus = "Ошибка";
-                _setting.ValueState = SettingValueState.LastReadingCorrupt;
+                _setting.ValueState = SettingValueState.Bad;
             }
             finally
             {
@@ -223,14 +223,14 @@ namespace SettingsValuesExchange
         /// <param name="newValue"></param>
         private string GetStringValueForShowingInLog(Object newValue)
         {
-            if (_setting.Type == SettingValueType.UintByteBitmask)
+            if (_setting.Type == SettingValueType.Bit8MaskType)
             {
                 // Bitmask values are shown as zero-padded binary for the log. For example, 5 as a
                 // byte becomes "0b00000101". The cast requires the boxed value to be exactly of
                 // type byte or UInt16.
                 return Convert.ToString((byte)newValue, 2).PadLeft(8, '0').Insert(0,"0b");
             }
-            else if (_setting.Type == SettingValueType.UintWordBitmask)
+            else if (_setting.Type == SettingValueType.Bit16MaskType)
             {
                 return Convert.ToString((UInt16)newValue, 2).PadLeft(16, '0').Insert(0, "0b");
             }
@@ -274,7 +274,7 @@ namespace SettingsValuesExchange
             {
                 arraySetting.SetCurrentValue(_valueForWrite);
                 arraySetting.LastTimeUpdate = DateTime.Now;
-                arraySetting.ValueState = SettingValueState.Enabled;
+                arraySetting.ValueState = SettingValueState.Good;
                 arraySetting.ValueStatus = "Ок";
             }
         }
@@ -309,8 +309,8 @@ namespace SettingsValuesExchange
                     _com.Write(commandBytes, 0, commandBytes.Length);
 
                     _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom,
-                        writeCommand.GetMessageString(EncodingType.HEX, ""),
-                        writeCommand.GetMessageString(EncodingType.HEXHumanReadable, " "),
+                        writeCommand.GetMessageString(EncodingType.Hex, ""),
+                        writeCommand.GetMessageString(EncodingType.Hex, " "),
                         string.Format("Запись в настройку {0} значений {1}...{2}", _setting.Name, startIndex, stopIndex), false, _com.PortName));
 
                     var bytes = new Byte[0];
@@ -334,11 +334,11 @@ namespace SettingsValuesExchange
                                 _setting.SetCurrentValue(_valueForWrite);
                                 _setting.LastTimeUpdate = DateTime.Now;
                                 _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom,
-                                    bytes.ConvertBytesIntoString("", EncodingType.HEX),
-                                    bytes.ConvertBytesIntoString(" ", EncodingType.HEXHumanReadable),
+                                    bytes.ConvertBytesIntoString("", EncodingType.Hex),
+                                    bytes.ConvertBytesIntoString(" ", EncodingType.Hex),
                                     "Запись успешна", false, _com.PortName));
                                 _setting.ValueStatus = "Ок";
-                                _setting.ValueState = SettingValueState.Enabled;
+                                _setting.ValueState = SettingValueState.Good;
                                 _writeResult = true;
                                 //попросим COM-порт очистить входной и выходной буфера
                                 _com.DiscardInBuffer();
@@ -348,12 +348,12 @@ namespace SettingsValuesExchange
                             else
                             {
                                 _setting.ValueStatus = validationResult;
-                                _setting.ValueState = SettingValueState.LastReadingCorrupt;
+                                _setting.ValueState = SettingValueState.Bad;
                             }
                         }
                     }
                     _writeResult = false;//если мы дошли до этого момента, контроллер не сказал ничего по делу, запись не прошла
-                    _setting.ValueState = SettingValueState.LastReadingCorrupt;
+                    _setting.ValueState = SettingValueState.Bad;
                     if (bytes.Length == 0)// если ничего не пришло за несколько попыток, скорее всего устройство не выбрано на плате где несколько устройств
                     {
                         _setting.ValueStatus = "Устройство не отвечает";
@@ -361,8 +361,8 @@ namespace SettingsValuesExchange
                     else
                     {
                         _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom,
-                            bytes.ConvertBytesIntoString("", EncodingType.HEX),
-                            bytes.ConvertBytesIntoString(" ", EncodingType.HEXHumanReadable),
+                            bytes.ConvertBytesIntoString("", EncodingType.Hex),
+                            bytes.ConvertBytesIntoString(" ", EncodingType.Hex),
                             _setting.ValueStatus, true, _com.PortName));
                     }
                     Thread.Sleep(ReadTimeout);
@@ -377,7 +377,7 @@ namespace SettingsValuesExchange
                 _worker.ReportProgress(1, new ComLogArguments(LogEntryType.Message, "", "", "Ошибка записи значения настройки: " + ex.Message, true, "COM"));
                 _worker.ReportProgress(0, new EventLogArguments(LogMessageType.Error, "Ошибка записи значения настройки - части массива: " + ex.Message));
                 _setting.ValueStatus = "Ошибка";
-                _setting.ValueState = SettingValueState.LastReadingCorrupt;
+                _setting.ValueState = SettingValueState.Bad;
             }
             finally
             {
@@ -424,7 +424,7 @@ namespace SettingsValuesExchange
             {
                 arraySetting.SetCurrentValue(_valueForWrite);
                 arraySetting.LastTimeUpdate = DateTime.Now;
-                arraySetting.ValueState = SettingValueState.Enabled;
+                arraySetting.ValueState = SettingValueState.Good;
                 arraySetting.ValueStatus = "Ок";
             }
         }
@@ -474,8 +474,8 @@ namespace SettingsValuesExchange
                     _com.Write(commandBytes, 0, commandBytes.Length);
 
                     _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom,
-                        writeCommand.GetMessageString(EncodingType.HEX, ""),
-                        writeCommand.GetMessageString(EncodingType.HEXHumanReadable, " "),
+                        writeCommand.GetMessageString(EncodingType.Hex, ""),
+                        writeCommand.GetMessageString(EncodingType.Hex, " "),
                         string.Format("Запись в настройку {0} значений {1}...{2}", _setting.Name, startIndex, stopIndex), false, _com.PortName));
 
                     var bytes = new Byte[0];
@@ -497,11 +497,11 @@ namespace SettingsValuesExchange
                                 _setting.SetCurrentValue(_valueForWrite);
                                 _setting.LastTimeUpdate = DateTime.Now;
                                 _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom,
-                                    bytes.ConvertBytesIntoString("", EncodingType.HEX),
-                                    bytes.ConvertBytesIntoString(" ", EncodingType.HEXHumanReadable),
+                                    bytes.ConvertBytesIntoString("", EncodingType.Hex),
+                                    bytes.ConvertBytesIntoString(" ", EncodingType.Hex),
                                     "Запись успешна", false, _com.PortName));
                                 _setting.ValueStatus = "Ок";
-                                _setting.ValueState = SettingValueState.Enabled;
+                                _setting.ValueState = SettingValueState.Good;
                                 _writeResult = true;
                                 //попросим COM-порт очистить входной и выходной буфера
                                 _com.DiscardInBuffer();
@@ -511,12 +511,12 @@ namespace SettingsValuesExchange
                             else
                             {
                                 _setting.ValueStatus = validationResult;
-                                _setting.ValueState = SettingValueState.LastReadingCorrupt;
+                                _setting.ValueState = SettingValueState.Bad;
                             }
                         }
                     }
                     _writeResult = false;//если мы дошли до этого момента, контроллер не сказал ничего по делу, запись не прошла
-                    _setting.ValueState = SettingValueState.LastReadingCorrupt;
+                    _setting.ValueState = SettingValueState.Bad;
                     if (bytes.Length == 0)// если ничего не пришло за несколько попыток, скорее всего устройство не выбрано на плате где несколько устройств
                     {
                         _setting.ValueStatus = "Устройство не отвечает";
@@ -524,8 +524,8 @@ namespace SettingsValuesExchange
                     else
                     {
                         _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom,
-                            bytes.ConvertBytesIntoString("", EncodingType.HEX),
-                            bytes.ConvertBytesIntoString(" ", EncodingType.HEXHumanReadable),
+                            bytes.ConvertBytesIntoString("", EncodingType.Hex),
+                            bytes.ConvertBytesIntoString(" ", EncodingType.Hex),
                             _setting.ValueStatus, true, _com.PortName));
                     }
                     Thread.Sleep(ReadTimeout);
@@ -540,7 +540,7 @@ namespace SettingsValuesExchange
                 _worker.ReportProgress(1, new ComLogArguments(LogEntryType.Message, "", "", "Ошибка записи значения настройки: " + ex.Message, true, "COM"));
                 _worker.ReportProgress(0, new EventLogArguments(LogMessageType.Error, "Ошибка записи значения настройки - части массива: " + ex.Message));
                 _setting.ValueStatus = "Ошибка";
-                _setting.ValueState = SettingValueState.LastReadingCorrupt;
+                _setting.ValueState = SettingValueState.Bad;
             }
             finally
             {
@@ -594,7 +594,7 @@ namespace SettingsValuesExchange
             {
                 stringSetting.SetCurrentValue(_valueForWrite);
                 stringSetting.LastTimeUpdate = DateTime.Now;
-                stringSetting.ValueState = SettingValueState.Enabled;
+                stringSetting.ValueState = SettingValueState.Good;
                 stringSetting.ValueStatus = "Ок";
             }
         }
@@ -646,8 +646,8 @@ namespace SettingsValuesExchange
                     _com.Write(commandBytes, 0, commandBytes.Length);
 
                     _worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom,
-                        writeCommand.GetMessageString(EncodingType.HEX, ""),
-                        writeCommand.GetMessageString(EncodingType.HEXHumanReadable, " "),
+                        writeCommand.GetMessageString(EncodingType.Hex, ""),
+                        writeCommand.GetMessageString(EncodingType.Hex, " "),
                         string.Format("Запись в настройку {0} значений {1}...{2}", _setting.Name, startIndex, stopIndex), false,
                         _com.PortName));
 
@@ -670,11 +670,11 @@ namespace SettingsValuesExchange
                                 _setting.SetCurrentValue(_valueForWrite);
                                 _setting.LastTimeUpdate = DateTime.Now;
                                 _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom,
-                                    bytes.ConvertBytesIntoString("", EncodingType.HEX),
-                                    bytes.ConvertBytesIntoString(" ", EncodingType.HEXHumanReadable),
+                                    bytes.ConvertBytesIntoString("", EncodingType.Hex),
+                                    bytes.ConvertBytesIntoString(" ", EncodingType.Hex),
                                     "Запись успешна", false, _com.PortName));
                                 _setting.ValueStatus = "Ок";
-                                _setting.ValueState = SettingValueState.Enabled;
+                                _setting.ValueState = SettingValueState.Good;
                                 writeResult = true;
                                 //попросим COM-порт очистить входной и выходной буфера
                                 _com.DiscardInBuffer();
@@ -684,7 +684,7 @@ namespace SettingsValuesExchange
                             else
                             {
                                 _setting.ValueStatus = validationResult;
-                                _setting.ValueState = SettingValueState.LastReadingCorrupt;
+                                _setting.ValueState = SettingValueState.Bad;
                             }
                         }
                     }
@@ -692,7 +692,7 @@ namespace SettingsValuesExchange
                     // the chunk reports failure.
                     writeResult = false;
                     //если мы дошли до этого момента, контроллер не сказал ничего по делу, запись не прошла
-                    _setting.ValueState = SettingValueState.LastReadingCorrupt;
+                    _setting.ValueState = SettingValueState.Bad;
                     if (bytes.Length == 0)
                         // если ничего не пришло за несколько попыток, скорее всего устройство не выбрано на плате где несколько устройств
                     {
@@ -701,8 +701,8 @@ namespace SettingsValuesExchange
                     else
                     {
                         _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom,
-                            bytes.ConvertBytesIntoString("", EncodingType.HEX),
-                            bytes.ConvertBytesIntoString(" ", EncodingType.HEXHumanReadable),
+                            bytes.ConvertBytesIntoString("", EncodingType.Hex),
+                            bytes.ConvertBytesIntoString(" ", EncodingType.Hex),
                             _setting.ValueStatus, true, _com.PortName));
                     }
                     Thread.Sleep(ReadTimeout);
@@ -721,7 +721,7 @@ namespace SettingsValuesExchange
                     new EventLogArguments(LogMessageType.Error,
                         "Ошибка записи значения настройки - части строки: " + ex.Message));
                 _setting.ValueStatus = "Ошибка";
-                _setting.ValueState = SettingValueState.LastReadingCorrupt;
+                _setting.ValueState = SettingValueState.Bad;
             }
             finally
             {

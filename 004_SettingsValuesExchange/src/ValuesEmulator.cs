@@ -18,43 +18,43 @@ namespace SettingsValuesExchange
         {
             switch (setting.Type)
             {
-                case SettingValueType.Uint8:
+                case SettingValueType.Uint8Type:
                     EmulateUint8(ref setting);
                     break;
-                case SettingValueType.Uint16:
+                case SettingValueType.Uint16Type:
                     EmulateUint16(ref setting);
                     break;
-                case SettingValueType.Uint32:
+                case SettingValueType.Uint32Type:
                     EmulateUint32(ref setting);
                     break;
-                case SettingValueType.Uint64:
+                case SettingValueType.Uint64Type:
                     EmulateUint64(ref setting);
                     break;
-                case SettingValueType.Sint8:
+                case SettingValueType.Sint8Type:
                     EmulateSint8(ref setting);
                     break;
-                case SettingValueType.Sint16:
+                case SettingValueType.Sint16Type:
                     EmulateSint16(ref setting);
                     break;
-                case SettingValueType.Sint32:
+                case SettingValueType.Sint32Type:
                     EmulateSint32(ref setting);
                     break;
-                case SettingValueType.Sint64:
+                case SettingValueType.Sint64Type:
                     EmulateSint64(ref setting);
                     break;
-                case SettingValueType.Float:
+                case SettingValueType.FloatType:
                     EmulateFloat(ref setting);
                     break;
-                case SettingValueType.Bool:
+                case SettingValueType.BoolType:
                     EmulateBool(ref setting);
                     break;
-                case SettingValueType.String:
+                case SettingValueType.StringType:
                     EmulateString(ref setting);
                     break;
-                case SettingValueType.DateTime:
+                case SettingValueType.DateTimeType:
                     EmulateDateTime(ref setting);
                     break;
-                case SettingValueType.Enum:
+                case SettingValueType.EnumType:
                     EmulateEnum(ref setting);
                     break;
             }

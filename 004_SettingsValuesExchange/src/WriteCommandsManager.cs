@@ -4,6 +4,7 @@ using System.Text;
 
 using ModbusRtuDriver;
 using ModbusRtuDriver.CommandTypes;
+using Extensions = ModbusRtuDriver.Extensions;
 using ConfiguratorXmlData;
 
 namespace SettingsValuesExchange
@@ -24,47 +25,38 @@ namespace SettingsValuesExchange
         public ModbusRtuWriteCommand GetCommand(Setting setting, object newValue, Byte slaveId)
         {
             // Each setting type picks a register layout here; several types share the same writer,
-            // so Uint24 values still take two registers and Int64 values go through the unsigned
-            // 64-bit path.
+            // so Sint64 values go through the unsigned 64-bit path.
             switch (setting.Type)
             {
-                case SettingValueType.Uint8:
-                case SettingValueType.PortMdbBaudrate:
-                case SettingValueType.ResultingBaudrate:
-                case SettingValueType.IecDataObject:
+                case SettingValueType.Uint8Type:
                     return GetCommandForUint8Setting(setting, newValue, slaveId);
 
-                case SettingValueType.Uint16:
-                case SettingValueType.PortMdbParity:
-                case SettingValueType.PortModeType:
+                case SettingValueType.Uint16Type:
                     return GetCommandForUint16Setting(setting, newValue, slaveId);
 
-                case SettingValueType.Uint32:
-                case SettingValueType.Uint24:
-                case SettingValueType.Checksum:
-                case SettingValueType.PortMdbAddrLimit:
+                case SettingValueType.Uint32Type:
                     return GetCommandForUint32Setting(setting, newValue, slaveId);
 
-                case SettingValueType.Uint64:
-                case SettingValueType.Int64:
+                case SettingValueType.Uint64Type:
+                case SettingValueType.Sint64Type:
                     return GetCommandForUint64Setting(setting, newValue, slaveId);
 
-                case SettingValueType.Float:
+                case SettingValueType.FloatType:
                     return GetCommandForFloatSetting(setting, newValue, slaveId);
 
-                case SettingValueType.Bool:
+                case SettingValueType.BoolType:
                     return GetCommandForBoolSetting(setting, newValue, slaveId);
 
-                case SettingValueType.Str:
+                case SettingValueType.StringType:
                     return GetCommandForStringSetting(setting, newValue, slaveId);
 
-                case SettingValueType.DateTime:
+                case SettingValueType.DateTimeType:
                     return GetCommandForDateTimeSetting(setting, newValue, slaveId);
 
-                case SettingValueType.Uint96:
+                case SettingValueType.Uint96Type:
                     return GetCommandForUint96Setting(setting, newValue, slaveId);
 
-                case SettingValueType.UintArray:
+                case SettingValueType.Uint16ArrayType:
                     return GetCommandForUintArraySetting(setting, newValue, slaveId);
             }
             // Any type not listed yields null rather than a command, so callers must check for

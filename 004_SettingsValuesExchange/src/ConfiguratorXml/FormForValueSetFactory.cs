@@ -15,39 +15,38 @@ namespace ConfiguratorXml
 		{
 			switch (setting.Type)
 			{
-				case SettingValueType.SignedChar:
-				case SettingValueType.UnsignedChar:
-				case SettingValueType.SignedInt16:
-				case SettingValueType.UnsignedInt16:
-				case SettingValueType.SignedInt32:
-				case SettingValueType.UnsignedInt32:
-				case SettingValueType.SignedInt64:
-				case SettingValueType.UnsignedInt64:
+				case SettingValueType.Sint8Type:
+				case SettingValueType.Uint8Type:
+				case SettingValueType.Sint16Type:
+				case SettingValueType.Uint16Type:
+				case SettingValueType.Sint32Type:
+				case SettingValueType.Uint32Type:
+				case SettingValueType.Sint64Type:
+				case SettingValueType.Uint64Type:
 					// All eight integer widths share one dialog; the false flag is passed the same
 					// way for integer, bool and float.
 					return new FrmSetIntegerValue(setting, false);
-				case SettingValueType.Bool:
+				case SettingValueType.BoolType:
 					return new FrmSetBoolValue(setting, false);
-				case SettingValueType.Float:
+				case SettingValueType.FloatType:
 					return new FrmSetFloatValue(setting, false);
-				case SettingValueType.String:
+				case SettingValueType.StringType:
 					return new FrmSetStringValue(setting);
-				case SettingValueType.Date:
-				case SettingValueType.DateTime:
+				case SettingValueType.DateTimeType:
 					return new FrmSetDateTimeValue(setting);
-				case SettingValueType.Enum:
+				case SettingValueType.EnumType:
 					return new FrmSetEnumValue(setting);
-				case SettingValueType.Uint96:
+				case SettingValueType.Uint96Type:
 					return new FrmSetUint96Value(setting);
-				case SettingValueType.Array16:
+				case SettingValueType.Uint16ArrayType:
 					return new FrmSetUint16ArrayValue(setting);
-				case SettingValueType.Array8:
+				case SettingValueType.Uint8ArrayType:
 					return new FrmSetUint8ArrayValue(setting);
-				case SettingValueType.Ip:
+				case SettingValueType.IpType:
 					return new FrmSetIpValue(setting);
-				case SettingValueType.Bits8:
+				case SettingValueType.Bit8MaskType:
 					return new FrmSetBit8MaskValue(setting);
-				case SettingValueType.Bits16:
+				case SettingValueType.Bit16MaskType:
 					return new FrmSetBit16MaskValue(setting);
 				default:
 					return null;
@@ -66,37 +65,36 @@ namespace ConfiguratorXml
 			
 			switch (lstSetting[0].Type)
 			{
-				case SettingValueType.SignedChar:
-				case SettingValueType.UnsignedChar:
-				case SettingValueType.SignedInt16:
-				case SettingValueType.UnsignedInt16:
-				case SettingValueType.SignedInt32:
-				case SettingValueType.UnsignedInt32:
-				case SettingValueType.SignedInt64:
-				case SettingValueType.UnsignedInt64:
+				case SettingValueType.Sint8Type:
+				case SettingValueType.Uint8Type:
+				case SettingValueType.Sint16Type:
+				case SettingValueType.Uint16Type:
+				case SettingValueType.Sint32Type:
+				case SettingValueType.Uint32Type:
+				case SettingValueType.Sint64Type:
+				case SettingValueType.Uint64Type:
 					return new FrmSetIntegerValue(lstSetting);
-				case SettingValueType.Bool:
+				case SettingValueType.BoolType:
 					return new FrmSetBoolValue(lstSetting);
-				case SettingValueType.Float:
+				case SettingValueType.FloatType:
 					return new FrmSetFloatValue(lstSetting);
-				case SettingValueType.String:
+				case SettingValueType.StringType:
 					return new FrmSetStringValue(lstSetting);
-				case SettingValueType.Date:
-				case SettingValueType.DateTime:
+				case SettingValueType.DateTimeType:
 					return new FrmSetDateTimeValue(lstSetting);
-				case SettingValueType.Enum:
+				case SettingValueType.EnumType:
 					// Enum, Uint96, Array16 and the bit-mask dialogs take only the last setting of
 					// the list, not the whole group.
 					return new FrmSetEnumValue(lstSetting[lstSetting.Count - 1]);
-				case SettingValueType.Uint96:
+				case SettingValueType.Uint96Type:
 					return new FrmSetUint96Value(lstSetting[lstSetting.Count - 1]);
-				case SettingValueType.Array16:
+				case SettingValueType.Uint16ArrayType:
 					return new FrmSetUint16ArrayValue(lstSetting[lstSetting.Count - 1]);
-				case SettingValueType.Ip:
+				case SettingValueType.IpType:
 					return new FrmSetIpValue(lstSetting);
-				case SettingValueType.Bits8:
+				case SettingValueType.Bit8MaskType:
 					return new FrmSetBit8MaskValue(lstSetting[lstSetting.Count - 1]);
-				case SettingValueType.Bits16:
+				case SettingValueType.Bit16MaskType:
 					return new FrmSetBit16MaskValue(lstSetting[lstSetting.Count - 1]);
 				// Array8 has no case here, so a group of Array8 settings yields null even though a
 				// single one gets a dialog.

@@ -10,8 +10,8 @@ using ModbusRtuDriver;
 using ModbusRtuDriver.CommandTypes;
 
 using ConfiguratorXmlData;
+using ConfiguratorXmlData.SettingTypes;
 using SettingsValuesExchange.Data;
-using SettingsValuesExchange.FormsForValuesSet;
 
 namespace SettingsValuesExchange.ExchangeEntities
 {
@@ -92,10 +92,10 @@ namespace SettingsValuesExchange.ExchangeEntities
 							}
 							// Read-only settings, commands and relay buttons are skipped silently
 							// and are neither counted nor stepped on the progress bar.
-							if (setting.AccessLevel != SettingAccessLevel.ReadAndWrite || setting.Type == SettingValueType.SystemCommand || setting.Type == SettingValueType.RelayDurStrButton || setting.Type == SettingValueType.RelayButton) { continue; }
+							if (setting.AccessLevel != SettingAccessLevel.ReadWrite) { continue; }
 							if (!_doWork) return;
 							bool success = false;
-							if (setting.Type == SettingValueType.String)
+							if (setting.Type == SettingValueType.StringType)
 							{
 								var stringSetting = setting as StringSetting;
 								success = SetStringSettingValueProcedure(stringSetting, _lstValues[i - 1].StringValue);
@@ -163,7 +163,7 @@ namespace SettingsValuesExchange.ExchangeEntities
 					ModbusRtuWriteCommand writeCommand = _writeCommandsManager.GetCommand(setting, valueForWrite, _slaveId);
 					queryBytes = writeCommand.GetMessageBytes();
 					_com.Write(queryBytes, 0, queryBytes.Length);
-					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, writeCommand.GetMessageString(EncodingType.Hex), writeCommand.GetMessageString(EncodingType.Ascii, " "), string.Format("Запись в настройку {0} значения {1}", setting.Name, GetStringValueForShowingInLog(setting, valueForWrite)), false, _com.PortName));
+					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, writeCommand.GetMessageString(EncodingType.Hex), writeCommand.GetMessageString(EncodingType.Dec, " "), string.Format("Запись в настройку {0} значения {1}", setting.Name, GetStringValueForShowingInLog(setting, valueForWrite)), false, _com.PortName));
 					
 					//обрабатываем ответ
 					bool hasSuccess = false;
@@ -183,7 +183,7 @@ namespace SettingsValuesExchange.ExchangeEntities
 							{
 								setting.SetCurrentValue(valueForWrite);
 								setting.LastTimeUpdate = DateTime.Now;
-								_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answerBytes.ConvertBytesIntoString(""), answerBytes.ConvertBytesIntoString(" ", EncodingType.Ascii), "Запись успешна", false, _com.PortName));
+								_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answerBytes.ConvertBytesIntoString(""), answerBytes.ConvertBytesIntoString(" ", EncodingType.Dec), "Запись успешна", false, _com.PortName));
 								setting.ValueStatus = "Ок";
 								setting.ValueState = SettingValueState.Good;
 								hasSuccess = true;
@@ -207,7 +207,7 @@ namespace SettingsValuesExchange.ExchangeEntities
 					}
 					else
 					{
-						_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answerBytes.ConvertBytesIntoString(""), answerBytes.ConvertBytesIntoString(" ", EncodingType.Ascii), setting.ValueStatus, true, _com.PortName));
+						_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answerBytes.ConvertBytesIntoString(""), answerBytes.ConvertBytesIntoString(" ", EncodingType.Dec), setting.ValueStatus, true, _com.PortName));
 					}
 					Thread.Sleep(ReadTimeout);
 					_com.DiscardInBuffer();
@@ -348,7 +348,7 @@ namespace SettingsValuesExchange.ExchangeEntities
 
 					byte[] queryMessageBytes = command.GetMessageBytes();
 					_com.Write(queryMessageBytes, 0, queryMessageBytes.Length);
-					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Hex), command.GetMessageString(EncodingType.Ascii, " "), string.Format("Запись в настройку {0} значений {1}...{2}", stringSetting.Name, startIndex, stopIndex), false, _com.PortName));
+					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Hex), command.GetMessageString(EncodingType.Dec, " "), string.Format("Запись в настройку {0} значений {1}...{2}", stringSetting.Name, startIndex, stopIndex), false, _com.PortName));
 					
 					//обрабатываем ответ
 					byte[] answerBytes = new byte[0];
@@ -365,7 +365,7 @@ namespace SettingsValuesExchange.ExchangeEntities
 							{
 								stringSetting.SetCurrentValue(valueForWrite);
 								stringSetting.LastTimeUpdate = DateTime.Now;
-								_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answerBytes.ConvertBytesIntoString(""), answerBytes.ConvertBytesIntoString(" ", EncodingType.Ascii), "Запись успешна", false, _com.PortName));
+								_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answerBytes.ConvertBytesIntoString(""), answerBytes.ConvertBytesIntoString(" ", EncodingType.Dec), "Запись успешна", false, _com.PortName));
 								stringSetting.ValueStatus = "Ок"; 
 								stringSetting.ValueState = SettingValueState.Good;
 								success = true;
@@ -386,7 +386,7 @@ namespace SettingsValuesExchange.ExchangeEntities
 					}
 					else
 					{
-						_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answerBytes.ConvertBytesIntoString(""), answerBytes.ConvertBytesIntoString(" ", EncodingType.Ascii), stringSetting.ValueStatus, true, _com.PortName));
+						_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, answerBytes.ConvertBytesIntoString(""), answerBytes.ConvertBytesIntoString(" ", EncodingType.Dec), stringSetting.ValueStatus, true, _com.PortName));
 					}
 					Thread.Sleep(ReadTimeout);
 					_com.DiscardInBuffer();
@@ -474,40 +474,38 @@ namespace SettingsValuesExchange.ExchangeEntities
 			{
 				switch (setting.Type)
 				{
-					case SettingValueType.Hex:
-					case SettingValueType.BitField8:
-					case SettingValueType.WordWithSelectedBytes:
+					case SettingValueType.Uint8Type:
+					case SettingValueType.Bit8MaskType:
 						return Convert.ToByte(newValue);
-					case SettingValueType.HexWord:
-					case SettingValueType.BitField16:
+					case SettingValueType.Uint16Type:
+					case SettingValueType.Bit16MaskType:
 						return Convert.ToUInt16(newValue);
-					case SettingValueType.HexLongWord:
-					case SettingValueType.WordInSelectedBytes:
+					case SettingValueType.Uint32Type:
 						return Convert.ToUInt32(newValue);
-					case SettingValueType.HexLongLongWord:
+					case SettingValueType.Uint64Type:
 						return Convert.ToUInt64(newValue);
-					case SettingValueType.ShortInt8:
+					case SettingValueType.Sint8Type:
 						// Signed types are parsed with their own range, then reinterpreted as
 						// unsigned of the same width, so "-1" for ShortInt8 becomes 255.
 						var sb = Convert.ToSByte(newValue);
 						return (byte)sb;
-					case SettingValueType.ShortInt16:
+					case SettingValueType.Sint16Type:
 						var s = Convert.ToInt16(newValue);
 						return (ushort)s;
-					case SettingValueType.ShortInt32:
+					case SettingValueType.Sint32Type:
 						var i = Convert.ToInt32(newValue);
 						return (uint)i;
-					case SettingValueType.ShortInt64:
+					case SettingValueType.Sint64Type:
 						var l = Convert.ToInt64(newValue);
 						return (ulong)l;
-					case SettingValueType.Boolean:
+					case SettingValueType.BoolType:
 						return Convert.ToBoolean(newValue);
-					case SettingValueType.Float:
+					case SettingValueType.FloatType:
 						return Convert.ToSingle(newValue);
-					case SettingValueType.TorrelorNexusDateTime:
+					case SettingValueType.DateTimeType:
 						if (newValue == "Current") { return new TorrelorNexusDateTime(DateTime.Now); }
 						else { return new TorrelorNexusDateTime(newValue); }
-					case SettingValueType.GmtTime:
+					case SettingValueType.UnixTimestamp:
 						// "Current" takes the local clock; the result is the number of seconds
 						// since 1 January 1970 as a double, fractions included.
 						if (newValue == "Current") { return (DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds; }
@@ -524,12 +522,12 @@ namespace SettingsValuesExchange.ExchangeEntities
 
 		private string GetStringValueForShowingInLog(Setting setting, object newValue)
 		{
-			if (setting.Type == SettingValueType.BitField8)
+			if (setting.Type == SettingValueType.Bit8MaskType)
 			{
 				// Shows bit fields as binary padded to full width, for example 5 as 0b00000101.
 				return Convert.ToString((byte)newValue, 2).PadLeft(8, '0').Insert(0, "0b");
 			}
-			else if (setting.Type == SettingValueType.BitField16)
+			else if (setting.Type == SettingValueType.Bit16MaskType)
 			{
 				return Convert.ToString((ushort)newValue, 2).PadLeft(16, '0').Insert(0, "0b");
 			}

@@ -52,22 +52,22 @@ namespace SettingsValuesExchange.FormsForValuesSet
 
             // Signed and unsigned types of the same size share a row count. Enum and BitArray8 use
             // 8 bits, and the timestamp, date, address and float types use 32.
-            if (setting.Type == SettingValueType.Uint8 || setting.Type == SettingValueType.Sint8 ||
-                setting.Type == SettingValueType.Enum || setting.Type == SettingValueType.BitArray8)
+            if (setting.Type == SettingValueType.Uint8Type || setting.Type == SettingValueType.Sint8Type ||
+                setting.Type == SettingValueType.EnumType || setting.Type == SettingValueType.Bit8MaskType)
             {
                 AddRows(8);
             }
-            else if (setting.Type == SettingValueType.Uint16 || setting.Type == SettingValueType.Sint16)
+            else if (setting.Type == SettingValueType.Uint16Type || setting.Type == SettingValueType.Sint16Type)
             {
                 AddRows(16);
             }
-            else if (setting.Type == SettingValueType.Uint32 || setting.Type == SettingValueType.Sint32 ||
-                setting.Type == SettingValueType.UnixTimestamp || setting.Type == SettingValueType.DateTime ||
-                     setting.Type == SettingValueType.IpAddress || setting.Type == SettingValueType.Float)
+            else if (setting.Type == SettingValueType.Uint32Type || setting.Type == SettingValueType.Sint32Type ||
+                setting.Type == SettingValueType.UnixTimestamp || setting.Type == SettingValueType.DateTimeType ||
+                     setting.Type == SettingValueType.IpType || setting.Type == SettingValueType.FloatType)
             {
                 AddRows(32);
             }
-            else if (setting.Type == SettingValueType.Uint64 || setting.Type == SettingValueType.Sint64)
+            else if (setting.Type == SettingValueType.Uint64Type || setting.Type == SettingValueType.Sint64Type)
             {
                 AddRows(64);
             }
@@ -111,7 +111,7 @@ namespace SettingsValuesExchange.FormsForValuesSet
             // Without a current value, every row stays at "0".
             if (!setting.HasCurrentValue)
                 return;
-            if (setting.Type == SettingValueType.Uint8)
+            if (setting.Type == SettingValueType.Uint8Type)
             {
                 string binaryString = Convert.ToString(((Uint8Setting)setting).CurrentValue, 2);
                 binaryString = binaryString.PadLeft(8, '0');
@@ -124,7 +124,7 @@ namespace SettingsValuesExchange.FormsForValuesSet
                         : "0";
                 }
             }
-            else if (setting.Type == SettingValueType.Uint16)
+            else if (setting.Type == SettingValueType.Uint16Type)
             {
                 string binaryString = Convert.ToString(((Uint16Setting)setting).CurrentValue, 2);
                 binaryString = binaryString.PadLeft(16, '0');
@@ -135,7 +135,7 @@ namespace SettingsValuesExchange.FormsForValuesSet
                         : "0";
                 }
             }
-            else if (setting.Type == SettingValueType.Uint32)
+            else if (setting.Type == SettingValueType.Uint32Type)
             {
                 string binaryString = Convert.ToString(((Uint32Setting)setting).CurrentValue, 2);
                 binaryString = binaryString.PadLeft(32, '0');
@@ -146,7 +146,7 @@ namespace SettingsValuesExchange.FormsForValuesSet
                         : "0";
                 }
             }
-            else if (setting.Type == SettingValueType.Uint64)
+            else if (setting.Type == SettingValueType.Uint64Type)
             {
                 // Convert.ToString has no ulong overload that takes a base, so a separate
                 // converter produces the digits.
@@ -159,7 +159,7 @@ namespace SettingsValuesExchange.FormsForValuesSet
                         : "0";
                 }
             }
-            else if (setting.Type == SettingValueType.Sint8)
+            else if (setting.Type == SettingValueType.Sint8Type)
             {
                 // The cast to byte keeps the 8-bit two's-complement pattern. Without it the value
                 // widens and a negative number yields more digits than there are rows. For
@@ -173,7 +173,7 @@ namespace SettingsValuesExchange.FormsForValuesSet
                         : "0";
                 }
             }
-            else if (setting.Type == SettingValueType.Sint16)
+            else if (setting.Type == SettingValueType.Sint16Type)
             {
                 // For negative values, Convert.ToString with base 2 already returns the full
                 // 16-digit two's-complement form. For example, -2 gives "1111111111111110".
@@ -186,7 +186,7 @@ namespace SettingsValuesExchange.FormsForValuesSet
                         : "0";
                 }
             }
-            else if (setting.Type == SettingValueType.Sint32)
+            else if (setting.Type == SettingValueType.Sint32Type)
             {
                 string binaryString = Convert.ToString(((Sint32Setting)setting).CurrentValue, 2);
                 binaryString = binaryString.PadLeft(32, '0');
@@ -197,7 +197,7 @@ namespace SettingsValuesExchange.FormsForValuesSet
                         : "0";
                 }
             }
-            else if (setting.Type == SettingValueType.Sint64)
+            else if (setting.Type == SettingValueType.Sint64Type)
             {
                 string binaryString = Convert.ToString(((Sint64Setting)setting).CurrentValue, 2);
                 binaryString = binaryString.PadLeft(64, '0');
@@ -208,7 +208,7 @@ namespace SettingsValuesExchange.FormsForValuesSet
                         : "0";
                 }
             }
-            else if (setting.Type == SettingValueType.Enum)
+            else if (setting.Type == SettingValueType.EnumType)
             {
                 // Only values below 256 fit the 8 rows created for this type.
                 string binaryString = Convert.ToString(((EnumSetting)setting).CurrentValue, 2);
@@ -233,7 +233,7 @@ namespace SettingsValuesExchange.FormsForValuesSet
                         : "0";
                 }
             }
-            else if (setting.Type == SettingValueType.DateTime)
+            else if (setting.Type == SettingValueType.DateTimeType)
             {
                 // Fields are joined from years down to seconds, so years occupy the highest bits
                 // and seconds the lowest.
@@ -255,7 +255,7 @@ namespace SettingsValuesExchange.FormsForValuesSet
                         : "0";
                 }
             }
-            else if (setting.Type == SettingValueType.IpAddress)
+            else if (setting.Type == SettingValueType.IpType)
             {
                 string binaryString = Convert.ToString((long)((IpAddressSetting)setting).CurrentValue, 2);
                 binaryString = binaryString.PadLeft(32, '0');
@@ -267,7 +267,7 @@ namespace SettingsValuesExchange.FormsForValuesSet
                         : "0";
                 }
             }
-            else if (setting.Type == SettingValueType.Float)
+            else if (setting.Type == SettingValueType.FloatType)
             {
                 // This reinterprets the IEEE 754 bits rather than converting the number. For
                 // example, 1.0f gives 0x3F800000, which sets bits 23 to 29.
@@ -314,23 +314,23 @@ namespace SettingsValuesExchange.FormsForValuesSet
                 string binaryString = GetBinaryString();
             switch (_valueType)
             {
-                    case SettingValueType.Uint8:
+                    case SettingValueType.Uint8Type:
                         return Convert.ToByte(binaryString, 2);
-                    case SettingValueType.Uint16:
+                    case SettingValueType.Uint16Type:
                         return Convert.ToUInt16(binaryString, 2);
-                    case SettingValueType.Uint32:
+                    case SettingValueType.Uint32Type:
                         return Convert.ToUInt32(binaryString, 2);
-                    case SettingValueType.Uint64:
+                    case SettingValueType.Uint64Type:
                         return Convert.ToUInt64(binaryString, 2);
-                    case SettingValueType.Sint8:
+                    case SettingValueType.Sint8Type:
                         // With all 8 digits present, bit 7 is read as the sign. For example,
                         // "11111111" gives -1 and "10000000" gives -128.
                         return Convert.ToSByte(binaryString, 2);
-                    case SettingValueType.Sint16:
+                    case SettingValueType.Sint16Type:
                         return Convert.ToInt16(binaryString, 2);
-                    case SettingValueType.Sint32:
+                    case SettingValueType.Sint32Type:
                         return Convert.ToInt32(binaryString, 2);
-                    case SettingValueType.Sint64:
+                    case SettingValueType.Sint64Type:
                         return Convert.ToInt64(binaryString, 2);
                     default:
                         return 0;
