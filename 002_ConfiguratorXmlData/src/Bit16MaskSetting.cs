@@ -67,7 +67,7 @@ namespace ConfiguratorXmlData
             return new Bit16MaskSetting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
                 DefaultValue = DefaultValue,
-                GroupId = Id,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 NoDefaultValue = NoDefaultValue,

@@ -42,7 +42,7 @@ namespace ConfiguratorXmlData
             var copy = new BoolSetting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
                 DefaultValue = DefaultValue,
-                GroupId = Id,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 NoDefaultValue = NoDefaultValue,

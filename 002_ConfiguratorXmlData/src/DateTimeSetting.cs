@@ -112,7 +112,7 @@ namespace ConfiguratorXmlData
         {
             var copy = new DateTimeSetting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
-                GroupId = Id,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 NoDefaultValue = NoDefaultValue,

@@ -130,8 +130,8 @@ namespace ConfiguratorXmlData
         {
             var copy = new FloatSetting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
-                DefaultValue = DefaultValue,
-                GroupId = Id,
+                _defaultValue = _defaultValue,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 NoDefaultValue = NoDefaultValue,

@@ -121,7 +121,7 @@ namespace ConfiguratorXmlData
         {
             var sint16Setting = new Sint16Setting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
-                DefaultValue = DefaultValue,
+                _defaultValue = _defaultValue,
                 GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
@@ -260,7 +260,7 @@ namespace ConfiguratorXmlData
         {
             var sint32Setting = new Sint32Setting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
-                DefaultValue = DefaultValue,
+                _defaultValue = _defaultValue,
                 GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
@@ -397,7 +397,7 @@ namespace ConfiguratorXmlData
         {
             var sint64Setting = new Sint64Setting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
-                DefaultValue = DefaultValue,
+                _defaultValue = _defaultValue,
                 GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,

@@ -54,8 +54,8 @@ namespace ConfiguratorXmlData
             // Unlike the other integer settings shown, this copy also keeps ValueDisplayFormat.
             var copy = new Sint8Setting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
-                DefaultValue = DefaultValue,
-                GroupId = Id,
+                _defaultValue = _defaultValue,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 NoDefaultValue = NoDefaultValue,

@@ -146,7 +146,7 @@ namespace ConfiguratorXmlData
             var copy = new StringSetting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
                 DefaultValue = DefaultValue,
-                GroupId = Id,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 MaxLength = MaxLength,

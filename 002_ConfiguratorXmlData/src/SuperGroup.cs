@@ -66,6 +66,7 @@ namespace ConfiguratorXmlData
             {
                 result.LstGroups.Add(group.Copy());
             }
+            result.Id = Id;
             return result;
         }
 

@@ -118,7 +118,7 @@ namespace ConfiguratorXmlData
             var copy = new Uint16ArraySetting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
                 DefaultValue = DefaultValue,
-                GroupId = Id,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 Length = Length,

@@ -121,7 +121,7 @@ namespace ConfiguratorXmlData
             var copy = new Uint8ArraySetting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
                 DefaultValue = DefaultValue,
-                GroupId = Id,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 Length = Length,

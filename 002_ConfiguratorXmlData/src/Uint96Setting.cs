@@ -44,8 +44,8 @@ namespace ConfiguratorXmlData
         {
             var copy = new Uint96Setting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
-                DefaultValue = DefaultValue,
-                GroupId = Id,
+                _defaultValue = _defaultValue,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 NoDefaultValue = NoDefaultValue,

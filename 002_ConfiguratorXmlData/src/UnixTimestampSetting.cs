@@ -112,7 +112,7 @@ namespace ConfiguratorXmlData
         {
             var copy = new UnixTimestampSetting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
-                GroupId = Id,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 NoDefaultValue = NoDefaultValue,

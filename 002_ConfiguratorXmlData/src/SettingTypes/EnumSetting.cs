@@ -113,8 +113,8 @@ namespace ConfiguratorXmlData.SettingTypes
             // changes both.
             EnumSetting newObj = new EnumSetting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
-                DefaultValue = DefaultValue,
-                GroupId = Id,
+                _defaultValue = _defaultValue,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 ValueDisplayFormat = ValueDisplayFormat,

@@ -90,7 +90,7 @@ namespace ConfiguratorXmlData.SettingTypes
                 AccessLevel)
             {
                 DefaultValue = DefaultValue,
-                GroupId = Id,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 NoDefaultValue = NoDefaultValue,

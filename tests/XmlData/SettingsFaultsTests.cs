@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using System.Numerics;
+using System.Text;
+using ConfiguratorXmlData;
+using ConfiguratorXmlData.SettingTypes;
+using Xunit;
+
+namespace ConfiguratorLpg.Tests.XmlData
+{
+    // Faults of issue 3 (items 1-10).
+    public class SettingsFaultsTests
+    {
+        static Setting Build(SettingValueType type, int id = 42) =>
+            SimpleSettingFactory.BuildSetting(id, 100, "Имя", "Описание", SettingAccessLevel.OpenedForAll, type);
+
+        static readonly SettingValueType[] AllKinds = Enum.GetValues(typeof(SettingValueType)).Cast<object>().Select(v => (SettingValueType)v).ToArray();
+
+        [Fact]
+        public void CopyKeepsTheGroupIdOfEveryKind()
+        {
+            foreach (var type in AllKinds)
+            {
+                var setting = Build(type);
+                setting.SetDefaultValue(1);
+                setting.GroupId = 5;
+                Assert.True(5 == setting.Copy().GroupId, type.ToString());
+            }
+
+            var group = new Group(5, "Группа") { LstSettings = { Build(SettingValueType.Uint16Type, 42), Build(SettingValueType.FloatType, 43) } };
+            group.Id = 5;
+            Assert.Equal(new[] { 5, 5 }, group.Copy().LstSettings.Select(s => s.GroupId));
+        }
+
+        [Fact]
+        public void CopyWorksForSettingsWithoutDefault()
+        {
+            var group = new Group(5, "Группа");
+            group.LstSettings.AddRange(AllKinds.Select(type => Build(type)));
+
+            var copy = group.Copy();
+
+            Assert.Equal(string.Join(",", AllKinds), string.Join(",", copy.LstSettings.Select(s => s.Type)));
+            Assert.Null(copy.LstSettings.Single(s => s.Type == SettingValueType.Sint16Type).DefaultValue);
+        }
+
+        [Fact]
+        public void SuperGroupCopyPushesItsIdIntoCopiedGroups()
+        {
+            var superGroup = new SuperGroup(3, "Раздел") { LstGroups = { new Group(1, "А"), new Group(2, "Б") } };
+            superGroup.Id = 3;
+
+            Assert.Equal(new[] { 3, 3 }, superGroup.Copy().LstGroups.Select(g => g.SuperGroupId));
+        }
+    }
+}
