@@ -1313,7 +1313,7 @@ namespace ConfiguratorXmlData
                     _defaultValue = GetUInt8Value(value);
                     break;
                 case SettingValueType.Uint16Type:
-                    _defaultValue = GetUInt64Value(value);
+                    _defaultValue = GetUInt16Value(value);
                     break;
                 case SettingValueType.Uint32Type:
                     _defaultValue = GetUInt32Value(value);
@@ -1353,10 +1353,10 @@ namespace ConfiguratorXmlData
                     _defaultValue = GetUInt32Value(value);
                     break;
                 case SettingValueType.Bit8MaskType:
-                    _defaultValue = GetUInt8Value(value);
+                    ((Bit8MaskSetting)this).DefaultValue = GetUInt8Value(value);
                     break;
                 case SettingValueType.Bit16MaskType:
-                    DefaultValue = GetUInt16Value(value);
+                    ((Bit16MaskSetting)this).DefaultValue = GetUInt16Value(value);
                     break;
             }
         }

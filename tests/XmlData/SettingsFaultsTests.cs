@@ -52,5 +52,28 @@ namespace ConfiguratorLpg.Tests.XmlData
 
             Assert.Equal(new[] { 3, 3 }, superGroup.Copy().LstGroups.Select(g => g.SuperGroupId));
         }
+
+        [Fact]
+        public void Uint16DefaultIsRangeCheckedAndStoredAsUint16()
+        {
+            var setting = Build(SettingValueType.Uint16Type);
+
+            Assert.Throws<OverflowException>(() => setting.SetDefaultValue(70000));
+            setting.SetDefaultValue(65535);
+            Assert.IsType<ushort>(setting.DefaultValue);
+        }
+
+        [Fact]
+        public void UntypedDefaultRefreshesMaskBits()
+        {
+            var mask8 = (BitMaskSetting)Build(SettingValueType.Bit8MaskType);
+            var mask16 = (BitMaskSetting)Build(SettingValueType.Bit16MaskType);
+
+            mask8.SetDefaultValue(5);
+            mask16.SetDefaultValue(5);
+
+            Assert.Equal(new[] { true, false, true, false }, mask8.ListOfBits.Take(4).Select(b => b.DefaultValue));
+            Assert.Equal(new[] { true, false, true, false }, mask16.ListOfBits.Take(4).Select(b => b.DefaultValue));
+        }
     }
 }
