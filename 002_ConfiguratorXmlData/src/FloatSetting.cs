@@ -77,7 +77,7 @@ namespace ConfiguratorXmlData
                 {
                     // Example: 2.5 with precision 3 and RemoveZeros false gives "2.500", with
                     // RemoveZeros true gives "2.5".
-                    Double Rounded = Math.Round(GetFloatValue(_currentValue), Precision);
+                    Double Rounded = Math.Round(Convert.ToDouble(_currentValue), Precision);
                     // The separator is forced to '.' whatever the culture, so the steps below can
                     // look for '.'.
                     String NumberString = Rounded.ToString().Replace(",", ".");

@@ -84,6 +84,7 @@ namespace ConfiguratorXmlData
             {
                 _charCurrentValues[index] = value;
                 _hasValues = true;
+                _currentValue = PlcCode;
             }
             else
             {

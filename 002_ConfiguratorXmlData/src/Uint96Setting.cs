@@ -63,7 +63,7 @@ namespace ConfiguratorXmlData
 
                 if (ValueDisplayFormat == ValueDisplayFormat.Hex)
                 {
-                    string result = CurrentValue.ToString("X");
+                    string result = CurrentValue.ToString("X").TrimStart('0');
                     // 96 bits need 24 hex digits, so short values are zero-padded to full width,
                     // e.g. 255 gives 0x0000000000000000000000FF.
                     result = result.PadLeft(24, '0');

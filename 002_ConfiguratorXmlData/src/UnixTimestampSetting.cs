@@ -50,7 +50,7 @@ namespace ConfiguratorXmlData
                     if (UseTimeOnly)
                         return unixTime.ToString("HH:mm:ss");
                     else
-                        return unixTime.ToString("dd.MM.yyyy HH:mm:ss ");
+                        return unixTime.ToString("dd.MM.yyyy HH:mm:ss");
                 }
                 else
                     return "Нет значения"; ;

@@ -75,5 +75,58 @@ namespace ConfiguratorLpg.Tests.XmlData
             Assert.Equal(new[] { true, false, true, false }, mask8.ListOfBits.Take(4).Select(b => b.DefaultValue));
             Assert.Equal(new[] { true, false, true, false }, mask16.ListOfBits.Take(4).Select(b => b.DefaultValue));
         }
+
+        [Fact]
+        public void StringCurrentValueHoldsTheText()
+        {
+            var setting = (StringSetting)Build(SettingValueType.StringType);
+            setting.MaxLength = 8;
+
+            setting.SetCurrentValue(Encoding.GetEncoding(1251).GetBytes("ABC\0"));
+
+            Assert.Equal("ABC", setting.CurrentValue);
+            Assert.Equal("ABC", ((Setting)setting).CurrentValue);
+        }
+
+        [Fact]
+        public void BinBecomesDecWhenConvertedToKindsThatCannotShowBin()
+        {
+            var source = (Uint16Setting)Build(SettingValueType.Uint16Type);
+            source.ValueDisplayFormat = ValueDisplayFormat.Bin;
+
+            foreach (var type in new[] { SettingValueType.Uint96Type, SettingValueType.Uint16ArrayType, SettingValueType.Uint8ArrayType })
+            {
+                Assert.Equal(ValueDisplayFormat.Dec, ((IntSetting)source.ConvertTo(type)).ValueDisplayFormat);
+            }
+        }
+
+        [Fact]
+        public void UnixTimestampShowsDateAndTimeWithoutTrailingSpace()
+        {
+            var setting = Build(SettingValueType.UnixTimestamp);
+            setting.SetCurrentValue(86400u);
+
+            Assert.Equal("02.01.1970 00:00:00", setting.StringCurrentValue);
+        }
+
+        [Fact]
+        public void Uint96HexHasTwentyFourDigits()
+        {
+            var setting = (Uint96Setting)Build(SettingValueType.Uint96Type);
+            setting.ValueDisplayFormat = ValueDisplayFormat.Hex;
+            setting.SetCurrentValue(BigInteger.Pow(2, 96) - 1);
+
+            Assert.Equal("0x" + new string('F', 24), setting.StringCurrentValue);
+        }
+
+        [Fact]
+        public void FloatIsRoundedFromItsFullValue()
+        {
+            var setting = (FloatSetting)Build(SettingValueType.FloatType);
+            setting.Precision = 4;
+            setting.SetCurrentValue(1000.0625f);
+
+            Assert.Equal("1000.0625", setting.StringCurrentValue);
+        }
     }
 }

@@ -433,7 +433,7 @@ namespace ConfiguratorXmlData.SettingTypes
             };
             if (setting.GetType().BaseType == typeof (IntSetting))
             {
-                uint96Value.ValueDisplayFormat = (setting as IntSetting).ValueDisplayFormat;
+                uint96Value.GetValueDisplayFormat(setting as IntSetting);
             }
             try
             {
@@ -462,7 +462,7 @@ namespace ConfiguratorXmlData.SettingTypes
             };
             if (setting.GetType().BaseType == typeof(IntSetting))
             {
-                uint16Array.ValueDisplayFormat = (setting as IntSetting).ValueDisplayFormat;
+                uint16Array.GetValueDisplayFormat(setting as IntSetting);
             }
             try
             {
@@ -490,7 +490,7 @@ namespace ConfiguratorXmlData.SettingTypes
             };
             if (setting.GetType().BaseType == typeof(IntSetting))
             {
-                uint8Array.ValueDisplayFormat = (setting as IntSetting).ValueDisplayFormat;
+                uint8Array.GetValueDisplayFormat(setting as IntSetting);
             }
             try
             {
