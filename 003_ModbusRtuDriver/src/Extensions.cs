@@ -79,12 +79,12 @@ namespace ModbusRtuDriver
         /// <summary>
         /// Packs states eight per byte, and the first state of each group becomes the least
         /// significant bit. For example, [true, false, false] gives "00000001", which is 0x01. The
-        /// byte count is Count / 8 + 1, so 8 states give 2 bytes and the second is all zeros.
+        /// byte count is Count / 8 rounded up, so 8 states give 1 byte and 9 give 2.
         /// Missing positions are padded with false.
         /// </summary>
         public static List<byte> GetBytesForModbusCommand(this List<bool> lstBool)
         {
-            var bytesCount = (byte)(lstBool.Count / 8) + 1;
+            var bytesCount = (lstBool.Count + 7) / 8;
             var completeArray = new bool[bytesCount * 8];
 
             var cnt = 0;

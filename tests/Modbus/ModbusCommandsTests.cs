@@ -23,6 +23,10 @@ namespace ConfiguratorLpg.Tests.Modbus
                     var c15 = new WriteMultipleCoilCommand(0x11, 0x13);
                     foreach (var b in new[] { 1, 0, 1, 1, 0, 0, 1, 1, 1, 0 }) c15.AddValue(b == 1);
                     return c15;
+                case "0F8":
+                    var c15x8 = new WriteMultipleCoilCommand(0x01, 0x13);
+                    foreach (var b in new[] { 1, 0, 1, 1, 0, 0, 1, 1 }) c15x8.AddValue(b == 1);
+                    return c15x8;
                 case "10":
                     var c16 = new WriteMultipleRegistersCommand(0x11, 0x01);
                     c16.AddValue(0x000A); c16.AddValue(0x0102);
@@ -40,6 +44,7 @@ namespace ConfiguratorLpg.Tests.Modbus
         [InlineData("05", "11 05 00 AC FF 00 4E 8B")]
         [InlineData("06", "11 06 00 01 00 03 9A 9B")]
         [InlineData("0F", "11 0F 00 13 00 0A 02 CD 01 BF 0B")]
+        [InlineData("0F8", "01 0F 00 13 00 08 01 CD BA C3")]
         [InlineData("10", "11 10 00 01 00 02 04 00 0A 01 02 C6 F0")]
         [InlineData("", "01 03 00 00 00 01 84 0A")]
         public void EachCommandFramesTheSpecBytesAndShowsThemAsText(string kind, string expected)

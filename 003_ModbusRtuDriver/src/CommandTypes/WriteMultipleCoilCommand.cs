@@ -43,7 +43,7 @@ namespace ModbusRtuDriver.CommandTypes
                 StartingAddress.GetLoByte(),
                 QuantityOfCoils.GetHiByte(),
                 QuantityOfCoils.GetLoByte(),
-                (byte)(QuantityOfCoils/8 + 1),
+                (byte)((QuantityOfCoils + 7) / 8),
             };
             result.AddRange(inputBytes);
             return result;
