@@ -31,7 +31,7 @@ namespace ConfiguratorLpg.Tests.Modbus
                     var c16 = new WriteMultipleRegistersCommand(0x11, 0x01);
                     c16.AddValue(0x000A); c16.AddValue(0x0102);
                     return c16;
-                default: return new ReadHoldingRegistersCommand(0x01, 0x00, 1);
+                default: throw new System.ArgumentException(kind);
             }
         }
 
@@ -46,7 +46,6 @@ namespace ConfiguratorLpg.Tests.Modbus
         [InlineData("0F", "11 0F 00 13 00 0A 02 CD 01 BF 0B")]
         [InlineData("0F8", "01 0F 00 13 00 08 01 CD BA C3")]
         [InlineData("10", "11 10 00 01 00 02 04 00 0A 01 02 C6 F0")]
-        [InlineData("", "01 03 00 00 00 01 84 0A")]
         public void EachCommandFramesTheSpecBytesAndShowsThemAsText(string kind, string expected)
         {
             var command = Build(kind);
