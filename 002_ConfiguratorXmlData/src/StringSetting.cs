@@ -84,6 +84,7 @@ namespace ConfiguratorXmlData
             {
                 _charCurrentValues[index] = value;
                 _hasValues = true;
+                _currentValue = PlcCode;
             }
             else
             {
@@ -146,7 +147,7 @@ namespace ConfiguratorXmlData
             var copy = new StringSetting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
                 DefaultValue = DefaultValue,
-                GroupId = Id,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 MaxLength = MaxLength,

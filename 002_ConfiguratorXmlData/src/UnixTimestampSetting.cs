@@ -50,7 +50,7 @@ namespace ConfiguratorXmlData
                     if (UseTimeOnly)
                         return unixTime.ToString("HH:mm:ss");
                     else
-                        return unixTime.ToString("dd.MM.yyyy HH:mm:ss ");
+                        return unixTime.ToString("dd.MM.yyyy HH:mm:ss");
                 }
                 else
                     return "Нет значения"; ;
@@ -112,7 +112,7 @@ namespace ConfiguratorXmlData
         {
             var copy = new UnixTimestampSetting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
-                GroupId = Id,
+                GroupId = GroupId,
                 DeviceId = DeviceId,
                 UpdateInterval = UpdateInterval,
                 NoDefaultValue = NoDefaultValue,
