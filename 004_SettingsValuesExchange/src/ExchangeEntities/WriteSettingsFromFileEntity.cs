@@ -12,6 +12,7 @@ using ModbusRtuDriver.CommandTypes;
 using ConfiguratorXmlData;
 using ConfiguratorXmlData.SettingTypes;
 using SettingsValuesExchange.Data;
+using SettingsValuesExchange.FormsForValuesSet;
 
 namespace SettingsValuesExchange.ExchangeEntities
 {

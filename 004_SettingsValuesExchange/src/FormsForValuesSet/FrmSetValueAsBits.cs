@@ -57,7 +57,8 @@ namespace SettingsValuesExchange.FormsForValuesSet
             {
                 AddRows(8);
             }
-            else if (setting.Type == SettingValueType.Uint16Type || setting.Type == SettingValueType.Sint16Type)
+            else if (setting.Type == SettingValueType.Uint16Type || setting.Type == SettingValueType.Sint16Type ||
+                     setting.Type == SettingValueType.Bit16MaskType)
             {
                 AddRows(16);
             }
@@ -267,6 +268,18 @@ namespace SettingsValuesExchange.FormsForValuesSet
                         : "0";
                 }
             }
+            else if (setting.Type == SettingValueType.Bit8MaskType || setting.Type == SettingValueType.Bit16MaskType)
+            {
+                // The mask is held as a byte or a ushort; either fits an int.
+                string binaryString = Convert.ToString(Convert.ToInt32(setting.CurrentValue), 2);
+                binaryString = binaryString.PadLeft(dgvBitValues.Rows.Count, '0');
+                for (int i = 0; i < binaryString.Length; i++)
+                {
+                    dgvBitValues.Rows[dgvBitValues.Rows.Count - i - 1].Cells[1].Value = binaryString[i] == '1'
+                        ? "1"
+                        : "0";
+                }
+            }
             else if (setting.Type == SettingValueType.FloatType)
             {
                 // This reinterprets the IEEE 754 bits rather than converting the number. For
@@ -315,11 +328,23 @@ namespace SettingsValuesExchange.FormsForValuesSet
             switch (_valueType)
             {
                     case SettingValueType.Uint8Type:
+                    case SettingValueType.EnumType:
+                    case SettingValueType.Bit8MaskType:
                         return Convert.ToByte(binaryString, 2);
                     case SettingValueType.Uint16Type:
+                    case SettingValueType.Bit16MaskType:
                         return Convert.ToUInt16(binaryString, 2);
                     case SettingValueType.Uint32Type:
+                    case SettingValueType.UnixTimestamp:
+                    case SettingValueType.IpType:
                         return Convert.ToUInt32(binaryString, 2);
+                    case SettingValueType.DateTimeType:
+                        // The rows hold the packed fields, years in the highest bits, as the
+                        // packed-value constructor reads them.
+                        return new TorrelorNexusDateTime(Convert.ToUInt32(binaryString, 2));
+                    case SettingValueType.FloatType:
+                        // The IEEE 754 bits back into a float, as DisplayCurValue took them out.
+                        return BitConverter.ToSingle(BitConverter.GetBytes(Convert.ToUInt32(binaryString, 2)), 0);
                     case SettingValueType.Uint64Type:
                         return Convert.ToUInt64(binaryString, 2);
                     case SettingValueType.Sint8Type:
