@@ -37,7 +37,7 @@ namespace SettingsValuesExchange
             StartPosition = FormStartPosition.CenterScreen;
 
             // The list form shows the names of all its settings and the first one's description.
-            TextBox tbxName = new TextBox { Location = new Point(99, 12), Size = new Size(463, 22), ReadOnly = true,
+            TextBox tbxName = new TextBox { Name = "tbxName", Location = new Point(99, 12), Size = new Size(463, 22), ReadOnly = true,
                 Text = string.Join(", ", lstSetting.Select(setting => setting.Name)) };
             RichTextBox rtbDescription = new RichTextBox { Location = new Point(99, 40), Size = new Size(463, 67),
                 ReadOnly = true, BackColor = SystemColors.Control };
