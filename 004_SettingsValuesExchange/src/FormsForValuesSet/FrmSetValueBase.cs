@@ -53,9 +53,6 @@ namespace SettingsValuesExchange
             btnCancel.Click += (sender, e) => Close();
             _buttons = new[] { btnClearRealValue, btnApply, btnCancel };
             Controls.AddRange(_buttons);
-            // Enter applies and Escape cancels, as in FrmSetValueAsBits.
-            AcceptButton = btnApply;
-            CancelButton = btnCancel;
         }
 
         /// <summary>
@@ -113,6 +110,23 @@ namespace SettingsValuesExchange
         {
             MessageBox.Show(message, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             return null;
+        }
+
+        /// <summary>
+        /// Enter applies and Escape cancels from any editor, grids included, as in FrmSetValueAsBits.
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            if (keyData == Keys.Escape)
+            {
+                DialogResult = DialogResult.Cancel;
+                Close();
+            }
+            if (keyData == Keys.Return)
+            {
+                _buttons[1].PerformClick();
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
         }
 
         private void btnApply_Click(object sender, EventArgs e)
