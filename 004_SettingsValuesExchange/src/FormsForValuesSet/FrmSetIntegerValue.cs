@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using ConfiguratorXmlData;
@@ -32,7 +33,7 @@ namespace SettingsValuesExchange
                 // unset bound compares false.
                 double number = double.Parse(value.ToString());
                 if (LstSetting.Any(setting => OutOfRange(number, setting)))
-                    throw new System.OverflowException();
+                    throw new OverflowException();
                 return value;
             });
         }
