@@ -33,7 +33,7 @@ namespace ConfiguratorLpg
                         if (!char.IsDigit(ch) && ch != 8)
                             handled = true;
                         break;
-                    case InputValueType.SignedInt:
+                    case InputValueType.Int:
                         // A minus is accepted only as the first character, when the box is still
                         // empty.
                         if (textBox.Text.Length > 0)
@@ -47,7 +47,7 @@ namespace ConfiguratorLpg
                                 handled = true;
                         }
                         break;
-                    case InputValueType.Decimal:
+                    case InputValueType.Float:
                         if (textBox.Text.Length != 0)
                         {
                             // Only one decimal separator is allowed, whether comma or dot.
@@ -69,7 +69,7 @@ namespace ConfiguratorLpg
                                 handled = true;
                         }
                         break;
-                    case InputValueType.Hexadecimal:
+                    case InputValueType.HexValue:
                         // The Cyrillic letters here sit on the same keys as A–F in the Russian
                         // layout. Rewriting e.KeyChar makes the box receive the upper-case letter
                         // whichever layout or case was used.
@@ -161,17 +161,21 @@ namespace ConfiguratorLpg
             }
         }
 
-        //реализация интерфейса IMainWindowInterface
+        //реализация интерфейса IMainWindowInterface: передает вызовы методам окна (FrmMain.cs)
         public void AddMessageIntoComLog(LogEntryType type, string hexBytes, string asciiBytes, string info, bool isError, string portName)
         {
+            AddMessageIntoComLog(type, hexBytes, asciiBytes, info, isError);
         }
 
         public void AddMessageIntoLog(string message, LogMessageType type)
         {
+            // The third argument picks the window's overload; without it this would call itself.
+            AddMessageIntoLog(message, type, true);
         }
 
         public void DisplaySettingCurrentValue(Setting setting)
         {
+            DisplaySettingCurrentValue(setting, true);
         }
 
         protected override void Dispose(bool disposing)

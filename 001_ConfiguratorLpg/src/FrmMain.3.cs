@@ -519,7 +519,7 @@ namespace ConfiguratorLpg
         {
             // A match needs all three strings equal, exact and case-sensitive. Any other
             // combination, including empty fields, returns 0.
-            if (apn == "beeline.internet.ru" && login == "beeline" && password == "beeline")
+            if (apn == "internet.beeline.ru" && login == "beeline" && password == "beeline")
                 return 1;
             if (apn == "internet.mts.ru" && login == "mts" && password == "mts")
                 return 2;

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO.Ports;
+using System.Threading;
 using System.Windows.Forms;
 using ConfiguratorLpg.Data;
 using ConfiguratorLpg.Extensions;
@@ -279,18 +281,18 @@ namespace ConfiguratorLpg
         }
 
         /// <summary>
-        /// Resets session controls that are direct children of tabControlMain and are visible.
+        /// Resets session controls that are direct children of tpgSessionSettings and are visible.
         /// Controls are matched by name fragment, so renaming a control removes it from this reset.
         /// </summary>
         private void ClearSessionSettingsValue()
         {
-            foreach (Control control in tabControlMain.Controls)
+            foreach (Control control in tpgSessionSettings.Controls)
             {
                 if (control.Visible)
                 {
                     if (control.Name.Contains("dtpSessionTime"))
                     {
-                        (control as DateTimePicker).Value = new DateTime(1, 1, 1, 0, 0, 0);
+                        (control as DateTimePicker).Value = DateTime.Today;
                         continue;
                     }
 
@@ -668,11 +670,11 @@ namespace ConfiguratorLpg
 
         /// <summary>
         /// Clears visible phone boxes and SMS check boxes that are direct children of
-        /// tpgConnectionSettings. Like the session reset, it matches controls by name fragment.
+        /// tpgSmsSettings. Like the session reset, it matches controls by name fragment.
         /// </summary>
         private void ClearSmsSettingsValue()
         {
-            foreach (Control control in tpgConnectionSettings.Controls)
+            foreach (Control control in tpgSmsSettings.Controls)
             {
                 if (control.Visible)
                 {
@@ -850,6 +852,120 @@ namespace ConfiguratorLpg
 
             _deviceRecognizeWorker.ReportProgress(0, "Не удалось прочесть серийный номер.");
             return null;
+        }
+
+        /// <summary>
+        /// No driver package or device API is used here: the wizard goes straight to
+        /// identification, where the port lookup reports a missing port.
+        /// </summary>
+        private void CheckDriverAndGoToIdentificationTab()
+        {
+            GoToDeviceIdentificationTab();
+        }
+
+        private BackgroundWorker _deviceRecognizeWorker;
+
+        /// <summary>
+        /// Starts the search for the unit on the recognition worker. A search that is still
+        /// running goes on and reports its result.
+        /// </summary>
+        private void StartDeviceIdentification()
+        {
+            if (_deviceRecognizeWorker == null)
+            {
+                _deviceRecognizeWorker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+                _deviceRecognizeWorker.DoWork += DeviceRecognizeWorker_DoWork;
+                _deviceRecognizeWorker.ProgressChanged += DeviceRecognizeWorker_ProgressChanged;
+                _deviceRecognizeWorker.RunWorkerCompleted += DeviceRecognizeWorker_RunWorkerCompleted;
+            }
+
+            if (!_deviceRecognizeWorker.IsBusy)
+                _deviceRecognizeWorker.RunWorkerAsync();
+        }
+
+        private void StopDeviceIdentification()
+        {
+            if (_deviceRecognizeWorker != null && _deviceRecognizeWorker.IsBusy)
+                _deviceRecognizeWorker.CancelAsync();
+        }
+
+        /// <summary>
+        /// Tries every port in turn until a unit returns its serial number. When none answers, the
+        /// search is repeated after RecognizingIntervalSeconds, until it is cancelled.
+        /// </summary>
+        private void DeviceRecognizeWorker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            var worker = (BackgroundWorker)sender;
+
+            while (!worker.CancellationPending)
+            {
+                List<string> portNames = GetComPortNames();
+
+                if (portNames != null)
+                {
+                    foreach (string portName in portNames)
+                    {
+                        if (worker.CancellationPending)
+                            break;
+
+                        // The port tried before is closed before the next one is opened.
+                        if (CommonData.AccessInstance.SerialPort != null && CommonData.AccessInstance.SerialPort.IsOpen)
+                            CommonData.AccessInstance.SerialPort.Close();
+
+                        if (!ConnectToComPort(portName))
+                            continue;
+
+                        try
+                        {
+                            string serialNumber = GetSerialNumber(CommonData.AccessInstance.ModbusAddressSerialNumber);
+                            if (serialNumber != null)
+                            {
+                                e.Result = serialNumber;
+                                return;
+                            }
+                        }
+                        catch (Exception exception)
+                        {
+                            worker.ReportProgress(0, "Ошибка чтения серийного номера: " + exception.Message);
+                        }
+                    }
+                }
+
+                if (worker.CancellationPending)
+                    break;
+
+                worker.ReportProgress(0, "Устройство не обнаружено. Повторный поиск через " +
+                    CommonData.AccessInstance.RecognizingIntervalSeconds + " с.");
+
+                // The pause is taken in short steps so that a cancellation is noticed at once.
+                for (int i = 0; i < CommonData.AccessInstance.RecognizingIntervalSeconds * 10 && !worker.CancellationPending; i++)
+                    Thread.Sleep(100);
+            }
+
+            e.Cancel = true;
+        }
+
+        /// <summary>
+        /// Percent 0 carries a line for the log; other percents carry no text.
+        /// </summary>
+        private void DeviceRecognizeWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        {
+            if (e.ProgressPercentage == 0 && e.UserState != null)
+                AddLineIntoDebugLog(e.UserState.ToString());
+        }
+
+        /// <summary>
+        /// Shows the serial number of the unit found and lets the wizard go on.
+        /// </summary>
+        private void DeviceRecognizeWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Cancelled || e.Error != null || e.Result == null)
+                return;
+
+            tbxSerialNumber.Text = (string)e.Result;
+            labSerialNumber.Text = "Устройство распознано. Серийный номер: " + (string)e.Result;
+            btnGoToConnectionSettings.Enabled = true;
+            btnRestoreDefaults.Enabled = true;
         }
     }
 }

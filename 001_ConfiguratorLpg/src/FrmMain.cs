@@ -9,7 +9,7 @@ using ConfiguratorXmlData;
 using ConfiguratorLpg.FileReaders;
 using SettingsValuesExchange;
 using System.IO;
-using SettingsValuesExchange.Exchange;
+using SettingsValuesExchange.ExchangeEntities;
 
 namespace ConfiguratorLpg
 {
@@ -243,12 +243,14 @@ namespace ConfiguratorLpg
                 if (CommonData.AccessInstance.LstLpgDevices == null || CommonData.AccessInstance.LstLpgDevices.Count == 0)
                 {
                     MessageBox.Show("Не обнаружено ни одного устройства. Приложение будет закрыто.", "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    _isFinalExit = true;
                     Application.Exit();
                 }
             }
             catch (Exception ex)
             {                
                 MessageBox.Show(ex.Message + " Приложение будет закрыто.", "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                _isFinalExit = true;
                 Application.Exit();
             }
         }
@@ -855,7 +857,7 @@ namespace ConfiguratorLpg
         private void tbxPort_KeyPress(object sender, KeyPressEventArgs e)
         {
             // Only integer input up to 10000 is accepted in the port box.
-            TextBoxInputCheck.CheckInput(sender as TextBox, e, InputValueType.Integer, 10000);
+            TextBoxInputCheck.CheckInput(sender as TextBox, e, InputValueType.Int, 10000);
         }
 
         #endregion
@@ -919,7 +921,7 @@ namespace ConfiguratorLpg
         private void tbxSessionIntervalMinutes_KeyPress(object sender, KeyPressEventArgs e)
         {
             // Максимум 10000 минут - около 7 суток
-            CheckInput(sender as TextBox, e, InputValueType.Integer, 10000);
+            CheckInput(sender as TextBox, e, InputValueType.Int, 10000);
         }
 
         /// <summary>

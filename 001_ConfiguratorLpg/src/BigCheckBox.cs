@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+
+namespace ConfiguratorLpg
+{
+    /// <summary>
+    /// Флажок настроек устройства
+    /// </summary>
+    public class BigCheckBox : CheckBox
+    {
+    }
+}
