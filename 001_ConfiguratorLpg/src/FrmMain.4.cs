@@ -832,7 +832,7 @@ namespace ConfiguratorLpg
                 modbusAddress,
                 "Серийный номер",
                 "Серийный номер",
-                SettingAccessLevel.AllUser
+                SettingAccessLevel.OpenedForAll
             );
 
             MultipleSettingsReadEntity multipleSettingReader = new MultipleSettingsReadEntity(

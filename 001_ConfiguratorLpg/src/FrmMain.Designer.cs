@@ -181,7 +181,10 @@ namespace ConfiguratorLpg
             this.tabControlMain.Location = new System.Drawing.Point(0, 80);
             this.tabControlMain.Name = "tabControlMain";
             this.tabControlMain.Size = new System.Drawing.Size(820, 400);
+            this.tabControlMain.Appearance = System.Windows.Forms.TabAppearance.FlatButtons;
+            this.tabControlMain.ItemSize = new System.Drawing.Size(0, 1);
             this.tabControlMain.SelectedIndex = 0;
+            this.tabControlMain.SizeMode = System.Windows.Forms.TabSizeMode.Fixed;
             this.tabControlMain.TabIndex = 0;
             // 
             // tpgStart
@@ -385,7 +388,7 @@ namespace ConfiguratorLpg
             // 
             // btnStartWorking
             // 
-            this.btnStartWorking.Location = new System.Drawing.Point(660, 320);
+            this.btnStartWorking.Location = new System.Drawing.Point(660, 340);
             this.btnStartWorking.Name = "btnStartWorking";
             this.btnStartWorking.Size = new System.Drawing.Size(110, 30);
             this.btnStartWorking.TabIndex = 0;
@@ -395,7 +398,7 @@ namespace ConfiguratorLpg
             // 
             // btnGoToInstallationStage
             // 
-            this.btnGoToInstallationStage.Location = new System.Drawing.Point(20, 320);
+            this.btnGoToInstallationStage.Location = new System.Drawing.Point(20, 340);
             this.btnGoToInstallationStage.Name = "btnGoToInstallationStage";
             this.btnGoToInstallationStage.Size = new System.Drawing.Size(160, 30);
             this.btnGoToInstallationStage.TabIndex = 1;
@@ -457,7 +460,7 @@ namespace ConfiguratorLpg
             // 
             // btnGoToPrepare2
             // 
-            this.btnGoToPrepare2.Location = new System.Drawing.Point(660, 320);
+            this.btnGoToPrepare2.Location = new System.Drawing.Point(660, 340);
             this.btnGoToPrepare2.Name = "btnGoToPrepare2";
             this.btnGoToPrepare2.Size = new System.Drawing.Size(110, 30);
             this.btnGoToPrepare2.TabIndex = 0;
@@ -493,7 +496,7 @@ namespace ConfiguratorLpg
             // 
             // btnGoToIdentification
             // 
-            this.btnGoToIdentification.Location = new System.Drawing.Point(660, 320);
+            this.btnGoToIdentification.Location = new System.Drawing.Point(660, 340);
             this.btnGoToIdentification.Name = "btnGoToIdentification";
             this.btnGoToIdentification.Size = new System.Drawing.Size(110, 30);
             this.btnGoToIdentification.TabIndex = 0;
@@ -525,7 +528,7 @@ namespace ConfiguratorLpg
             // 
             // btnRestoreDefaults
             // 
-            this.btnRestoreDefaults.Location = new System.Drawing.Point(20, 320);
+            this.btnRestoreDefaults.Location = new System.Drawing.Point(20, 340);
             this.btnRestoreDefaults.Name = "btnRestoreDefaults";
             this.btnRestoreDefaults.Size = new System.Drawing.Size(230, 30);
             this.btnRestoreDefaults.TabIndex = 1;
@@ -536,7 +539,7 @@ namespace ConfiguratorLpg
             // 
             // btnGoToConnectionSettings
             // 
-            this.btnGoToConnectionSettings.Location = new System.Drawing.Point(660, 320);
+            this.btnGoToConnectionSettings.Location = new System.Drawing.Point(660, 340);
             this.btnGoToConnectionSettings.Name = "btnGoToConnectionSettings";
             this.btnGoToConnectionSettings.Size = new System.Drawing.Size(110, 30);
             this.btnGoToConnectionSettings.TabIndex = 2;
@@ -665,7 +668,7 @@ namespace ConfiguratorLpg
             // 
             // btnUpdateConnectionSettings
             // 
-            this.btnUpdateConnectionSettings.Location = new System.Drawing.Point(250, 320);
+            this.btnUpdateConnectionSettings.Location = new System.Drawing.Point(250, 340);
             this.btnUpdateConnectionSettings.Name = "btnUpdateConnectionSettings";
             this.btnUpdateConnectionSettings.Size = new System.Drawing.Size(110, 30);
             this.btnUpdateConnectionSettings.TabIndex = 8;
@@ -675,7 +678,7 @@ namespace ConfiguratorLpg
             // 
             // btnApplyConnectionSettings
             // 
-            this.btnApplyConnectionSettings.Location = new System.Drawing.Point(360, 320);
+            this.btnApplyConnectionSettings.Location = new System.Drawing.Point(370, 340);
             this.btnApplyConnectionSettings.Name = "btnApplyConnectionSettings";
             this.btnApplyConnectionSettings.Size = new System.Drawing.Size(110, 30);
             this.btnApplyConnectionSettings.TabIndex = 9;
@@ -685,7 +688,7 @@ namespace ConfiguratorLpg
             // 
             // btnGoToSmsSettings
             // 
-            this.btnGoToSmsSettings.Location = new System.Drawing.Point(660, 320);
+            this.btnGoToSmsSettings.Location = new System.Drawing.Point(660, 340);
             this.btnGoToSmsSettings.Name = "btnGoToSmsSettings";
             this.btnGoToSmsSettings.Size = new System.Drawing.Size(110, 30);
             this.btnGoToSmsSettings.TabIndex = 10;
@@ -783,7 +786,7 @@ namespace ConfiguratorLpg
             // 
             // btnBackToConnectionSettings
             // 
-            this.btnBackToConnectionSettings.Location = new System.Drawing.Point(20, 320);
+            this.btnBackToConnectionSettings.Location = new System.Drawing.Point(20, 340);
             this.btnBackToConnectionSettings.Name = "btnBackToConnectionSettings";
             this.btnBackToConnectionSettings.Size = new System.Drawing.Size(110, 30);
             this.btnBackToConnectionSettings.TabIndex = 4;
@@ -793,7 +796,7 @@ namespace ConfiguratorLpg
             // 
             // btnUpdateSmsSettings
             // 
-            this.btnUpdateSmsSettings.Location = new System.Drawing.Point(250, 320);
+            this.btnUpdateSmsSettings.Location = new System.Drawing.Point(250, 340);
             this.btnUpdateSmsSettings.Name = "btnUpdateSmsSettings";
             this.btnUpdateSmsSettings.Size = new System.Drawing.Size(110, 30);
             this.btnUpdateSmsSettings.TabIndex = 5;
@@ -803,7 +806,7 @@ namespace ConfiguratorLpg
             // 
             // btnApplySmsSettings
             // 
-            this.btnApplySmsSettings.Location = new System.Drawing.Point(360, 320);
+            this.btnApplySmsSettings.Location = new System.Drawing.Point(370, 340);
             this.btnApplySmsSettings.Name = "btnApplySmsSettings";
             this.btnApplySmsSettings.Size = new System.Drawing.Size(110, 30);
             this.btnApplySmsSettings.TabIndex = 6;
@@ -813,7 +816,7 @@ namespace ConfiguratorLpg
             // 
             // btnGoToSessionSettings
             // 
-            this.btnGoToSessionSettings.Location = new System.Drawing.Point(660, 320);
+            this.btnGoToSessionSettings.Location = new System.Drawing.Point(660, 340);
             this.btnGoToSessionSettings.Name = "btnGoToSessionSettings";
             this.btnGoToSessionSettings.Size = new System.Drawing.Size(110, 30);
             this.btnGoToSessionSettings.TabIndex = 7;
@@ -1007,7 +1010,7 @@ namespace ConfiguratorLpg
             // 
             // btnBackToSmsSettings
             // 
-            this.btnBackToSmsSettings.Location = new System.Drawing.Point(20, 320);
+            this.btnBackToSmsSettings.Location = new System.Drawing.Point(20, 340);
             this.btnBackToSmsSettings.Name = "btnBackToSmsSettings";
             this.btnBackToSmsSettings.Size = new System.Drawing.Size(110, 30);
             this.btnBackToSmsSettings.TabIndex = 4;
@@ -1017,7 +1020,7 @@ namespace ConfiguratorLpg
             // 
             // btnUpdateSessionsSettings
             // 
-            this.btnUpdateSessionsSettings.Location = new System.Drawing.Point(250, 320);
+            this.btnUpdateSessionsSettings.Location = new System.Drawing.Point(250, 340);
             this.btnUpdateSessionsSettings.Name = "btnUpdateSessionsSettings";
             this.btnUpdateSessionsSettings.Size = new System.Drawing.Size(110, 30);
             this.btnUpdateSessionsSettings.TabIndex = 5;
@@ -1027,7 +1030,7 @@ namespace ConfiguratorLpg
             // 
             // btnApplySessionsSettings
             // 
-            this.btnApplySessionsSettings.Location = new System.Drawing.Point(360, 320);
+            this.btnApplySessionsSettings.Location = new System.Drawing.Point(370, 340);
             this.btnApplySessionsSettings.Name = "btnApplySessionsSettings";
             this.btnApplySessionsSettings.Size = new System.Drawing.Size(110, 30);
             this.btnApplySessionsSettings.TabIndex = 6;
@@ -1037,7 +1040,7 @@ namespace ConfiguratorLpg
             // 
             // btnFinishConfiguration
             // 
-            this.btnFinishConfiguration.Location = new System.Drawing.Point(660, 320);
+            this.btnFinishConfiguration.Location = new System.Drawing.Point(660, 340);
             this.btnFinishConfiguration.Name = "btnFinishConfiguration";
             this.btnFinishConfiguration.Size = new System.Drawing.Size(110, 30);
             this.btnFinishConfiguration.TabIndex = 7;
@@ -1060,7 +1063,7 @@ namespace ConfiguratorLpg
             // 
             // btnGoBackToToSessionSettings
             // 
-            this.btnGoBackToToSessionSettings.Location = new System.Drawing.Point(20, 320);
+            this.btnGoBackToToSessionSettings.Location = new System.Drawing.Point(20, 340);
             this.btnGoBackToToSessionSettings.Name = "btnGoBackToToSessionSettings";
             this.btnGoBackToToSessionSettings.Size = new System.Drawing.Size(110, 30);
             this.btnGoBackToToSessionSettings.TabIndex = 0;
@@ -1070,7 +1073,7 @@ namespace ConfiguratorLpg
             // 
             // btnEarlyExit
             // 
-            this.btnEarlyExit.Location = new System.Drawing.Point(530, 320);
+            this.btnEarlyExit.Location = new System.Drawing.Point(530, 340);
             this.btnEarlyExit.Name = "btnEarlyExit";
             this.btnEarlyExit.Size = new System.Drawing.Size(110, 30);
             this.btnEarlyExit.TabIndex = 1;
@@ -1080,7 +1083,7 @@ namespace ConfiguratorLpg
             // 
             // btnGoToInstall
             // 
-            this.btnGoToInstall.Location = new System.Drawing.Point(660, 320);
+            this.btnGoToInstall.Location = new System.Drawing.Point(660, 340);
             this.btnGoToInstall.Name = "btnGoToInstall";
             this.btnGoToInstall.Size = new System.Drawing.Size(110, 30);
             this.btnGoToInstall.TabIndex = 2;
@@ -1116,7 +1119,7 @@ namespace ConfiguratorLpg
             // 
             // btnGoToInstallation2
             // 
-            this.btnGoToInstallation2.Location = new System.Drawing.Point(660, 320);
+            this.btnGoToInstallation2.Location = new System.Drawing.Point(660, 340);
             this.btnGoToInstallation2.Name = "btnGoToInstallation2";
             this.btnGoToInstallation2.Size = new System.Drawing.Size(110, 30);
             this.btnGoToInstallation2.TabIndex = 0;
@@ -1152,7 +1155,7 @@ namespace ConfiguratorLpg
             // 
             // btnBackToInstallation
             // 
-            this.btnBackToInstallation.Location = new System.Drawing.Point(20, 320);
+            this.btnBackToInstallation.Location = new System.Drawing.Point(20, 340);
             this.btnBackToInstallation.Name = "btnBackToInstallation";
             this.btnBackToInstallation.Size = new System.Drawing.Size(110, 30);
             this.btnBackToInstallation.TabIndex = 0;
@@ -1162,7 +1165,7 @@ namespace ConfiguratorLpg
             // 
             // btnGoToAntenna
             // 
-            this.btnGoToAntenna.Location = new System.Drawing.Point(660, 320);
+            this.btnGoToAntenna.Location = new System.Drawing.Point(660, 340);
             this.btnGoToAntenna.Name = "btnGoToAntenna";
             this.btnGoToAntenna.Size = new System.Drawing.Size(110, 30);
             this.btnGoToAntenna.TabIndex = 1;
@@ -1198,7 +1201,7 @@ namespace ConfiguratorLpg
             // 
             // btnBackToInstallation2
             // 
-            this.btnBackToInstallation2.Location = new System.Drawing.Point(20, 320);
+            this.btnBackToInstallation2.Location = new System.Drawing.Point(20, 340);
             this.btnBackToInstallation2.Name = "btnBackToInstallation2";
             this.btnBackToInstallation2.Size = new System.Drawing.Size(110, 30);
             this.btnBackToInstallation2.TabIndex = 0;
@@ -1208,7 +1211,7 @@ namespace ConfiguratorLpg
             // 
             // btnGoToEnd
             // 
-            this.btnGoToEnd.Location = new System.Drawing.Point(660, 320);
+            this.btnGoToEnd.Location = new System.Drawing.Point(660, 340);
             this.btnGoToEnd.Name = "btnGoToEnd";
             this.btnGoToEnd.Size = new System.Drawing.Size(110, 30);
             this.btnGoToEnd.TabIndex = 1;
@@ -1231,7 +1234,7 @@ namespace ConfiguratorLpg
             // 
             // btnBackToAntenna
             // 
-            this.btnBackToAntenna.Location = new System.Drawing.Point(20, 320);
+            this.btnBackToAntenna.Location = new System.Drawing.Point(20, 340);
             this.btnBackToAntenna.Name = "btnBackToAntenna";
             this.btnBackToAntenna.Size = new System.Drawing.Size(110, 30);
             this.btnBackToAntenna.TabIndex = 0;
@@ -1241,7 +1244,7 @@ namespace ConfiguratorLpg
             // 
             // btnExit
             // 
-            this.btnExit.Location = new System.Drawing.Point(660, 320);
+            this.btnExit.Location = new System.Drawing.Point(660, 340);
             this.btnExit.Name = "btnExit";
             this.btnExit.Size = new System.Drawing.Size(110, 30);
             this.btnExit.TabIndex = 1;
