@@ -161,7 +161,7 @@ namespace ConfiguratorLpg
             }
         }
 
-        //реализация интерфейса IMainWindowInterface: передает вызовы методам окна (FrmMain.cs)
+        //реализация интерфейса IMainWindowInterface
         public void AddMessageIntoComLog(LogEntryType type, string hexBytes, string asciiBytes, string info, bool isError, string portName)
         {
             AddMessageIntoComLog(type, hexBytes, asciiBytes, info, isError);
