@@ -87,7 +87,7 @@ namespace SettingsValuesExchange
 					_com.Write(bytes, 0, bytes.Length);
 
 					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom,
-                        message.GetMessageString(EncodingType.Dec, ""), message.GetMessageString(EncodingType.Hex, " "), "Отправка широковещательного сообщения для установки адреса опроса " + _newAddress, false, _com.PortName));
+                        message.GetMessageString(EncodingType.Hex, ""), message.GetMessageString(EncodingType.Dec, " "), "Отправка широковещательного сообщения для установки адреса опроса " + _newAddress, false, _com.PortName));
 					_serviceWindow.Blink();
 
 					Thread.Sleep(_interval);

@@ -47,7 +47,7 @@ namespace SettingsValuesExchange
             {
                 _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                     new ComLogArguments(LogEntryType.Message, String.Empty, String.Empty,
-                        "Не удалось прочитать значение флага защиты регистров", true, "COM"));
+                        "Не удалось прочитать значение адреса устройства", true, "COM"));
                 return;
             }
             try
@@ -94,7 +94,7 @@ namespace SettingsValuesExchange
                         _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                             new ComLogArguments(LogEntryType.ReadFromCom,
                                 totalBytes.ConvertBytesIntoString(String.Empty, ModbusRtuDriver.EncodingType.Hex),
-                                totalBytes.ConvertBytesIntoString(), "Чтение адреса устройства успешно: " + loByte,
+                                totalBytes.ConvertBytesIntoString(" ", ModbusRtuDriver.EncodingType.Dec), "Чтение адреса устройства успешно: " + loByte,
                                 false, _com.PortName));
 
                         _deviceAddress = loByte;
@@ -121,7 +121,7 @@ namespace SettingsValuesExchange
                         _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                             new ComLogArguments(LogEntryType.ReadFromCom,
                                 totalBytes.ConvertBytesIntoString(String.Empty, ModbusRtuDriver.EncodingType.Hex),
-                                totalBytes.ConvertBytesIntoString(), "Не удалось прочитать значение адреса устройства: " + response,
+                                totalBytes.ConvertBytesIntoString(" ", ModbusRtuDriver.EncodingType.Dec), "Не удалось прочитать значение адреса устройства: " + response,
                                 true, _com.PortName));
                     }
                 }
@@ -156,7 +156,7 @@ namespace SettingsValuesExchange
             {
                 _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                     new ComLogArguments(LogEntryType.Message, String.Empty, String.Empty,
-                        "Не удалось установить значение флага защиты регистров", true, "COM"));
+                        "Не удалось установить адрес устройства", true, "COM"));
                 return;
             }
             try
@@ -195,7 +195,7 @@ namespace SettingsValuesExchange
                         _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                             new ComLogArguments(LogEntryType.ReadFromCom,
                                 totalBytes.ConvertBytesIntoString(String.Empty, ModbusRtuDriver.EncodingType.Hex),
-                                totalBytes.ConvertBytesIntoString(), "Установка адреса успешна",
+                                totalBytes.ConvertBytesIntoString(" ", ModbusRtuDriver.EncodingType.Dec), "Установка адреса успешна",
                                 false, _com.PortName));
                         _com.DiscardInBuffer();
                         _com.DiscardOutBuffer();
@@ -210,14 +210,14 @@ namespace SettingsValuesExchange
                     {
                         _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                             new ComLogArguments(LogEntryType.Message, String.Empty, String.Empty,
-                                "Не удалось прочитать значение адреса устройства: устройство не отвечает", true, "COM"));
+                                "Не удалось установить адрес устройства: устройство не отвечает", true, "COM"));
                     }
                     else
                     {
                         _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                             new ComLogArguments(LogEntryType.ReadFromCom,
                                 totalBytes.ConvertBytesIntoString(String.Empty, ModbusRtuDriver.EncodingType.Hex),
-                                totalBytes.ConvertBytesIntoString(), "Не удалось прочитать значение адреса устройства: " + response,
+                                totalBytes.ConvertBytesIntoString(" ", ModbusRtuDriver.EncodingType.Dec), "Не удалось установить адрес устройства: " + response,
                                 true, _com.PortName));
                     }
                 }

@@ -57,8 +57,8 @@ namespace SettingsValuesExchange
 
 					_worker.ReportProgress(1,
 						new ComLogArguments(LogEntryType.WriteIntoCom,
-							message.GetMessageString(EncodingType.Dec, ""),
-							message.GetMessageString(EncodingType.Hex, " "),
+							message.GetMessageString(EncodingType.Hex, ""),
+							message.GetMessageString(EncodingType.Dec, " "),
 							"Отправка команды на перезагрузку устройства " + _deviceName,
 							false,
 							_com.PortName));

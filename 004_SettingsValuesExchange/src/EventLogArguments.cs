@@ -30,7 +30,7 @@ namespace SettingsValuesExchange
 		/// Passed as user state with progress 1 so ReportProgressProcedure routes it to the port
 		/// traffic log.
 		/// </summary>
-		public ComLogArguments(LogEntryType comOperationType, string asciiBytes, string hexBytes, string info, bool isError = false, string portName = null)
+		public ComLogArguments(LogEntryType comOperationType, string hexBytes, string asciiBytes, string info, bool isError = false, string portName = null)
 		{
 			OperationType	= comOperationType;
 			AsciiBytes		= asciiBytes;

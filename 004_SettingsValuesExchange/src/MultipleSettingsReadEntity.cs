@@ -221,7 +221,7 @@ namespace SettingsValuesExchange
                         {
                             AnswerParsingResult result = _readCommandsManager.GetSettingValueFromDeviceAnswer(ref setting, receivedBytes, command);
 
-                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" "), result.ResultMessage, !result.IsSuccessful, _com.PortName));
+                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" ", EncodingType.Dec), result.ResultMessage, !result.IsSuccessful, _com.PortName));
 
                             // The state is set to Ok whenever the frame validates, even if parsing
                             // failed. The value returned by the method therefore follows
@@ -260,7 +260,7 @@ namespace SettingsValuesExchange
                 }
                 else
                 {
-                    _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" "), setting.ValueStatus, true, _com.PortName));
+                    _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" ", EncodingType.Dec), setting.ValueStatus, true, _com.PortName));
                 }
 
                 Thread.Sleep(BaseExchangeEntity.ReadTimeout);
@@ -405,7 +405,7 @@ namespace SettingsValuesExchange
                         {
                             AnswerParsingResult result = _readCommandsManager.GetSettingArray16ValuePartFromDeviceAnswer(ref arraySetting, receivedBytes, command, startIndex, stopIndex - startIndex + 1);
 
-                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" "), result.ResultMessage, !result.IsSuccessful, _com.PortName));
+                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" ", EncodingType.Dec), result.ResultMessage, !result.IsSuccessful, _com.PortName));
 
                             arraySetting.ValueStatus = "Ок";
                             arraySetting.ValueState = SettingValueState.Good;
@@ -435,7 +435,7 @@ namespace SettingsValuesExchange
                 }
                 else
                 {
-                    _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" "), arraySetting.ValueStatus, true, _com.PortName));
+                    _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" ", EncodingType.Dec), arraySetting.ValueStatus, true, _com.PortName));
                 }
 
                 Thread.Sleep(BaseExchangeEntity.ReadTimeout);
@@ -542,7 +542,7 @@ namespace SettingsValuesExchange
                             // last byte of the part is included.
                             AnswerParsingResult result = _readCommandsManager.GetSettingArray8ValuePartFromDeviceAnswer(ref arraySetting, receivedBytes, command, startIndex, stopIndex - startIndex);
 
-                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" "), result.ResultMessage, !result.IsSuccessful, _com.PortName));
+                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" ", EncodingType.Dec), result.ResultMessage, !result.IsSuccessful, _com.PortName));
 
                             arraySetting.ValueStatus = "Ок";
                             arraySetting.ValueState = SettingValueState.Good;
@@ -573,7 +573,7 @@ namespace SettingsValuesExchange
                 }
                 else
                 {
-                    _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" "), arraySetting.ValueStatus, true, _com.PortName));
+                    _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" ", EncodingType.Dec), arraySetting.ValueStatus, true, _com.PortName));
                 }
 
                 Thread.Sleep(BaseExchangeEntity.ReadTimeout);
@@ -686,7 +686,7 @@ namespace SettingsValuesExchange
                             // on the failure result to stop.
                             AnswerParsingResult result = _readCommandsManager.GetSettingStringValuePartFromDeviceAnswer(ref stringSetting, receivedBytes, command, startIndex, stopIndex - startIndex, out hasNullSymbol);
 
-                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" "), result.ResultMessage, !result.IsSuccessful, _com.PortName));
+                            _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" ", EncodingType.Dec), result.ResultMessage, !result.IsSuccessful, _com.PortName));
 
                             stringSetting.ValueStatus = "Ок";
                             stringSetting.ValueState = SettingValueState.Good;
@@ -717,7 +717,7 @@ namespace SettingsValuesExchange
                 }
                 else
                 {
-                    _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" "), stringSetting.ValueStatus, true, _com.PortName));
+                    _worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, receivedBytes.ConvertBytesIntoString("", EncodingType.Hex), receivedBytes.ConvertBytesIntoString(" ", EncodingType.Dec), stringSetting.ValueStatus, true, _com.PortName));
                 }
 
                 Thread.Sleep(BaseExchangeEntity.ReadTimeout);

@@ -85,7 +85,7 @@ namespace SettingsValuesExchange
                         _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                             new ComLogArguments(LogEntryType.ReadFromCom,
                                 totalBytes.ConvertBytesIntoString(String.Empty, ModbusRtuDriver.EncodingType.Hex),
-                                totalBytes.ConvertBytesIntoString(), "Чтение флага защиты регистров успешно: " + isFlagSet.ToString(),
+                                totalBytes.ConvertBytesIntoString(" ", ModbusRtuDriver.EncodingType.Dec), "Чтение флага защиты регистров успешно: " + isFlagSet.ToString(),
                                 false, _com.PortName));
 
                         // A set protection flag is reported as Running and a clear one as Stopped.
@@ -107,7 +107,7 @@ namespace SettingsValuesExchange
                         _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                             new ComLogArguments(LogEntryType.ReadFromCom,
                                 totalBytes.ConvertBytesIntoString(String.Empty, ModbusRtuDriver.EncodingType.Hex),
-                                totalBytes.ConvertBytesIntoString(), "Не удалось прочитать значение флага защиты регистров: " + response,
+                                totalBytes.ConvertBytesIntoString(" ", ModbusRtuDriver.EncodingType.Dec), "Не удалось прочитать значение флага защиты регистров: " + response,
                                 true, _com.PortName));
                         _tempConfigurationState = ConfigurationState.Unknown;
                     }
@@ -190,7 +190,7 @@ namespace SettingsValuesExchange
                         _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                             new ComLogArguments(LogEntryType.ReadFromCom,
                                 totalBytes.ConvertBytesIntoString(String.Empty, ModbusRtuDriver.EncodingType.Hex),
-                                totalBytes.ConvertBytesIntoString(), "Установка флага успешна",
+                                totalBytes.ConvertBytesIntoString(" ", ModbusRtuDriver.EncodingType.Dec), "Установка флага успешна",
                                 false, _com.PortName));
 
                         _com.DiscardInBuffer();
@@ -215,7 +215,7 @@ namespace SettingsValuesExchange
                         _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                             new ComLogArguments(LogEntryType.ReadFromCom,
                                 totalBytes.ConvertBytesIntoString(String.Empty, ModbusRtuDriver.EncodingType.Hex),
-                                totalBytes.ConvertBytesIntoString(), "Установка флага неуспешна: " + response,
+                                totalBytes.ConvertBytesIntoString(" ", ModbusRtuDriver.EncodingType.Dec), "Установка флага неуспешна: " + response,
                                 true, _com.PortName));
                     }
                 }

@@ -22,6 +22,7 @@ namespace SettingsValuesExchange
             switch (setting.Type)
             {
                 case SettingValueType.Uint8Type:
+                case SettingValueType.EnumType:
                 case SettingValueType.Uint16Type:
                 case SettingValueType.Sint8Type:
                 case SettingValueType.Sint16Type:
@@ -235,6 +236,7 @@ namespace SettingsValuesExchange
                     case SettingValueType.FloatType: 
                         return GetSettingValueFromDeviceAnswer_FloatType(ref setting, answer, command);
                     case SettingValueType.Uint8Type:
+                    case SettingValueType.EnumType:
                     // Uint8Array goes through the single-byte decoder, so only the low byte of the
                     // first register is stored.
                     case SettingValueType.Uint8ArrayType:
@@ -623,15 +625,15 @@ namespace SettingsValuesExchange
                     byte fByteCurChar = curValue.GetLoByte();
                     byte sByteCurChar = curValue.GetHiByte();
 
-                    // Each byte is cast straight to a char. The chunk decoder above uses code page
-                    // 1251 instead.
+                    // Each byte is cast straight to a char here; the setting decodes the bytes as
+                    // code page 1251 below.
                     if (fByteCurChar != 0) sb.Append((char)fByteCurChar);
                     else break;
                     if (sByteCurChar != 0) sb.Append((char)sByteCurChar);
                     else break;
                 }
 
-                setting.SetCurrentValue(sb.ToString());
+                setting.SetCurrentValue(sb.ToString().Select(c => (byte)c).ToArray());
                 setting.LastTimeUpdate = DateTime.Now;
 
                 return new AnswerParsingResult("Чтение успешно: " + setting.StringCurrentValue, true);

@@ -50,8 +50,8 @@ namespace SettingsValuesExchange
 
         /// <summary>
         /// Requests an immediate re-read of the given settings by resetting their timers and
-        /// raising their priority. Settings are matched by Id. Processing ends at the first Id with
-        /// no timeout entry, so later settings in the list are not raised.
+        /// raising their priority. Settings are matched by Id; an Id with no timeout entry is
+        /// skipped.
         /// </summary>
         public void ForceUpdate(List<Setting> lstSettings)
         {
@@ -61,7 +61,7 @@ namespace SettingsValuesExchange
             {
                 SettingTimeoutAction itemToUpdate = _lstTimeOuts.FirstOrDefault(item => item.SettingForUpdate.Id == lstSettings[i].Id);
                 if (itemToUpdate == null)
-                    return;
+                    continue;
                 itemToUpdate.IncreasePriority();
             }
         }
@@ -266,7 +266,7 @@ namespace SettingsValuesExchange
 				ReadInputRegistersCommand command = new ReadInputRegistersCommand(_slaveId, (ushort)(arraySetting.ModbusAddress + startIndex), (ushort)(stopIndex - startIndex + 1));
 				byte[] commandBytes = command.GetMessageBytes();
 				_com.Write(commandBytes, 0, commandBytes.Length);
-				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Dec, ""), command.GetMessageString(EncodingType.Hex, " "), "Запрос на чтение " + arraySetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
+				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Hex, ""), command.GetMessageString(EncodingType.Dec, " "), "Запрос на чтение " + arraySetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
 
 				// Reply bytes accumulate across attempts. A frame that arrives in pieces is
 				// validated again as each piece is appended. The total wait is at most
@@ -284,7 +284,7 @@ namespace SettingsValuesExchange
 						if (String.IsNullOrEmpty(validateResult))
 						{
 							AnswerParsingResult parsingResult = _readCommandsManager.GetSettingArray16ValuePartFromDeviceAnswer(ref arraySetting, devResponse, command, startIndex, stopIndex - startIndex + 1);
-							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
+							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Hex), devResponse.ConvertBytesIntoString(" ", EncodingType.Dec), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
 							arraySetting.ValueStatus = "Ок";
 							arraySetting.ValueState = SettingValueState.Good;
 							operationResult = parsingResult.IsSuccessful;
@@ -316,7 +316,7 @@ namespace SettingsValuesExchange
 				}
 				else
 				{
-					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), arraySetting.ValueStatus, true, _com.PortName));
+					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Hex), devResponse.ConvertBytesIntoString(" ", EncodingType.Dec), arraySetting.ValueStatus, true, _com.PortName));
 				}
 				Thread.Sleep(ReadTimeout);
 				_com.DiscardInBuffer();
@@ -396,7 +396,7 @@ namespace SettingsValuesExchange
 				ReadInputRegistersCommand command = new ReadInputRegistersCommand(_slaveId, (ushort)(arraySetting.ModbusAddress + questionStartIndex), (ushort)(questionStopIndex - questionStartIndex + 1));
 				byte[] commandBytes = command.GetMessageBytes();
 				_com.Write(commandBytes, 0, commandBytes.Length);
-				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Dec, ""), command.GetMessageString(EncodingType.Hex, " "), "Запрос на чтение " + arraySetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
+				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Hex, ""), command.GetMessageString(EncodingType.Dec, " "), "Запрос на чтение " + arraySetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
 
 				byte[] devResponse = new byte[] { };
 				for (int i = 0; i < ReadAttempts; i++)
@@ -411,7 +411,7 @@ namespace SettingsValuesExchange
 						if (String.IsNullOrEmpty(validateResult))
 						{
 							AnswerParsingResult parsingResult = _readCommandsManager.GetSettingArray8ValuePartFromDeviceAnswer(ref arraySetting, devResponse, command, startIndex, stopIndex - startIndex);
-							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
+							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Hex), devResponse.ConvertBytesIntoString(" ", EncodingType.Dec), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
 							arraySetting.ValueStatus = "Ок";
 							arraySetting.ValueState = SettingValueState.Good;
 							operationResult = parsingResult.IsSuccessful;
@@ -437,7 +437,7 @@ namespace SettingsValuesExchange
 				}
 				else
 				{
-					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), arraySetting.ValueStatus, true, _com.PortName));
+					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Hex), devResponse.ConvertBytesIntoString(" ", EncodingType.Dec), arraySetting.ValueStatus, true, _com.PortName));
 				}
 				Thread.Sleep(ReadTimeout);
 				_com.DiscardInBuffer();
@@ -517,7 +517,7 @@ namespace SettingsValuesExchange
 				ReadInputRegistersCommand command = new ReadInputRegistersCommand(_slaveId, (ushort)(stringSetting.ModbusAddress + questionStartIndex), (ushort)(questionStopIndex - questionStartIndex + 1));
 				byte[] commandBytes = command.GetMessageBytes();
 				_com.Write(commandBytes, 0, commandBytes.Length);
-				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Dec, ""), command.GetMessageString(EncodingType.Hex, " "), "Запрос на чтение " + stringSetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
+				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Hex, ""), command.GetMessageString(EncodingType.Dec, " "), "Запрос на чтение " + stringSetting.Name + ", " + startIndex + "..." + stopIndex, false, _com.PortName));
 
 				byte[] devResponse = new byte[] { };
 				for (int i = 0; i < ReadAttempts; i++)
@@ -534,7 +534,7 @@ namespace SettingsValuesExchange
 							// The parser reports through hasNullSymbol whether this part held the
 							// terminator. The caller uses it to stop requesting further parts.
 							AnswerParsingResult parsingResult = _readCommandsManager.GetSettingStringValuePartFromDeviceAnswer(ref stringSetting, devResponse, command, startIndex, stopIndex - startIndex, out hasNullSymbol);
-							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
+							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Hex), devResponse.ConvertBytesIntoString(" ", EncodingType.Dec), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
 							stringSetting.ValueStatus = "Ок";
 							stringSetting.ValueState = SettingValueState.Good;
 							operationResult = parsingResult.IsSuccessful;
@@ -560,7 +560,7 @@ namespace SettingsValuesExchange
 				}
 				else
 				{
-					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), stringSetting.ValueStatus, true, _com.PortName));
+					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Hex), devResponse.ConvertBytesIntoString(" ", EncodingType.Dec), stringSetting.ValueStatus, true, _com.PortName));
 				}
 				Thread.Sleep(ReadTimeout);
 				_com.DiscardInBuffer();
@@ -631,7 +631,7 @@ namespace SettingsValuesExchange
 
 				byte[] commandBytes = command.GetMessageBytes();
 				_com.Write(commandBytes, 0, commandBytes.Length);
-				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Dec, ""), command.GetMessageString(EncodingType.Hex, " "), "Запрос на чтение " + setting.Name, false, _com.PortName));
+				_worker.ReportProgress(1, new ComLogArguments(LogEntryType.WriteIntoCom, command.GetMessageString(EncodingType.Hex, ""), command.GetMessageString(EncodingType.Dec, " "), "Запрос на чтение " + setting.Name, false, _com.PortName));
 
 				byte[] devResponse = new byte[] { };
 				for (int i = 0; i < ReadAttempts; i++)
@@ -646,7 +646,7 @@ namespace SettingsValuesExchange
 						if (String.IsNullOrEmpty(validateResult))
 						{
 							AnswerParsingResult parsingResult = _readCommandsManager.GetSettingValueFromDeviceAnswer(ref setting, devResponse, command);
-							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
+							_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Hex), devResponse.ConvertBytesIntoString(" ", EncodingType.Dec), parsingResult.ResultMessage, !parsingResult.IsSuccessful, _com.PortName));
 							setting.ValueStatus = "Ок";
 							setting.ValueState = SettingValueState.Good;
 							operationResult = parsingResult.IsSuccessful;
@@ -672,7 +672,7 @@ namespace SettingsValuesExchange
 				}
 				else
 				{
-					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Dec), devResponse.ConvertBytesIntoString(" ", EncodingType.Hex), setting.ValueStatus, true, _com.PortName));
+					_worker.ReportProgress(1, new ComLogArguments(LogEntryType.ReadFromCom, devResponse.ConvertBytesIntoString("", EncodingType.Hex), devResponse.ConvertBytesIntoString(" ", EncodingType.Dec), setting.ValueStatus, true, _com.PortName));
 				}
 				Thread.Sleep(ReadTimeout);
 				_com.DiscardInBuffer();

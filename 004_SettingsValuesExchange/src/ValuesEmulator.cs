@@ -212,17 +212,17 @@ namespace SettingsValuesExchange
 
         private void EmulateString(ref Setting setting)
         {
-            if (setting.CurrentValue == null)
+            if (!setting.HasCurrentValue)
             {
-                setting.SetCurrentValue("Строка 0");
+                setting.SetCurrentValue(System.Text.Encoding.GetEncoding(1251).GetBytes("Строка 0"));
             }
             else
             {
-                string buf = (String)setting.CurrentValue;
+                string buf = setting.StringCurrentValue;
                 // Expects the "Строка N" form written above: the seven-character prefix is cut off
                 // and N is parsed. A string of another shape makes Substring or int.Parse throw.
                 string sbuf = buf.Substring(7, buf.Length - 7);
-                setting.SetCurrentValue("Строка " + (int.Parse(sbuf) + 1));
+                setting.SetCurrentValue(System.Text.Encoding.GetEncoding(1251).GetBytes("Строка " + (int.Parse(sbuf) + 1)));
             }
             setting.LastTimeUpdate = DateTime.Now;
         }

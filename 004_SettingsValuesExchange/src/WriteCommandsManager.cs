@@ -25,16 +25,24 @@ namespace SettingsValuesExchange
         public ModbusRtuWriteCommand GetCommand(Setting setting, object newValue, Byte slaveId)
         {
             // Each setting type picks a register layout here; several types share the same writer,
-            // so Sint64 values go through the unsigned 64-bit path.
+            // so signed values go through the unsigned path of the same width.
             switch (setting.Type)
             {
                 case SettingValueType.Uint8Type:
+                case SettingValueType.Sint8Type:
+                case SettingValueType.EnumType:
+                case SettingValueType.Bit8MaskType:
                     return GetCommandForUint8Setting(setting, newValue, slaveId);
 
                 case SettingValueType.Uint16Type:
+                case SettingValueType.Sint16Type:
+                case SettingValueType.Bit16MaskType:
                     return GetCommandForUint16Setting(setting, newValue, slaveId);
 
                 case SettingValueType.Uint32Type:
+                case SettingValueType.Sint32Type:
+                case SettingValueType.IpType:
+                case SettingValueType.UnixTimestamp:
                     return GetCommandForUint32Setting(setting, newValue, slaveId);
 
                 case SettingValueType.Uint64Type:
@@ -151,7 +159,7 @@ namespace SettingsValuesExchange
             UInt16 secondValue = 0;
             UInt16 thirdValue = 0;
             UInt16 fourthValue = 0;
-            Byte[] buffer = BitConverter.GetBytes(Convert.ToUInt64(newValue));
+            Byte[] buffer = BitConverter.GetBytes(Convert.ToDecimal(newValue) < 0 ? (ulong)Convert.ToInt64(newValue) : Convert.ToUInt64(newValue));
             if (BitConverter.IsLittleEndian)
             {
                 firstValue = firstValue.SetHiByte(buffer[1]);

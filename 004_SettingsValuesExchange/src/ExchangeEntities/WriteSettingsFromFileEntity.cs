@@ -153,12 +153,13 @@ namespace SettingsValuesExchange.ExchangeEntities
 				byte[] queryBytes;
 				lock(_locker)
 				{
-					// A value that fails to parse comes back null; it is reported here and the
-					// command is still built from it.
+					// A value that fails to parse comes back null; it is reported here and nothing
+					// is written.
 					object valueForWrite = GetNewValueFromString(setting, newValue);
 					if (valueForWrite == null)
 					{
 						_worker.ReportProgress(4, "Не удалось распарсить значение настройки " + setting.Name);
+						return false;
 					}
 					ModbusRtuWriteCommand writeCommand = _writeCommandsManager.GetCommand(setting, valueForWrite, _slaveId);
 					queryBytes = writeCommand.GetMessageBytes();
