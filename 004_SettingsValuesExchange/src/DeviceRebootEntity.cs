@@ -75,7 +75,9 @@ namespace SettingsValuesExchange
 			finally
 			{
 				// Both buffers are cleared even after a failure, so stale bytes don't reach the
-				// next exchange.
+				// next exchange; the wait lets the command leave the port before the output buffer
+				// is cleared.
+				Thread.Sleep(ReadTimeout);
 				if (_com != null)
 				{
 					_com.DiscardInBuffer();

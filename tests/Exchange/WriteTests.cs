@@ -100,9 +100,9 @@ namespace ConfiguratorLpg.Tests.Exchange
                 var values = new List<SavedSettingValue>
                 {
                     new SavedSettingValue(10, "1234", "", ""),
+                    new SavedSettingValue(12, "не число", "", ""),
                     new SavedSettingValue(11, "-2", "", ""),
                     new SavedSettingValue(100, "Газ", "", ""),
-                    new SavedSettingValue(12, "не число", "", ""),
                     new SavedSettingValue(99, "1", "", ""),
                 };
 
@@ -112,6 +112,7 @@ namespace ConfiguratorLpg.Tests.Exchange
                 unit.WaitForLine(Frame(6, 11, 0xFE));
                 unit.WaitForLine(Frame(16, 100, TextRegisters("Газ")));
                 Assert.Equal(0, Count(unit, Frame(6, 12, 0)));
+                Assert.DoesNotContain(Window.ComLog, e => e[3] == "True");
                 Assert.Contains("Не удалось распарсить значение настройки Uint16Type", Window.Log);
                 Assert.Contains("Настройка с id = 99 не обнаружена.", Window.Log);
             }
