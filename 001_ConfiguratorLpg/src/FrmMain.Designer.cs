@@ -937,6 +937,7 @@ namespace ConfiguratorLpg
             this.rbtnSessionInterval24Hours.Checked = true;
             this.rbtnSessionInterval24Hours.TabStop = true;
             this.rbtnSessionInterval24Hours.UseVisualStyleBackColor = true;
+            this.rbtnSessionInterval24Hours.CheckedChanged += new System.EventHandler(this.rbtnSessionInterval48Hours_CheckedChanged);
             // 
             // rbtnSessionInterval48Hours
             // 
