@@ -917,7 +917,10 @@ namespace ConfiguratorLpg
 
                         try
                         {
-                            string serialNumber = GetSerialNumber(CommonData.AccessInstance.ModbusAddressSerialNumber);
+                            // The read pumps window messages while it waits (Application.DoEvents), so it
+                            // runs on the window's thread: under Mono's X11 driver a second thread pumping
+                            // takes X events the window waits for (scrolling the log), and the window hangs.
+                            string serialNumber = (string)Invoke(new Func<string>(() => GetSerialNumber(CommonData.AccessInstance.ModbusAddressSerialNumber)));
                             if (serialNumber != null)
                             {
                                 e.Result = serialNumber;

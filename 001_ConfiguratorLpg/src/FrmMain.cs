@@ -426,10 +426,6 @@ namespace ConfiguratorLpg
             {
                 rtbDebugLog.AppendText(fullMessage);
                 ScrollLogToEnd();
-
-                // Lets the log repaint while the UI thread is busy with the device, with the same
-                // re-entry effect as in SetInfoMessage.
-                Application.DoEvents();
             }
 
             if (Properties.Settings.Default.KeepTextLog)
@@ -456,6 +452,12 @@ namespace ConfiguratorLpg
                 { 
                 }                
             }
+
+            // Lets the log repaint while the UI thread is busy with the device, with the same
+            // re-entry effect as in SetInfoMessage. It comes after the file write, so that lines
+            // logged during it follow this one in Log.txt as they do in the box.
+            if (rtbDebugLog.Visible)
+                Application.DoEvents();
         }
 
         #endregion
