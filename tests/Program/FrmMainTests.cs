@@ -166,7 +166,7 @@ namespace ConfiguratorLpg.Tests.Program
         /// Shows a new FrmMain on an STA thread, runs the body there and then closes the window
         /// without the confirmation.
         /// </summary>
-        private static void OnShownForm(Action<FrmMain> body)
+        internal static void OnShownForm(Action<FrmMain> body)
         {
             RunOnSta(() =>
             {
@@ -228,7 +228,7 @@ namespace ConfiguratorLpg.Tests.Program
         /// Runs the action while a timer closes each modal window it opens with the given result;
         /// returns the windows seen.
         /// </summary>
-        private static List<Form> WithModals(Action action, DialogResult answer = DialogResult.OK)
+        internal static List<Form> WithModals(Action action, DialogResult answer = DialogResult.OK)
         {
             var seen = new List<Form>();
             using (ModalCloser(seen, answer))
@@ -257,7 +257,7 @@ namespace ConfiguratorLpg.Tests.Program
         /// <summary>
         /// Cancels the recognition worker and waits until it has finished.
         /// </summary>
-        private static void StopIdentification(FrmMain form)
+        internal static void StopIdentification(FrmMain form)
         {
             var worker = Field<BackgroundWorker>(form, "_deviceRecognizeWorker");
             worker.CancelAsync();
@@ -270,7 +270,7 @@ namespace ConfiguratorLpg.Tests.Program
             Assert.False(worker.IsBusy);
         }
 
-        private static T Field<T>(FrmMain form, string name)
+        internal static T Field<T>(FrmMain form, string name)
         {
             return (T)typeof(FrmMain).GetField(name, Private).GetValue(form);
         }
@@ -278,7 +278,7 @@ namespace ConfiguratorLpg.Tests.Program
         /// <summary>
         /// Changes one of the program's application settings for the duration of the action.
         /// </summary>
-        private static void WithSetting(string name, object value, Action action)
+        internal static void WithSetting(string name, object value, Action action)
         {
             var settings = (System.Configuration.ApplicationSettingsBase)typeof(FrmMain).Assembly
                 .GetType("ConfiguratorLpg.Properties.Settings").GetProperty("Default").GetValue(null);
