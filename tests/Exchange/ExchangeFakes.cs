@@ -49,7 +49,7 @@ namespace ConfiguratorLpg.Tests.Exchange
             // Application.DoEvents pumps, as on the program's UI thread.
             BaseExchangeEntity.ReadAttempts = 40;
             BaseExchangeEntity.ReadTimeout = 4;
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            Program.FrmMainTests.UseThisThreadForWorkerEvents();
         }
 
         public void Dispose() => SynchronizationContext.SetSynchronizationContext(_old);

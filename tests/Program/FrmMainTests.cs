@@ -9,6 +9,10 @@ using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
+// Identification scans every listed port and Mono's worker events go through one control, so no
+// two tests run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ConfiguratorLpg.Tests.Program
 {
     /// <summary>
@@ -211,9 +215,9 @@ namespace ConfiguratorLpg.Tests.Program
         /// <summary>
         /// Mono posts every BackgroundWorker event through one static control made on the first
         /// thread that used WinForms in the process; it is pointed at this test's thread, so the
-        /// recognition worker's events reach the window under test.
+        /// workers' events reach the thread that pumps them.
         /// </summary>
-        private static void UseThisThreadForWorkerEvents()
+        internal static void UseThisThreadForWorkerEvents()
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             var field = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
