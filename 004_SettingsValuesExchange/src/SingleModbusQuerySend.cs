@@ -71,7 +71,7 @@ namespace SettingsValuesExchange
             if (!_com.IsOpen)
             {
                  _worker.ReportProgress(1, new ComLogArguments(LogEntryType.Message, "", "", "Не удалось установить значение настройки: порт закрыт", true, "COM"));
-                
+                _worker.ReportProgress(5);
                 return;
             }
 

@@ -106,7 +106,8 @@ namespace ConfiguratorLpg.Tests.Exchange
 
                 port.Close();
                 new SingleModbusQuerySend(port, Window, raw).Send();
-                PumpUntil(() => Window.Entry("Не удалось установить значение настройки: порт закрыт") != null);
+                PumpUntil(() => Window.WaitingEnded == 3);
+                Assert.NotNull(Window.Entry("Не удалось установить значение настройки: порт закрыт"));
             }
         }
     }
