@@ -89,8 +89,8 @@ namespace ConfiguratorXmlData
 
         public override int BytesAmount
         {
-            // The number returned here is 96.
-            get { return 96; }
+            // 96 bits are 12 bytes.
+            get { return 12; }
         }
 
         public override string SettingUnit

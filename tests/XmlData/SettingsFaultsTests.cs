@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ConfiguratorLpg.Tests.XmlData
 {
-    // Faults of issue 3 (items 1-10).
+    // Faults of issue 3 (items 1-10) and issue 15 (items 8, 21).
     public class SettingsFaultsTests
     {
         static Setting Build(SettingValueType type, int id = 42) =>
@@ -117,6 +117,20 @@ namespace ConfiguratorLpg.Tests.XmlData
             setting.SetCurrentValue(BigInteger.Pow(2, 96) - 1);
 
             Assert.Equal("0x" + new string('F', 24), setting.StringCurrentValue);
+            Assert.Equal(12, setting.BytesAmount);
+        }
+
+        [Fact]
+        public void EnumCopyHasItsOwnValueLists()
+        {
+            var setting = (EnumSetting)Build(SettingValueType.EnumType);
+            setting.AddPossibleValue(1, "Один");
+
+            var copy = (EnumSetting)setting.Copy();
+            copy.AddPossibleValue(2, "Два");
+
+            Assert.Equal(new[] { 1 }, setting.LstOfPossibleValues);
+            Assert.Equal(new[] { "Один" }, setting.LstOfValuesDescriptions);
         }
 
         [Fact]

@@ -109,8 +109,8 @@ namespace ConfiguratorXmlData.SettingTypes
 
         public override Setting Copy()
         {
-            // The copy shares the same value and description lists, so editing one object's lists
-            // changes both.
+            // The copy gets its own value and description lists, so editing one object's lists
+            // leaves the other's alone.
             EnumSetting newObj = new EnumSetting(Id, ModbusAddress, Name, Description, AccessLevel)
             {
                 _defaultValue = _defaultValue,
@@ -120,8 +120,8 @@ namespace ConfiguratorXmlData.SettingTypes
                 ValueDisplayFormat = ValueDisplayFormat,
                 HasAbsentValue = HasAbsentValue,
                 AbsentValueDescription = AbsentValueDescription,
-                LstOfPossibleValues = LstOfPossibleValues,
-                LstOfValuesDescriptions = LstOfValuesDescriptions,
+                LstOfPossibleValues = new List<int>(LstOfPossibleValues),
+                LstOfValuesDescriptions = new List<string>(LstOfValuesDescriptions),
                 NoDefaultValue = NoDefaultValue,
                 ReadModbusCommand = ReadModbusCommand
             };
