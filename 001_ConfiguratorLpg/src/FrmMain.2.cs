@@ -57,7 +57,7 @@ namespace ConfiguratorLpg
                                 handled = true;
                             else
                             {
-                                if (!char.IsDigit(ch) && ch != '-' && ch != '.' && ch != ',' && ch != 8)
+                                if (!char.IsDigit(ch) && ch != '.' && ch != ',' && ch != 8)
                                     handled = true;
                             }
                         }
@@ -91,8 +91,8 @@ namespace ConfiguratorLpg
                             handled = true;
 
                         // The selection is cleared before the length check, so a full value can be
-                        // replaced by selecting it and typing.
-                        if (textBox.SelectedText.Length != 0 && !handled)
+                        // replaced by selecting it and typing. Backspace deletes a selection itself.
+                        if (textBox.SelectedText.Length != 0 && !handled && ch != 8)
                         {
                             textBox.SelectedText = "";
                         }

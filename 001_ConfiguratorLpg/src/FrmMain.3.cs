@@ -56,10 +56,10 @@ namespace ConfiguratorLpg
                     MessageBox.Show(@"Укажите порт.");
                     return false;
                 }
-                uint port;
-                // TryParse rejects empty text, signs, letters and values above UInt32.MaxValue.
-                // The parsed value itself is discarded.
-                if (!UInt32.TryParse(tbxPort.Text, out port))
+                ushort port;
+                // TryParse rejects empty text, signs, letters and values above UInt16.MaxValue,
+                // which the 16-bit port register cannot hold. The parsed value itself is discarded.
+                if (!UInt16.TryParse(tbxPort.Text, out port))
                 {
                     tbxPort.Focus();
                     MessageBox.Show(@"Порт указан некорректно.");

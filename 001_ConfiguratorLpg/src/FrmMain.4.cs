@@ -158,15 +158,17 @@ namespace ConfiguratorLpg
             catch
             {
             }
+            finally
+            {
+                // Runs after an error and after the early return for a device with no sessions, so
+                // the buttons are always turned back on.
+                btnUpdateSessionsSettings.Enabled =
+                btnApplySessionsSettings.Enabled =
+                btnBackToSmsSettings.Enabled =
+                btnFinishConfiguration.Enabled = true;
 
-            // The empty catch above swallows any exception, so execution reaches this point and
-            // the buttons are turned back on after an error.
-            btnUpdateSessionsSettings.Enabled =
-            btnApplySessionsSettings.Enabled =
-            btnBackToSmsSettings.Enabled =
-            btnFinishConfiguration.Enabled = true;
-
-            Application.DoEvents();
+                Application.DoEvents();
+            }
         }
 
         /// <summary>
@@ -444,7 +446,7 @@ namespace ConfiguratorLpg
 
         /// <summary>
         /// Reads every SMS entry and displays it. Buttons are disabled for the duration and
-        /// re-enabled after any exception, because the catch below is empty.
+        /// re-enabled in the finally block, after any exception or early return.
         /// </summary>
         private void ReadAndDisplayAllSmsSettings()
         {
@@ -496,13 +498,15 @@ namespace ConfiguratorLpg
             catch
             {
             }
+            finally
+            {
+                btnUpdateSmsSettings.Enabled =
+                btnApplySmsSettings.Enabled =
+                btnBackToConnectionSettings.Enabled =
+                btnGoToSessionSettings.Enabled = true;
 
-            btnUpdateSmsSettings.Enabled =
-            btnApplySmsSettings.Enabled =
-            btnBackToConnectionSettings.Enabled =
-            btnGoToSessionSettings.Enabled = true;
-
-            Application.DoEvents();
+                Application.DoEvents();
+            }
         }
 
         /// <summary>
@@ -610,13 +614,15 @@ namespace ConfiguratorLpg
             catch
             {
             }
+            finally
+            {
+                btnUpdateSmsSettings.Enabled =
+                btnApplySmsSettings.Enabled =
+                btnBackToConnectionSettings.Enabled =
+                btnGoToSessionSettings.Enabled = true;
 
-            btnUpdateSmsSettings.Enabled =
-            btnApplySmsSettings.Enabled =
-            btnBackToConnectionSettings.Enabled =
-            btnGoToSessionSettings.Enabled = true;
-
-            Application.DoEvents();
+                Application.DoEvents();
+            }
         }
 
         /// <summary>

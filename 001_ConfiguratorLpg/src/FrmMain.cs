@@ -622,6 +622,7 @@ namespace ConfiguratorLpg
                 else
                 {
                     MessageBox.Show("Произошла ошибка при попытке восстановить заводские значения настроек.");
+                    btnGoToConnectionSettings.Enabled = btnRestoreDefaults.Enabled = true;
                 }
             }
         }
