@@ -79,7 +79,7 @@ namespace SettingsValuesExchange
 
                         var currentByteCount = totalBytes.Length;
                         Array.Resize(ref totalBytes, totalBytes.Length + _com.BytesToRead);
-                        _com.Read(totalBytes, currentByteCount, _com.BytesToRead);
+                        Array.Resize(ref totalBytes, currentByteCount + _com.Read(totalBytes, currentByteCount, totalBytes.Length - currentByteCount));
                         response = command.ValidateAnswer(totalBytes);
                         // A non-empty string means the reply is not yet complete or not valid; the
                         // loop keeps waiting, and the last such string is what gets logged if
@@ -186,7 +186,7 @@ namespace SettingsValuesExchange
 
                         var currentByteCount = totalBytes.Length;
                         Array.Resize(ref totalBytes, totalBytes.Length + _com.BytesToRead);
-                        _com.Read(totalBytes, currentByteCount, _com.BytesToRead);
+                        Array.Resize(ref totalBytes, currentByteCount + _com.Read(totalBytes, currentByteCount, totalBytes.Length - currentByteCount));
                         response = command.ValidateAnswer(totalBytes);
                         if (!String.IsNullOrEmpty(response))
                             continue;

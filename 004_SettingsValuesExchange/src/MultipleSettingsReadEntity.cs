@@ -209,10 +209,10 @@ namespace SettingsValuesExchange
                     if (_com.BytesToRead != 0)
                     {
                         int len = receivedBytes.Length;
-                        // BytesToRead is read three times here. If more bytes arrive between those
-                        // reads, the count passed to Read can be larger than the space just added.
+                        // Read takes only the space just added, and the buffer is cut to what it
+                        // returned; bytes that arrive after the count was taken wait for the next poll.
                         Array.Resize(ref receivedBytes, receivedBytes.Length + _com.BytesToRead);
-                        _com.Read(receivedBytes, len, _com.BytesToRead);
+                        Array.Resize(ref receivedBytes, len + _com.Read(receivedBytes, len, receivedBytes.Length - len));
 
                         // A partial frame gives an error message, which is kept as the status.
                         // Once a later poll completes the frame, that status is replaced with Ok.
@@ -398,7 +398,7 @@ namespace SettingsValuesExchange
                     {
                         int len = receivedBytes.Length;
                         Array.Resize(ref receivedBytes, receivedBytes.Length + _com.BytesToRead);
-                        _com.Read(receivedBytes, len, _com.BytesToRead);
+                        Array.Resize(ref receivedBytes, len + _com.Read(receivedBytes, len, receivedBytes.Length - len));
 
                         string errorMessage = command.ValidateAnswer(receivedBytes);
                         if (string.IsNullOrEmpty(errorMessage))
@@ -532,7 +532,7 @@ namespace SettingsValuesExchange
                     {
                         int len = receivedBytes.Length;
                         Array.Resize(ref receivedBytes, receivedBytes.Length + _com.BytesToRead);
-                        _com.Read(receivedBytes, len, _com.BytesToRead);
+                        Array.Resize(ref receivedBytes, len + _com.Read(receivedBytes, len, receivedBytes.Length - len));
 
                         string errorMessage = command.ValidateAnswer(receivedBytes);
                         if (string.IsNullOrEmpty(errorMessage))
@@ -676,7 +676,7 @@ namespace SettingsValuesExchange
                     {
                         int len = receivedBytes.Length;
                         Array.Resize(ref receivedBytes, receivedBytes.Length + _com.BytesToRead);
-                        _com.Read(receivedBytes, len, _com.BytesToRead);
+                        Array.Resize(ref receivedBytes, len + _com.Read(receivedBytes, len, receivedBytes.Length - len));
 
                         string errorMessage = command.ValidateAnswer(receivedBytes);
                         if (string.IsNullOrEmpty(errorMessage))

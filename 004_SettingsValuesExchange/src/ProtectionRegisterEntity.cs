@@ -74,7 +74,7 @@ namespace SettingsValuesExchange
 
                         var currentByteCount = totalBytes.Length;
                         Array.Resize(ref totalBytes, totalBytes.Length + _com.BytesToRead);
-                        _com.Read(totalBytes, currentByteCount, _com.BytesToRead);
+                        Array.Resize(ref totalBytes, currentByteCount + _com.Read(totalBytes, currentByteCount, totalBytes.Length - currentByteCount));
                         response = command.ValidateAnswer(totalBytes);
                         // The reply is not yet complete or not valid: keep waiting. The last
                         // message is kept for the failure log.
@@ -181,7 +181,7 @@ namespace SettingsValuesExchange
 
                         var currentByteCount = totalBytes.Length;
                         Array.Resize(ref totalBytes, totalBytes.Length + _com.BytesToRead);
-                        _com.Read(totalBytes, currentByteCount, _com.BytesToRead);
+                        Array.Resize(ref totalBytes, currentByteCount + _com.Read(totalBytes, currentByteCount, totalBytes.Length - currentByteCount));
                         response = command.ValidateAnswer(totalBytes);
                         if (!String.IsNullOrEmpty(response))
                             continue;

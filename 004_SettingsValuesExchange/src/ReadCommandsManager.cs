@@ -237,10 +237,12 @@ namespace SettingsValuesExchange
                         return GetSettingValueFromDeviceAnswer_FloatType(ref setting, answer, command);
                     case SettingValueType.Uint8Type:
                     case SettingValueType.EnumType:
-                    // Uint8Array goes through the single-byte decoder, so only the low byte of the
-                    // first register is stored.
-                    case SettingValueType.Uint8ArrayType:
                         return GetSettingValueFromDeviceAnswer_Uint8Type(ref setting, answer, command);
+                    // Uint8Array goes through the array decoder, which fills the array from slot 0
+                    // with as many bytes as the reply's registers hold (answer[2] is their count).
+                    case SettingValueType.Uint8ArrayType:
+                        var array8Setting = (Uint8ArraySetting)setting;
+                        return GetSettingArray8ValuePartFromDeviceAnswer(ref array8Setting, answer, command, 0, Math.Min(array8Setting.Length, answer[2]) - 1);
                     case SettingValueType.Uint16Type: 
                         return GetSettingValueFromDeviceAnswer_Uint16Type(ref setting, answer, command);
                     case SettingValueType.Uint32Type:

@@ -426,7 +426,7 @@ namespace SettingsValuesExchange
 					{
 						int oldLength = answerBytes.Length;
 						Array.Resize(ref answerBytes, answerBytes.Length + port.BytesToRead);
-						port.Read(answerBytes, oldLength, answerBytes.Length - oldLength);
+						Array.Resize(ref answerBytes, oldLength + port.Read(answerBytes, oldLength, answerBytes.Length - oldLength));
 						// An empty string from ValidateAnswer means the frame is complete and
 						// valid; a partial frame gives a non-empty message and the loop keeps
 						// reading.
@@ -518,7 +518,7 @@ namespace SettingsValuesExchange
 					{
 						int oldLength = answerBytes.Length;
 						Array.Resize(ref answerBytes, answerBytes.Length + port.BytesToRead);
-						port.Read(answerBytes, oldLength, answerBytes.Length - oldLength);
+						Array.Resize(ref answerBytes, oldLength + port.Read(answerBytes, oldLength, answerBytes.Length - oldLength));
 						// Same accumulate-and-revalidate rule as in CheckAddress; only the frame's
 						// validity is checked, not the register value.
 						valError = command.ValidateAnswer(answerBytes);

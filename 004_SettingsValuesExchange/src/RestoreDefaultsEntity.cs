@@ -238,10 +238,10 @@ namespace SettingsValuesExchange
                     if (_com.BytesToRead != 0)
                     {
                         int len = ans.Length;
-                        // BytesToRead is read again for Read. Bytes that arrive between the two
-                        // reads are picked up on the next attempt.
+                        // Read takes only the space just added; bytes that arrive after the count
+                        // was taken are picked up on the next attempt.
                         Array.Resize(ref ans, ans.Length + _com.BytesToRead);
-                        _com.Read(ans, len, _com.BytesToRead);
+                        Array.Resize(ref ans, len + _com.Read(ans, len, ans.Length - len));
 
                         //Валидация
                         var outputMessage = writeCommand.ValidateAnswer(ans);
@@ -648,7 +648,7 @@ namespace SettingsValuesExchange
                         {
                             int len = ans.Length;
                             Array.Resize(ref ans, ans.Length + _com.BytesToRead);
-                            _com.Read(ans, len, _com.BytesToRead);
+                            Array.Resize(ref ans, len + _com.Read(ans, len, ans.Length - len));
 
                             //Валидация
                             var outputMessage = writeCommand.ValidateAnswer(ans);
@@ -900,7 +900,7 @@ namespace SettingsValuesExchange
                         {
                             int len = ans.Length;
                             Array.Resize(ref ans, ans.Length + _com.BytesToRead);
-                            _com.Read(ans, len, _com.BytesToRead);
+                            Array.Resize(ref ans, len + _com.Read(ans, len, ans.Length - len));
 
                             //Валидация
                             var outputMessage = writeCommand.ValidateAnswer(ans);
@@ -1152,7 +1152,7 @@ namespace SettingsValuesExchange
                         {
                             int len = ans.Length;
                             Array.Resize(ref ans, ans.Length + _com.BytesToRead);
-                            _com.Read(ans, len, _com.BytesToRead);
+                            Array.Resize(ref ans, len + _com.Read(ans, len, ans.Length - len));
 
                             //Валидация
                             var outputMessage = writeCommand.ValidateAnswer(ans);

@@ -279,7 +279,8 @@ namespace SettingsValuesExchange
 					{
 						int startByte = devResponse.Length;
 						Array.Resize<byte>(ref devResponse, devResponse.Length + _com.BytesToRead);
-						int readBytes = _com.Read(devResponse, startByte, _com.BytesToRead);
+						int readBytes = _com.Read(devResponse, startByte, devResponse.Length - startByte);
+						Array.Resize<byte>(ref devResponse, startByte + readBytes);
 						string validateResult = command.ValidateAnswer(devResponse);
 						if (String.IsNullOrEmpty(validateResult))
 						{
@@ -406,7 +407,8 @@ namespace SettingsValuesExchange
 					{
 						int startByte = devResponse.Length;
 						Array.Resize<byte>(ref devResponse, devResponse.Length + _com.BytesToRead);
-						int readBytes = _com.Read(devResponse, startByte, _com.BytesToRead);
+						int readBytes = _com.Read(devResponse, startByte, devResponse.Length - startByte);
+						Array.Resize<byte>(ref devResponse, startByte + readBytes);
 						string validateResult = command.ValidateAnswer(devResponse);
 						if (String.IsNullOrEmpty(validateResult))
 						{
@@ -527,7 +529,8 @@ namespace SettingsValuesExchange
 					{
 						int startByte = devResponse.Length;
 						Array.Resize<byte>(ref devResponse, devResponse.Length + _com.BytesToRead);
-						int readBytes = _com.Read(devResponse, startByte, _com.BytesToRead);
+						int readBytes = _com.Read(devResponse, startByte, devResponse.Length - startByte);
+						Array.Resize<byte>(ref devResponse, startByte + readBytes);
 						string validateResult = command.ValidateAnswer(devResponse);
 						if (String.IsNullOrEmpty(validateResult))
 						{
@@ -641,7 +644,8 @@ namespace SettingsValuesExchange
 					{
 						int startByte = devResponse.Length;
 						Array.Resize<byte>(ref devResponse, devResponse.Length + _com.BytesToRead);
-						int readBytes = _com.Read(devResponse, startByte, _com.BytesToRead);
+						int readBytes = _com.Read(devResponse, startByte, devResponse.Length - startByte);
+						Array.Resize<byte>(ref devResponse, startByte + readBytes);
 						string validateResult = command.ValidateAnswer(devResponse);
 						if (String.IsNullOrEmpty(validateResult))
 						{

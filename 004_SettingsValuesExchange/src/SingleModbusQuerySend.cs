@@ -100,7 +100,7 @@ namespace SettingsValuesExchange
                         // Grows the buffer by only what has arrived, so a frame split across polls
                         // is appended rather than overwritten.
                         Array.Resize(ref answer, answer.Length + _com.BytesToRead);
-                        _com.Read(answer, lastLength, _com.BytesToRead);
+                        Array.Resize(ref answer, lastLength + _com.Read(answer, lastLength, answer.Length - lastLength));
 
                         // Raw-byte mode never validates, so it always uses every attempt and then
                         // reports whatever arrived.

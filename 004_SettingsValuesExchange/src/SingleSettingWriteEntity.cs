@@ -142,7 +142,7 @@ namespace SettingsValuesExchange
                             //разрешаем COM-порту прочитать все, что прислал контроллер, в массив bytes
                             int readedBytesBefore = bytes.Length;
                             Array.Resize(ref bytes, bytes.Length + _com.BytesToRead);
-                            _com.Read(bytes, readedBytesBefore, _com.BytesToRead);
+                            Array.Resize(ref bytes, readedBytesBefore + _com.Read(bytes, readedBytesBefore, bytes.Length - readedBytesBefore));
                             
                             //Проверяем, нормальный ли пакет пришел, и нет ли в нем ошибки
                             string validationResult = writeCommand.ValidateAnswer(bytes);
@@ -323,7 +323,7 @@ namespace SettingsValuesExchange
                             //разрешаем COM-порту прочитать все, что прислал контроллер, в массив bytes
                             int readedBytesBefore = bytes.Length;
                             Array.Resize(ref bytes, bytes.Length + _com.BytesToRead);
-                            _com.Read(bytes, readedBytesBefore, _com.BytesToRead);
+                            Array.Resize(ref bytes, readedBytesBefore + _com.Read(bytes, readedBytesBefore, bytes.Length - readedBytesBefore));
 
                             //Проверяем, нормальный ли пакет пришел, и нет ли в нем ошибки
                             string validationResult = writeCommand.ValidateAnswer(bytes);
@@ -488,7 +488,7 @@ namespace SettingsValuesExchange
                             //разрешаем COM-порту прочитать все, что прислал контроллер, в массив bytes
                             int readedBytesBefore = bytes.Length;
                             Array.Resize(ref bytes, bytes.Length + _com.BytesToRead);
-                            _com.Read(bytes, readedBytesBefore, _com.BytesToRead);
+                            Array.Resize(ref bytes, readedBytesBefore + _com.Read(bytes, readedBytesBefore, bytes.Length - readedBytesBefore));
 
                             //Проверяем, нормальный ли пакет пришел, и нет ли в нем ошибки
                             string validationResult = writeCommand.ValidateAnswer(bytes);
@@ -661,7 +661,7 @@ namespace SettingsValuesExchange
                             //разрешаем COM-порту прочитать все, что прислал контроллер, в массив bytes
                             int readedBytesBefore = bytes.Length;
                             Array.Resize(ref bytes, bytes.Length + _com.BytesToRead);
-                            _com.Read(bytes, readedBytesBefore, _com.BytesToRead);
+                            Array.Resize(ref bytes, readedBytesBefore + _com.Read(bytes, readedBytesBefore, bytes.Length - readedBytesBefore));
 
                             //Проверяем, нормальный ли пакет пришел, и нет ли в нем ошибки
                             string validationResult = writeCommand.ValidateAnswer(bytes);

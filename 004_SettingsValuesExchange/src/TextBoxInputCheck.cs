@@ -61,9 +61,9 @@ namespace SettingsValuesExchange
                             }
                             else
                             {
-                                // Once text exists, '-' still passes this check, so a minus can be
-                                // typed after the first character in this mode.
-                                isExceptionalSituation = (!char.IsDigit(symbol) && symbol != '-' && symbol != '.' && symbol != ',' && symbol != (char)Keys.Back);
+                                // Once text exists, '-' is rejected, so a minus can only be the first
+                                // character, as in the Int mode.
+                                isExceptionalSituation = (!char.IsDigit(symbol) && symbol != '.' && symbol != ',' && symbol != (char)Keys.Back);
                             }
                         }
                         else
@@ -125,7 +125,8 @@ namespace SettingsValuesExchange
 
                         // A valid key first clears the selection, so typing over selected text
                         // replaces it instead of being blocked by the length check below.
-                        if (textBox.SelectedText.Length != 0 && !isExceptionalSituation)
+                        // Backspace is left to the box, which deletes the selection itself.
+                        if (textBox.SelectedText.Length != 0 && !isExceptionalSituation && symbol != (char)Keys.Back)
                         {
                             textBox.SelectedText = "";
                         }
@@ -199,7 +200,7 @@ namespace SettingsValuesExchange
                 symbol != 'B' && symbol != 'C' && symbol != 'D' && symbol != 'E' && symbol != 'F')
                 isExceptionalSituation = true;
 
-            if (textBox.SelectedText.Length != 0 && !isExceptionalSituation)
+            if (textBox.SelectedText.Length != 0 && !isExceptionalSituation && symbol != (char)Keys.Back)
             {
                 textBox.SelectedText = "";
             }
@@ -229,7 +230,7 @@ namespace SettingsValuesExchange
 
             // The selection is cleared before the length check so overwriting selected bits still
             // works in a full box.
-            if (textBox.SelectedText.Length != 0 && !isExceptionalSituation)
+            if (textBox.SelectedText.Length != 0 && !isExceptionalSituation && symbol != (char)Keys.Back)
             {
                 textBox.SelectedText = "";
             }

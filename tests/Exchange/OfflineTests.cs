@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using ConfiguratorXmlData;
 using ConfiguratorXmlData.SettingTypes;
@@ -52,6 +53,13 @@ namespace ConfiguratorLpg.Tests.Exchange
             var bit = new KeyPressEventArgs('2');
             TextBoxInputCheck.CheckBinaryInput(new TextBox(), bit);
             Assert.True(bit.Handled);
+
+            // Backspace over a selection is left to the box, which deletes just the selection.
+            var selected = new TextBox { Text = "1A2B" };
+            selected.Select(1, 2);
+            var back = new KeyPressEventArgs('\b');
+            TextBoxInputCheck.CheckHexInput(selected, back);
+            Assert.Equal(new object[] { false, "1A2B" }, new object[] { back.Handled, selected.Text });
         }
 
         [Fact]
@@ -63,6 +71,17 @@ namespace ConfiguratorLpg.Tests.Exchange
 
             Assert.True(new ReadCommandsManager().GetSettingValueFromDeviceAnswer(ref setting, reply, new ReadInputRegistersCommand(1, 100, 2)).IsSuccessful);
             Assert.Equal("Газ", setting.StringCurrentValue);
+        }
+
+        [Fact]
+        public void WholeByteArrayReplyFillsTheArray()
+        {
+            Setting setting = Build(SettingValueType.Uint8ArrayType, 100);
+            ((Uint8ArraySetting)setting).Length = 3;
+            var reply = new byte[] { 1, 4, 4, 0x22, 0x11, 0x00, 0x33, 0, 0 };
+
+            Assert.True(new ReadCommandsManager().GetSettingValueFromDeviceAnswer(ref setting, reply, new ReadInputRegistersCommand(1, 100, 2)).IsSuccessful);
+            Assert.Equal(new ushort[] { 0x11, 0x22, 0x33 }, new[] { 0, 1, 2 }.Select(i => ((Uint8ArraySetting)setting).GetCurrentValue(i)));
         }
     }
 }

@@ -179,7 +179,7 @@ namespace SettingsValuesExchange.ExchangeEntities
 						{
 							int offset = answerBytes.Length;
 							Array.Resize(ref answerBytes, answerBytes.Length + _com.BytesToRead);
-							_com.Read(answerBytes, offset, _com.BytesToRead);
+							Array.Resize(ref answerBytes, offset + _com.Read(answerBytes, offset, answerBytes.Length - offset));
 							string errorMessage = writeCommand.ValidateAnswer(answerBytes);
 							if (String.IsNullOrEmpty(errorMessage))	// если нет ошибки, то заполняем значение, уведомляем об успехе и выходим
 							{
@@ -361,7 +361,7 @@ namespace SettingsValuesExchange.ExchangeEntities
 						{
 							int offset = answerBytes.Length;
 							Array.Resize(ref answerBytes, answerBytes.Length + _com.BytesToRead);
-							_com.Read(answerBytes, offset, _com.BytesToRead);
+							Array.Resize(ref answerBytes, offset + _com.Read(answerBytes, offset, answerBytes.Length - offset));
 							string errorMessage = command.ValidateAnswer(answerBytes);
 							if (String.IsNullOrEmpty(errorMessage))	// если нет ошибки, то заполняем значение, уведомляем об успехе и выходим
 							{
@@ -508,9 +508,9 @@ namespace SettingsValuesExchange.ExchangeEntities
 						if (newValue == "Current") { return new TorrelorNexusDateTime(DateTime.Now); }
 						else { return new TorrelorNexusDateTime(newValue); }
 					case SettingValueType.UnixTimestamp:
-						// "Current" takes the local clock; the result is the number of seconds
+						// "Current" takes the UTC clock; the result is the number of seconds
 						// since 1 January 1970 as a double, fractions included.
-						if (newValue == "Current") { return (DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds; }
+						if (newValue == "Current") { return (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds; }
 						else { return (DateTime.ParseExact(newValue, "dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds; }
 					default:
 						return null;
