@@ -279,8 +279,7 @@ namespace SettingsValuesExchange
 					{
 						int startByte = devResponse.Length;
 						Array.Resize<byte>(ref devResponse, devResponse.Length + _com.BytesToRead);
-						int readBytes = _com.Read(devResponse, startByte, devResponse.Length - startByte);
-						Array.Resize<byte>(ref devResponse, startByte + readBytes);
+						Array.Resize<byte>(ref devResponse, startByte + _com.Read(devResponse, startByte, devResponse.Length - startByte));
 						string validateResult = command.ValidateAnswer(devResponse);
 						if (String.IsNullOrEmpty(validateResult))
 						{
@@ -407,8 +406,7 @@ namespace SettingsValuesExchange
 					{
 						int startByte = devResponse.Length;
 						Array.Resize<byte>(ref devResponse, devResponse.Length + _com.BytesToRead);
-						int readBytes = _com.Read(devResponse, startByte, devResponse.Length - startByte);
-						Array.Resize<byte>(ref devResponse, startByte + readBytes);
+						Array.Resize<byte>(ref devResponse, startByte + _com.Read(devResponse, startByte, devResponse.Length - startByte));
 						string validateResult = command.ValidateAnswer(devResponse);
 						if (String.IsNullOrEmpty(validateResult))
 						{
@@ -529,8 +527,7 @@ namespace SettingsValuesExchange
 					{
 						int startByte = devResponse.Length;
 						Array.Resize<byte>(ref devResponse, devResponse.Length + _com.BytesToRead);
-						int readBytes = _com.Read(devResponse, startByte, devResponse.Length - startByte);
-						Array.Resize<byte>(ref devResponse, startByte + readBytes);
+						Array.Resize<byte>(ref devResponse, startByte + _com.Read(devResponse, startByte, devResponse.Length - startByte));
 						string validateResult = command.ValidateAnswer(devResponse);
 						if (String.IsNullOrEmpty(validateResult))
 						{
@@ -644,8 +641,7 @@ namespace SettingsValuesExchange
 					{
 						int startByte = devResponse.Length;
 						Array.Resize<byte>(ref devResponse, devResponse.Length + _com.BytesToRead);
-						int readBytes = _com.Read(devResponse, startByte, devResponse.Length - startByte);
-						Array.Resize<byte>(ref devResponse, startByte + readBytes);
+						Array.Resize<byte>(ref devResponse, startByte + _com.Read(devResponse, startByte, devResponse.Length - startByte));
 						string validateResult = command.ValidateAnswer(devResponse);
 						if (String.IsNullOrEmpty(validateResult))
 						{
