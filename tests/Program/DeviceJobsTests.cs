@@ -14,7 +14,7 @@ namespace ConfiguratorLpg.Tests.Program
 {
     /// <summary>
     /// The wizard's device jobs from the window against the unit stand-in, linked as /dev/ttyUSBn so
-    /// that the program's port lookup lists it. Register map: 001_ConfiguratorLpg/LpgDevices.xml.
+    /// that the program's port lookup lists it. Register map: ConfiguratorLpg/LpgDevices.xml.
     /// </summary>
     [Collection("FrmMain")]
     public class DeviceJobsTests
