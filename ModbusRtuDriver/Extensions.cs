@@ -29,9 +29,9 @@ namespace ModbusRtuDriver
         /// <summary>
         /// Replaces only the high byte; the low byte of val is kept.
         /// </summary>
-        public static UInt16 SetHiByte(this UInt16 val, byte loByte)
+        public static UInt16 SetHiByte(this UInt16 val, byte hiByte)
         {
-            return (UInt16)((val & 0x00ff) + (loByte << 8));
+            return (UInt16)((val & 0x00ff) + (hiByte << 8));
         }
 
         /// <summary>
