@@ -153,23 +153,23 @@ namespace ModbusRtuDriver
             unchecked
             {
                 byte index;
-                byte ifLo, ifHi;
-                ifLo = 0xff;
-                ifHi = 0xff;
+                byte crcLo, crcHi;
+                crcLo = 0xff;
+                crcHi = 0xff;
                 for (int i = 0; i < message.Length; i++)
                 {
-                    index = (byte)(ifLo ^ message[i]);
-                    ifLo = (byte)(ifHi ^ (byte)(CRCTable[index]));
-                    ifHi = (byte)(CRCTable[index] >> 8);
+                    index = (byte)(crcLo ^ message[i]);
+                    crcLo = (byte)(crcHi ^ (byte)(CRCTable[index]));
+                    crcHi = (byte)(CRCTable[index] >> 8);
                 }
 
                 // The bytes are placed high-then-low before BitConverter, so on a little-endian
                 // host the returned value is byte-swapped relative to GetTableCrc.
-                byte[] lohi = new byte[2];
-                lohi[0] = ifHi;
-                lohi[1] = ifLo;
+                byte[] crcBytes = new byte[2];
+                crcBytes[0] = crcHi;
+                crcBytes[1] = crcLo;
 
-                return BitConverter.ToUInt16(lohi, 0);
+                return BitConverter.ToUInt16(crcBytes, 0);
             }
         }
 
