@@ -159,7 +159,7 @@ namespace ModbusRtuDriver
                 for (int i = 0; i < message.Length; i++)
                 {
                     index = (byte)(crcLo ^ message[i]);
-                    crcLo = (byte)(crcHi ^ (byte)(CRCTable[index]));
+                    crcLo = (byte)(crcHi ^ CRCTable[index]);
                     crcHi = (byte)(CRCTable[index] >> 8);
                 }
 
