@@ -84,9 +84,7 @@ namespace ModbusRtuDriver
         {
             // Each call rebuilds the frame and recomputes its CRC.
             var bytes = GetMessageBytes();
-            var str = bytes.ConvertBytesIntoString(separator, encoding);
-
-            return str;
+            return bytes.ConvertBytesIntoString(separator, encoding);
 
         }
 

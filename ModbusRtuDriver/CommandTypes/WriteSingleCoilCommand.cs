@@ -33,14 +33,13 @@ namespace ModbusRtuDriver.CommandTypes
             // Building requires a value to have been set.
             if (Quantity == 0) throw new Exception("Команда записи одного флага не может быть построена, поскольку не было добавлено ни одного значения.");
 
-            List<byte> result = new List<byte>() 
+            return new List<byte>() 
             {
                 StartingAddress.GetHiByte(),
                 StartingAddress.GetLoByte(),
                 _coilValue.GetCoilHi(),
                 (byte)0,
             };
-            return result;
         }
 
         /// <summary>
