@@ -38,7 +38,7 @@ namespace ModbusRtuDriver.CommandTypes
                 StartingAddress.GetHiByte(),
                 StartingAddress.GetLoByte(),
                 _coilValue.GetCoilHi(),
-                (byte)0,
+                0,
             };
         }
 
