@@ -35,7 +35,7 @@ namespace ModbusRtuDriver.CommandTypes
             // Building requires at least one added coil.
             if (Quantity == 0) throw new Exception("Команда записи нескольких флагов не может быть построена, поскольку не было добавлено ни одного значения.");
 
-            List<byte> inputBytes = _coilValues.GetBytesForModbusCommand();
+            List<byte> coilBytes = _coilValues.GetBytesForModbusCommand();
 
             List<byte> result = new List<byte>()
             {
@@ -45,7 +45,7 @@ namespace ModbusRtuDriver.CommandTypes
                 QuantityOfCoils.GetLoByte(),
                 (byte)((QuantityOfCoils + 7) / 8),
             };
-            result.AddRange(inputBytes);
+            result.AddRange(coilBytes);
             return result;
         }
 
