@@ -35,7 +35,7 @@ namespace ConfiguratorLpg
                 var reader = new MultipleSettingsReadEntity(CommonData.AccessInstance.SerialPort, this, 1, new List<Setting> { intervalSetting });
                 reader.GetSettingsValue();
 
-                if (((Setting)intervalSetting).HasCurrentValue)
+                if (intervalSetting.HasCurrentValue)
                 {
                     AddLineIntoDebugLog("Чтение интервала выхода на связь успешно.");
                     SetInfoMessage("Чтение интервала выхода на связь успешно.");
@@ -80,8 +80,8 @@ namespace ConfiguratorLpg
                             // minutes. For example, 90 shows "1" and "30", and 1500 shows "25" and
                             // "0".
                             rbtnOwnSessionInterval.Checked = true;
-                            tbxSessionIntervalHours.Text = ((ushort)(intervalSetting.CurrentValue / 60)).ToString();
-                            tbxSessionIntervalMinutes.Text = ((ushort)(intervalSetting.CurrentValue % 60)).ToString();
+                            tbxSessionIntervalHours.Text = (intervalSetting.CurrentValue / 60).ToString();
+                            tbxSessionIntervalMinutes.Text = (intervalSetting.CurrentValue % 60).ToString();
                         }
                     }
 
@@ -542,15 +542,15 @@ namespace ConfiguratorLpg
 
                 if (phoneSetting.HasCurrentValue)
                 {
-                    DisplaySmsSettingPhone(((Setting)phoneSetting).StringCurrentValue, smsSetting.Id);
+                    DisplaySmsSettingPhone(phoneSetting.StringCurrentValue, smsSetting.Id);
                 }
 
-                if (((Setting)sendAlarmSmsSetting).HasCurrentValue)
+                if (sendAlarmSmsSetting.HasCurrentValue)
                 {
-                    DisplaySmsSettingSendAlarmSms((bool)(object)((Setting)sendAlarmSmsSetting).CurrentValue, smsSetting.Id);
+                    DisplaySmsSettingSendAlarmSms((bool)sendAlarmSmsSetting.CurrentValue, smsSetting.Id);
                 }
 
-                if (phoneSetting.HasCurrentValue && ((Setting)sendAlarmSmsSetting).HasCurrentValue) return true;
+                if (phoneSetting.HasCurrentValue && sendAlarmSmsSetting.HasCurrentValue) return true;
 
                 AddLineIntoDebugLog($"Не удалось прочесть значение настройки SMS {smsSetting.Id}.");
                 SetInfoMessage($"Не удалось прочесть значение настройки SMS {smsSetting.Id}.");
