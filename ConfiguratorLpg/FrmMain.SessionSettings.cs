@@ -424,19 +424,19 @@ namespace ConfiguratorLpg
         /// </summary>
         private bool CheckSmsSettings()
         {
-            foreach (LpgSmsSetting customDevice in CommonData.AccessInstance.LstLpgDevices[0].LstSmsSettings)
+            foreach (LpgSmsSetting smsSetting in CommonData.AccessInstance.LstLpgDevices[0].LstSmsSettings)
             {
-                string phoneString = GetPhoneFromControl(customDevice.Id);
+                string phoneString = GetPhoneFromControl(smsSetting.Id);
 
                 if (phoneString.Length != 12 && phoneString.Length != 0)
                 {
-                    MessageBox.Show($"Телефон для настройки {customDevice.Id + 1} введен некорректно.");
+                    MessageBox.Show($"Телефон для настройки {smsSetting.Id + 1} введен некорректно.");
                     return false;
                 }
 
-                if (GetSendAlarmSmsFlag(customDevice.Id) && GetPhoneFromControl(customDevice.Id) == string.Empty)
+                if (GetSendAlarmSmsFlag(smsSetting.Id) && GetPhoneFromControl(smsSetting.Id) == string.Empty)
                 {
-                    MessageBox.Show($"Укажите телефон для настройки {customDevice.Id + 1}");
+                    MessageBox.Show($"Укажите телефон для настройки {smsSetting.Id + 1}");
                     return false;
                 }
             }
@@ -470,9 +470,9 @@ namespace ConfiguratorLpg
 
                 int counter = 0;
 
-                foreach (LpgSmsSetting customDevice in CommonData.AccessInstance.LstLpgDevices[0].LstSmsSettings)
+                foreach (LpgSmsSetting smsSetting in CommonData.AccessInstance.LstLpgDevices[0].LstSmsSettings)
                 {
-                    if (ReadSmsSetting(customDevice)) counter++;
+                    if (ReadSmsSetting(smsSetting)) counter++;
                 }
 
                 // There are three outcomes. If nothing was read, it is a failure. If all entries
@@ -588,9 +588,9 @@ namespace ConfiguratorLpg
 
                 int counter = 0;
 
-                foreach (LpgSmsSetting customDevice in CommonData.AccessInstance.LstLpgDevices[0].LstSmsSettings)
+                foreach (LpgSmsSetting smsSetting in CommonData.AccessInstance.LstLpgDevices[0].LstSmsSettings)
                 {
-                    if (WriteSmsSetting(customDevice)) counter++;
+                    if (WriteSmsSetting(smsSetting)) counter++;
                 }
 
                 if (counter == 0)
