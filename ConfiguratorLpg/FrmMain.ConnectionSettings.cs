@@ -616,17 +616,17 @@ namespace ConfiguratorLpg
                         successSessionSetting++;
                 }
                 // The interval is read after the loop regardless of how many sessions succeeded.
-                bool successTasSetting = ReadSessionIntervalSetting();
+                bool successIntervalSetting = ReadSessionIntervalSetting();
                 // The "nothing read" branch needs both zero sessions and a failed interval read.
                 // One successful session alone already counts as partial.
-                if (successSessionSetting == 0 && !successTasSetting)
+                if (successSessionSetting == 0 && !successIntervalSetting)
                 {
                     AddLineIntoDebugLog("Не удалось считать настройки сеансов связи.");
                     SetInfoMessage("Не удалось считать настройки сеансов связи.");
                     MessageBox.Show("Не удалось считать настройки сеансов связи.");
                 }
                 else
-                    if (successSessionSetting == CommonData.AccessInstance.LstLpgDevices[0].LstSessionsSettings.Count && successTasSetting)
+                    if (successSessionSetting == CommonData.AccessInstance.LstLpgDevices[0].LstSessionsSettings.Count && successIntervalSetting)
                     {
                         AddLineIntoDebugLog("Все настройки сеансов связи успешно считаны.");
                         SetInfoMessage("Все настройки сеансов связи успешно считаны.");
