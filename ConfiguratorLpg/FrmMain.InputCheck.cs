@@ -129,12 +129,12 @@ namespace ConfiguratorLpg
             {
                 // The flag address is always taken from the first device in the list. An empty
                 // list throws here and ends in the catch branch.
-                var flag = new BoolSetting(0,
+                var restoreDefaultsFlagSetting = new BoolSetting(0,
                     CommonData.AccessInstance.LstLpgDevices[0].RestoreDefaultsFlagModbusAddress,
                     "Флаг восстановления настроек по умолчанию",
                     "Флаг восстановления настроек по умолчанию", SettingAccessLevel.ReadWrite);
 
-                var writer = new SingleSettingWriteEntity(CommonData.AccessInstance.SerialPort, this, 0x01,flag);
+                var writer = new SingleSettingWriteEntity(CommonData.AccessInstance.SerialPort, this, 0x01,restoreDefaultsFlagSetting);
 
                 bool ok = writer.WriteSettingValue(true);
 
