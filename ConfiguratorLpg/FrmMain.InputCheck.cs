@@ -23,14 +23,14 @@ namespace ConfiguratorLpg
             char ch = e.KeyChar;
 
             // Once the text already holds maxLength characters, only backspace is accepted.
-            if (textBox.Text.Length > maxLength - 1 && ch != 8)
+            if (textBox.Text.Length > maxLength - 1 && ch != (char)Keys.Back)
                 handled = true;
             else
             {
                 switch (mode)
                 {
                     case InputValueType.UnsignedInt:
-                        if (!char.IsDigit(ch) && ch != 8)
+                        if (!char.IsDigit(ch) && ch != (char)Keys.Back)
                             handled = true;
                         break;
                     case InputValueType.Int:
@@ -38,12 +38,12 @@ namespace ConfiguratorLpg
                         // empty.
                         if (textBox.Text.Length > 0)
                         {
-                            if (!char.IsDigit(ch) && ch != 8)
+                            if (!char.IsDigit(ch) && ch != (char)Keys.Back)
                                 handled = true;
                         }
                         else
                         {
-                            if (!char.IsDigit(ch) && ch != '-' && ch != 8)
+                            if (!char.IsDigit(ch) && ch != '-' && ch != (char)Keys.Back)
                                 handled = true;
                         }
                         break;
@@ -57,7 +57,7 @@ namespace ConfiguratorLpg
                                 handled = true;
                             else
                             {
-                                if (!char.IsDigit(ch) && ch != '.' && ch != ',' && ch != 8)
+                                if (!char.IsDigit(ch) && ch != '.' && ch != ',' && ch != (char)Keys.Back)
                                     handled = true;
                             }
                         }
@@ -65,7 +65,7 @@ namespace ConfiguratorLpg
                         {
                             // An empty box takes a digit or a minus but not a separator, so a
                             // value never starts with one.
-                            if (!char.IsDigit(ch) && ch != '-' && ch != 8)
+                            if (!char.IsDigit(ch) && ch != '-' && ch != (char)Keys.Back)
                                 handled = true;
                         }
                         break;
@@ -86,19 +86,19 @@ namespace ConfiguratorLpg
                         if (ch == 'F' || ch == 'f' || ch == 'А' || ch == 'а')
                             ch = e.KeyChar = 'F';
 
-                        if (!char.IsDigit(ch) && ch != 8 && ch != 'A' && ch != 'B' && ch != 'C' && ch != 'D' && ch != 'E' &&
+                        if (!char.IsDigit(ch) && ch != (char)Keys.Back && ch != 'A' && ch != 'B' && ch != 'C' && ch != 'D' && ch != 'E' &&
                             ch != 'F')
                             handled = true;
 
                         // The selection is cleared before the length check, so a full value can be
                         // replaced by selecting it and typing. Backspace deletes a selection itself.
-                        if (textBox.SelectedText.Length != 0 && !handled && ch != 8)
+                        if (textBox.SelectedText.Length != 0 && !handled && ch != (char)Keys.Back)
                         {
                             textBox.SelectedText = "";
                         }
 
                         // Hex values are capped at four digits, separately from maxLength.
-                        if (textBox.Text.Length > 3 && ch != 8)
+                        if (textBox.Text.Length > 3 && ch != (char)Keys.Back)
                             handled = true;
                         break;
                 }
