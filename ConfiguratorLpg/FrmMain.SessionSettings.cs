@@ -35,7 +35,7 @@ namespace ConfiguratorLpg
                 var reader = new MultipleSettingsReadEntity(CommonData.AccessInstance.SerialPort, this, 1, new List<Setting> { intervalSetting });
                 reader.GetSettingsValue();
 
-                if (((Setting)intervalSetting).HasCurrentValue)
+                if (intervalSetting.HasCurrentValue)
                 {
                     AddLineIntoDebugLog("Чтение интервала выхода на связь успешно.");
                     SetInfoMessage("Чтение интервала выхода на связь успешно.");
@@ -80,8 +80,8 @@ namespace ConfiguratorLpg
                             // minutes. For example, 90 shows "1" and "30", and 1500 shows "25" and
                             // "0".
                             rbtnOwnSessionInterval.Checked = true;
-                            tbxSessionIntervalHours.Text = ((ushort)(intervalSetting.CurrentValue / 60)).ToString();
-                            tbxSessionIntervalMinutes.Text = ((ushort)(intervalSetting.CurrentValue % 60)).ToString();
+                            tbxSessionIntervalHours.Text = (intervalSetting.CurrentValue / 60).ToString();
+                            tbxSessionIntervalMinutes.Text = (intervalSetting.CurrentValue % 60).ToString();
                         }
                     }
 
@@ -424,19 +424,19 @@ namespace ConfiguratorLpg
         /// </summary>
         private bool CheckSmsSettings()
         {
-            foreach (LpgSmsSetting customDevice in CommonData.AccessInstance.LstLpgDevices[0].LstSmsSettings)
+            foreach (LpgSmsSetting smsSetting in CommonData.AccessInstance.LstLpgDevices[0].LstSmsSettings)
             {
-                string phoneString = GetPhoneFromControl(customDevice.Id);
+                string phoneString = GetPhoneFromControl(smsSetting.Id);
 
                 if (phoneString.Length != 12 && phoneString.Length != 0)
                 {
-                    MessageBox.Show($"Телефон для настройки {customDevice.Id + 1} введен некорректно.");
+                    MessageBox.Show($"Телефон для настройки {smsSetting.Id + 1} введен некорректно.");
                     return false;
                 }
 
-                if (GetSendAlarmSmsFlag(customDevice.Id) && GetPhoneFromControl(customDevice.Id) == string.Empty)
+                if (GetSendAlarmSmsFlag(smsSetting.Id) && GetPhoneFromControl(smsSetting.Id) == string.Empty)
                 {
-                    MessageBox.Show($"Укажите телефон для настройки {customDevice.Id + 1}");
+                    MessageBox.Show($"Укажите телефон для настройки {smsSetting.Id + 1}");
                     return false;
                 }
             }
@@ -470,9 +470,9 @@ namespace ConfiguratorLpg
 
                 int counter = 0;
 
-                foreach (LpgSmsSetting customDevice in CommonData.AccessInstance.LstLpgDevices[0].LstSmsSettings)
+                foreach (LpgSmsSetting smsSetting in CommonData.AccessInstance.LstLpgDevices[0].LstSmsSettings)
                 {
-                    if (ReadSmsSetting(customDevice)) counter++;
+                    if (ReadSmsSetting(smsSetting)) counter++;
                 }
 
                 // There are three outcomes. If nothing was read, it is a failure. If all entries
@@ -542,15 +542,15 @@ namespace ConfiguratorLpg
 
                 if (phoneSetting.HasCurrentValue)
                 {
-                    DisplaySmsSettingPhone(((Setting)phoneSetting).StringCurrentValue, smsSetting.Id);
+                    DisplaySmsSettingPhone(phoneSetting.StringCurrentValue, smsSetting.Id);
                 }
 
-                if (((Setting)sendAlarmSmsSetting).HasCurrentValue)
+                if (sendAlarmSmsSetting.HasCurrentValue)
                 {
-                    DisplaySmsSettingSendAlarmSms((bool)(object)((Setting)sendAlarmSmsSetting).CurrentValue, smsSetting.Id);
+                    DisplaySmsSettingSendAlarmSms((bool)sendAlarmSmsSetting.CurrentValue, smsSetting.Id);
                 }
 
-                if (phoneSetting.HasCurrentValue && ((Setting)sendAlarmSmsSetting).HasCurrentValue) return true;
+                if (phoneSetting.HasCurrentValue && sendAlarmSmsSetting.HasCurrentValue) return true;
 
                 AddLineIntoDebugLog($"Не удалось прочесть значение настройки SMS {smsSetting.Id}.");
                 SetInfoMessage($"Не удалось прочесть значение настройки SMS {smsSetting.Id}.");
@@ -588,9 +588,9 @@ namespace ConfiguratorLpg
 
                 int counter = 0;
 
-                foreach (LpgSmsSetting customDevice in CommonData.AccessInstance.LstLpgDevices[0].LstSmsSettings)
+                foreach (LpgSmsSetting smsSetting in CommonData.AccessInstance.LstLpgDevices[0].LstSmsSettings)
                 {
-                    if (WriteSmsSetting(customDevice)) counter++;
+                    if (WriteSmsSetting(smsSetting)) counter++;
                 }
 
                 if (counter == 0)
