@@ -22,8 +22,8 @@ namespace ConfiguratorXmlData
         {
             if (startIndex < bitString.Length || (startIndex + length) < bitString.Length)
             {
-                byte Result = 0;
-                int val = 0;
+                byte result = 0;
+                int power = 0;
 
                 for (int i = startIndex; i < startIndex + length; i++)
                 {
@@ -31,11 +31,11 @@ namespace ConfiguratorXmlData
                     {
                         // The character at startIndex weighs 1, the next 2, and so on; "0110" read
                         // from 0 with length 4 gives 6.
-                        Result += (byte)Math.Pow(2, val);
+                        result += (byte)Math.Pow(2, power);
                     }
-                    val++;
+                    power++;
                 }
-                return Result;
+                return result;
             }
             else
                 throw new Exception();
