@@ -38,14 +38,14 @@ namespace ConfiguratorXmlData
             {
                 if (_currentValue != null)
                 {
-                    UInt32 UnixTimestamp = GetUInt32Value(_currentValue);
+                    UInt32 timestamp = GetUInt32Value(_currentValue);
 
                     // The epoch is built with DateTimeKind.Unspecified, so the result is shown as
                     // it stands, with no time-zone conversion.
-                    DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+                    DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
                     // An unsigned 32-bit count reaches 2106 at most, so AddSeconds stays in range.
                     // Example: 86400 gives 02.01.1970 00:00:00.
-                    DateTime unixTime = dt.AddSeconds(UnixTimestamp);
+                    DateTime unixTime = epoch.AddSeconds(timestamp);
 
                     if (UseTimeOnly)
                         return unixTime.ToString("HH:mm:ss");
@@ -71,10 +71,10 @@ namespace ConfiguratorXmlData
             {
                 if (_currentValue != null)
                 {
-                    UInt32 UnixTimestamp = GetUInt32Value(_currentValue);
+                    UInt32 timestamp = GetUInt32Value(_currentValue);
 
-                    DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-                    DateTime unixTime = dt.AddSeconds(UnixTimestamp);
+                    DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+                    DateTime unixTime = epoch.AddSeconds(timestamp);
 
                     return unixTime;
                 }
