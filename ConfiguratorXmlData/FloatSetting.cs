@@ -77,26 +77,26 @@ namespace ConfiguratorXmlData
                 {
                     // Example: 2.5 with precision 3 and RemoveZeros false gives "2.500", with
                     // RemoveZeros true gives "2.5".
-                    Double Rounded = Math.Round(Convert.ToDouble(_currentValue), Precision);
+                    Double rounded = Math.Round(Convert.ToDouble(_currentValue), Precision);
                     // The separator is forced to '.' whatever the culture, so the steps below can
                     // look for '.'.
-                    String NumberString = Rounded.ToString().Replace(",", ".");
+                    String numberString = rounded.ToString().Replace(",", ".");
                 
                     //Убрать неразрывный пробел разделитель тысяч
                     
-                    NumberString = NumberString.Replace('\u00a0'.ToString(), "");
+                    numberString = numberString.Replace('\u00a0'.ToString(), "");
 
-                    if (NumberString.Contains("."))
+                    if (numberString.Contains("."))
                     {
                         if (RemoveZeros)
                         {
-                            NumberString = NumberString.TrimEnd('0');
-                            NumberString = NumberString.TrimEnd('.');
+                            numberString = numberString.TrimEnd('0');
+                            numberString = numberString.TrimEnd('.');
                         }
                         else
                         {
                             // Pads with zeros up to Precision digits after the point.
-                            NumberString = (NumberString).PadRight(NumberString.IndexOf(".") + 1 + Precision, '0');
+                            numberString = (numberString).PadRight(numberString.IndexOf(".") + 1 + Precision, '0');
                         }
                     }
                     else
@@ -104,12 +104,12 @@ namespace ConfiguratorXmlData
                         if (RemoveZeros == false)
                         {
                             // Infinity is displayed as the "∞" symbol and gets no decimal part.
-                            if (!NumberString.Contains("∞")) { 
-                                NumberString += ".";
+                            if (!numberString.Contains("∞")) { 
+                                numberString += ".";
 
                                 for(int i=0;i<Precision;i++)
                                 {
-                                    NumberString += "0";
+                                    numberString += "0";
                                 }
                             }
                         }
@@ -117,9 +117,9 @@ namespace ConfiguratorXmlData
 
                     // With precision 0 the appended '.' is removed here, so 5 shows as "5", not
                     // "5.".
-                    NumberString = NumberString.TrimEnd(new char[] { '.' });
+                    numberString = numberString.TrimEnd(new char[] { '.' });
 
-                    return NumberString;
+                    return numberString;
                 }
                 else
                     return "Нет значения";
