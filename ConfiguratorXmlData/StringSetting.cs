@@ -110,22 +110,22 @@ namespace ConfiguratorXmlData
                     {
                         // Line ending is detected in order CRLF, then CR, then LF, so a CRLF text
                         // is not split into separate CR and LF tokens.
-                        string nl0 = $"{'\r'}{'\n'}";
-                        string nl1 = $"{'\r'}";
-                        string nl2 = $"{'\n'}";
+                        string crLf = $"{'\r'}{'\n'}";
+                        string cr = $"{'\r'}";
+                        string lf = $"{'\n'}";
 
-                        string nlResult = string.Empty;
+                        string newLine = string.Empty;
 
-                        if (PlcCode.Contains(nl0))
-                            nlResult = nl0;
-                        else if (PlcCode.Contains(nl1))
-                            nlResult = nl1;
+                        if (PlcCode.Contains(crLf))
+                            newLine = crLf;
+                        else if (PlcCode.Contains(cr))
+                            newLine = cr;
                         else
-                            nlResult = nl2;
+                            newLine = lf;
 
                         // Newlines are replaced with a marker so multi-line code fits in one file
                         // entry.
-                        return PlcCode.Replace(nlResult, "!_newline_!");
+                        return PlcCode.Replace(newLine, "!_newline_!");
                     }
                     else
                     {
