@@ -42,8 +42,8 @@ namespace ConfiguratorXmlData
 
                     // Years is stored as an offset from 2000, so 24 becomes 2024.
                     return new DateTime(currentValue.Years + 2000
-                        , (int)currentValue.Months, (int)currentValue.Days
-                        , (int)currentValue.Hours, (int)currentValue.Minutes, (int)currentValue.Seconds);
+                        , currentValue.Months, currentValue.Days
+                        , currentValue.Hours, currentValue.Minutes, currentValue.Seconds);
                 }
                 catch (Exception)
                 {

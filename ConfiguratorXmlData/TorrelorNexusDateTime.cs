@@ -53,7 +53,7 @@ namespace ConfiguratorXmlData
             // BitConverter order depends on machine endianness; on a little-endian host bytes[1]
             // is the high byte of the low 16-bit word, so the two words are each passed high byte
             // first.
-            FillSettings((byte)bytes[1], (byte)bytes[0], (byte)bytes[3], (byte)bytes[2]);
+            FillSettings(bytes[1], bytes[0], bytes[3], bytes[2]);
         }
 
         public TorrelorNexusDateTime(byte byte1, byte byte2, byte byte3, byte byte4)
