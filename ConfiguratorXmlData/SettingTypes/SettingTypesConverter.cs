@@ -58,7 +58,7 @@ namespace ConfiguratorXmlData.SettingTypes
             }
             catch
             {
-                uint8Value.DefaultValue = (byte) 0;
+                uint8Value.DefaultValue = 0;
             }
             // Register types read with function 3 or 4. Any other source command, for example a
             // coil read, is replaced by 4.
@@ -88,7 +88,7 @@ namespace ConfiguratorXmlData.SettingTypes
             }
             catch
             {
-                uint16Value.DefaultValue = (ushort)0;
+                uint16Value.DefaultValue = 0;
             }
             uint16Value.ReadModbusCommand = ((setting.ReadModbusCommand != 3) && (setting.ReadModbusCommand != 4))
                                                ? 4
@@ -116,7 +116,7 @@ namespace ConfiguratorXmlData.SettingTypes
             }
             catch
             {
-                uint32Value.DefaultValue = (uint)0;
+                uint32Value.DefaultValue = 0;
             }
             uint32Value.ReadModbusCommand = ((setting.ReadModbusCommand != 3) && (setting.ReadModbusCommand != 4))
                                                ? 4
@@ -200,7 +200,7 @@ namespace ConfiguratorXmlData.SettingTypes
             }
             catch
             {
-                sint16Value.DefaultValue = (short)0;
+                sint16Value.DefaultValue = 0;
             }
             sint16Value.ReadModbusCommand = ((setting.ReadModbusCommand != 3) && (setting.ReadModbusCommand != 4))
                                                ? 4
@@ -281,7 +281,7 @@ namespace ConfiguratorXmlData.SettingTypes
             }
             catch
             {
-                floatValue.DefaultValue = (float)0;
+                floatValue.DefaultValue = 0;
             }
             floatValue.ReadModbusCommand = ((setting.ReadModbusCommand != 3) && (setting.ReadModbusCommand != 4))
                                                ? 4
@@ -470,7 +470,7 @@ namespace ConfiguratorXmlData.SettingTypes
             }
             catch
             {
-                uint16Array.DefaultValue = (ushort)0;
+                uint16Array.DefaultValue = 0;
             }
             uint16Array.ReadModbusCommand = ((setting.ReadModbusCommand != 3) && (setting.ReadModbusCommand != 4))
                                                ? 4
@@ -498,7 +498,7 @@ namespace ConfiguratorXmlData.SettingTypes
             }
             catch
             {
-                uint8Array.DefaultValue = (byte) 0;
+                uint8Array.DefaultValue = 0;
             }
             uint8Array.ReadModbusCommand = ((setting.ReadModbusCommand != 3) && (setting.ReadModbusCommand != 4))
                                                ? 4
@@ -521,7 +521,7 @@ namespace ConfiguratorXmlData.SettingTypes
             }
             catch
             {
-                ipSetting.DefaultValue = (uint)0;
+                ipSetting.DefaultValue = 0;
             }
             ipSetting.ReadModbusCommand = ((setting.ReadModbusCommand != 3) && (setting.ReadModbusCommand != 4)) ? 4 : setting.ReadModbusCommand;
             return ipSetting;
