@@ -13,24 +13,24 @@ namespace ConfiguratorXmlData.SettingTypes
         /// Copies the display format across. Array and 96-bit targets cannot show binary, so Bin
         /// becomes Dec for them.
         /// </summary>
-        public static void GetValueDisplayFormat(this IntSetting whereSetting,IntSetting fromSetting)
+        public static void CopyValueDisplayFormat(this IntSetting toSetting,IntSetting fromSetting)
         {
-            if ((whereSetting.Type == SettingValueType.Uint16ArrayType) ||
-                (whereSetting.Type == SettingValueType.Uint8ArrayType) ||
-                (whereSetting.Type == SettingValueType.Uint96Type))
+            if ((toSetting.Type == SettingValueType.Uint16ArrayType) ||
+                (toSetting.Type == SettingValueType.Uint8ArrayType) ||
+                (toSetting.Type == SettingValueType.Uint96Type))
             {
                 if (fromSetting.ValueDisplayFormat == ValueDisplayFormat.Bin)
                 {
-                    whereSetting.ValueDisplayFormat = ValueDisplayFormat.Dec;
+                    toSetting.ValueDisplayFormat = ValueDisplayFormat.Dec;
                 }
                 else
                 {
-                    whereSetting.ValueDisplayFormat = fromSetting.ValueDisplayFormat;
+                    toSetting.ValueDisplayFormat = fromSetting.ValueDisplayFormat;
                 }
             }
             else
             {
-                whereSetting.ValueDisplayFormat = fromSetting.ValueDisplayFormat;
+                toSetting.ValueDisplayFormat = fromSetting.ValueDisplayFormat;
             }
 
         }
@@ -48,7 +48,7 @@ namespace ConfiguratorXmlData.SettingTypes
             // subclasses and non-integer sources keep the target's own format.
             if (setting.GetType().BaseType == typeof (IntSetting))
             {
-                uint8Value.GetValueDisplayFormat(setting as IntSetting);
+                uint8Value.CopyValueDisplayFormat(setting as IntSetting);
             }
             // A default that cannot be converted, for example because it is out of range, null or
             // text, falls back to 0 instead of failing the conversion.
@@ -80,7 +80,7 @@ namespace ConfiguratorXmlData.SettingTypes
             };
             if (setting.GetType().BaseType == typeof(IntSetting))
             {
-                uint16Value.GetValueDisplayFormat(setting as IntSetting);
+                uint16Value.CopyValueDisplayFormat(setting as IntSetting);
             }
             try
             {
@@ -108,7 +108,7 @@ namespace ConfiguratorXmlData.SettingTypes
             };
             if (setting.GetType().BaseType == typeof(IntSetting))
             {
-                uint32Value.GetValueDisplayFormat(setting as IntSetting);
+                uint32Value.CopyValueDisplayFormat(setting as IntSetting);
             }
             try
             {
@@ -136,7 +136,7 @@ namespace ConfiguratorXmlData.SettingTypes
             };
             if (setting.GetType().BaseType == typeof(IntSetting))
             {
-                uint64Value.GetValueDisplayFormat(setting as IntSetting);
+                uint64Value.CopyValueDisplayFormat(setting as IntSetting);
             }
             try
             {
@@ -164,7 +164,7 @@ namespace ConfiguratorXmlData.SettingTypes
             };
             if (setting.GetType().BaseType == typeof(IntSetting))
             {
-                sint8Value.GetValueDisplayFormat(setting as IntSetting);
+                sint8Value.CopyValueDisplayFormat(setting as IntSetting);
             }
             try
             {
@@ -192,7 +192,7 @@ namespace ConfiguratorXmlData.SettingTypes
             };
             if (setting.GetType().BaseType == typeof(IntSetting))
             {
-                sint16Value.GetValueDisplayFormat(setting as IntSetting);
+                sint16Value.CopyValueDisplayFormat(setting as IntSetting);
             }
             try
             {
@@ -220,7 +220,7 @@ namespace ConfiguratorXmlData.SettingTypes
             };
             if (setting.GetType().BaseType == typeof(IntSetting))
             {
-                sint32Value.GetValueDisplayFormat(setting as IntSetting);
+                sint32Value.CopyValueDisplayFormat(setting as IntSetting);
             }
             try
             {
@@ -248,7 +248,7 @@ namespace ConfiguratorXmlData.SettingTypes
             };
             if (setting.GetType().BaseType == typeof(IntSetting))
             {
-                sint64Value.GetValueDisplayFormat(setting as IntSetting);
+                sint64Value.CopyValueDisplayFormat(setting as IntSetting);
             }
             try
             {
@@ -433,7 +433,7 @@ namespace ConfiguratorXmlData.SettingTypes
             };
             if (setting.GetType().BaseType == typeof (IntSetting))
             {
-                uint96Value.GetValueDisplayFormat(setting as IntSetting);
+                uint96Value.CopyValueDisplayFormat(setting as IntSetting);
             }
             try
             {
@@ -462,7 +462,7 @@ namespace ConfiguratorXmlData.SettingTypes
             };
             if (setting.GetType().BaseType == typeof(IntSetting))
             {
-                uint16Array.GetValueDisplayFormat(setting as IntSetting);
+                uint16Array.CopyValueDisplayFormat(setting as IntSetting);
             }
             try
             {
@@ -490,7 +490,7 @@ namespace ConfiguratorXmlData.SettingTypes
             };
             if (setting.GetType().BaseType == typeof(IntSetting))
             {
-                uint8Array.GetValueDisplayFormat(setting as IntSetting);
+                uint8Array.CopyValueDisplayFormat(setting as IntSetting);
             }
             try
             {
