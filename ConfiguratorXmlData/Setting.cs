@@ -1189,26 +1189,22 @@ namespace ConfiguratorXmlData
         /// </summary>
         protected byte GetUInt8Value(object value)
         {
-            byte result = Convert.ToByte(value);
-            return result;
+            return Convert.ToByte(value);
         }
 
         protected ushort GetUInt16Value(object value)
         {
-            ushort result = Convert.ToUInt16(value);
-            return result;
+            return Convert.ToUInt16(value);
         }
 
         protected uint GetUInt32Value(object value)
         {
-            uint result = Convert.ToUInt32(value);
-            return result;
+            return Convert.ToUInt32(value);
         }
 
         protected ulong GetUInt64Value(object value)
         {
-            ulong result = Convert.ToUInt64(value);
-            return result;
+            return Convert.ToUInt64(value);
         }
 
         /// <summary>
@@ -1220,8 +1216,7 @@ namespace ConfiguratorXmlData
         {
             if (value.GetType() == typeof (byte))
                 return (sbyte) (byte) value;
-            sbyte result = Convert.ToSByte(value);
-            return result;
+            return Convert.ToSByte(value);
         }
 
         /// <summary>
@@ -1233,8 +1228,7 @@ namespace ConfiguratorXmlData
         {
             if (value.GetType() == typeof (ushort))
                 return (short) (ushort) value;
-            short result = Convert.ToInt16(value);
-            return result;
+            return Convert.ToInt16(value);
         }
 
         /// <summary>
@@ -1245,8 +1239,7 @@ namespace ConfiguratorXmlData
         {
             if (value.GetType() == typeof (uint))
                 return (int) (uint) value;
-            int result = Convert.ToInt32(value);
-            return result;
+            return Convert.ToInt32(value);
         }
 
         /// <summary>
@@ -1257,8 +1250,7 @@ namespace ConfiguratorXmlData
         {
             if (value.GetType() == typeof (ulong))
                 return (long) (ulong) value;
-            long result = Convert.ToInt64(value);
-            return result;
+            return Convert.ToInt64(value);
         }
 
         /// <summary>
@@ -1267,14 +1259,12 @@ namespace ConfiguratorXmlData
         /// </summary>
         protected float GetFloatValue(object value)
         {
-            float result = float.Parse(value.ToString());
-            return result;
+            return float.Parse(value.ToString());
         }
 
         protected bool GetBoolValue(object value)
         {
-            bool result = Convert.ToBoolean(value);
-            return result;
+            return Convert.ToBoolean(value);
         }
 
         /// <summary>
@@ -1282,8 +1272,7 @@ namespace ConfiguratorXmlData
         /// </summary>
         protected TorrelorNexusDateTime GetTorrelorNexusDateTime(object value)
         {
-            var result = value as TorrelorNexusDateTime;
-            return result;
+            return value as TorrelorNexusDateTime;
         }
 
         /// <summary>

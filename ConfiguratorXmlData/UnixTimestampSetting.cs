@@ -74,9 +74,7 @@ namespace ConfiguratorXmlData
                     UInt32 timestamp = GetUInt32Value(_currentValue);
 
                     DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-                    DateTime unixTime = epoch.AddSeconds(timestamp);
-
-                    return unixTime;
+                    return epoch.AddSeconds(timestamp);
                 }
                 else
                     return null;

@@ -18,8 +18,7 @@ namespace ConfiguratorXmlData.SettingTypes
 
         public static ushort GetRegistersQuantity(this StringSetting setting)
         {
-            var length = setting.MaxLength;
-            return GetRegistersQuantiy(length);
+            return GetRegistersQuantiy(setting.MaxLength);
         }
 
         /// <summary>
