@@ -26,24 +26,24 @@ namespace ConfiguratorXmlData.SettingTypes
                 // Lists one line per enabled bit that has a value, as "1 - description". Disabled
                 // bits and bits without a value are skipped.
                 if (_currentValue == null) return "Нет значения";
-                var val = new StringBuilder();
+                var builder = new StringBuilder();
                 
                     for (int i = 0; i < _bitsAmount; i++)
                     {
                         if (ListOfBits[i].Enabled && ListOfBits[i].CurrentValue != null)
                         {
-                            val.Append((bool)ListOfBits[i].CurrentValue ? "1" : "0");                            
+                            builder.Append((bool)ListOfBits[i].CurrentValue ? "1" : "0");                            
                             if (string.IsNullOrEmpty(ListOfBits[i].Description))
-                            { val.Append(""); }
+                            { builder.Append(""); }
                             else
                             {
-                                val.Append(" - ");
-                                val.Append(ListOfBits[i].Description);
+                                builder.Append(" - ");
+                                builder.Append(ListOfBits[i].Description);
                             }
-                            if (i != (_bitsAmount - 1)) val.AppendLine();
+                            if (i != (_bitsAmount - 1)) builder.AppendLine();
                         }
                     }
-                    return val.ToString();
+                    return builder.ToString();
                 }
         }
 

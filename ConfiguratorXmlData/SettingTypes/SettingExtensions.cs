@@ -9,11 +9,11 @@ namespace ConfiguratorXmlData.SettingTypes
         /// </summary>
         public static string GetString(this SettingValueType type)
         {
-	    var val = string.Empty;
+	    var typeName = string.Empty;
             if (type == SettingValueType.DateTimeType) return "t_time";
             if (type == SettingValueType.UnixTimestamp) return "unix_ts";
-            val = type.ToString();
-	    return val.Substring(0, val.Length - 4);
+            typeName = type.ToString();
+	    return typeName.Substring(0, typeName.Length - 4);
         }
 
         public static ushort GetRegistersQuantity(this StringSetting setting)
