@@ -65,17 +65,17 @@ namespace ConfiguratorXmlData
         {
             // Concatenates the words high word first so the reversed string puts bit 0 of the
             // packed value at index 0, letting each field be read by bit offset.
-            string s = byte3.ConvertByteIntoBitString()
+            string bits = byte3.ConvertByteIntoBitString()
                 + byte4.ConvertByteIntoBitString()
                 + byte1.ConvertByteIntoBitString()
                 + byte2.ConvertByteIntoBitString();
-            s = s.Reverse();
-            Seconds = s.ConvertBitStringIntoByteInBackOrder(0, 6);
-            Minutes = s.ConvertBitStringIntoByteInBackOrder(6, 6);
-            Hours = s.ConvertBitStringIntoByteInBackOrder(12, 5);
-            Days = s.ConvertBitStringIntoByteInBackOrder(17, 5);
-            Months = s.ConvertBitStringIntoByteInBackOrder(22, 4);
-            Years = s.ConvertBitStringIntoByteInBackOrder(26, 6);
+            bits = bits.Reverse();
+            Seconds = bits.ConvertBitStringIntoByteInBackOrder(0, 6);
+            Minutes = bits.ConvertBitStringIntoByteInBackOrder(6, 6);
+            Hours = bits.ConvertBitStringIntoByteInBackOrder(12, 5);
+            Days = bits.ConvertBitStringIntoByteInBackOrder(17, 5);
+            Months = bits.ConvertBitStringIntoByteInBackOrder(22, 4);
+            Years = bits.ConvertBitStringIntoByteInBackOrder(26, 6);
         }
 
         public TorrelorNexusDateTime(DateTime dateTime)
