@@ -102,7 +102,7 @@ namespace SettingsValuesExchange
                         // setting that may have been cut short.
                         if (!_doWork) return;
 
-                        bool flag = GetSingleSettingValue(_lstSettings[i]);
+                        bool success = GetSingleSettingValue(_lstSettings[i]);
 
                         // Progress advances once per setting, whatever the outcome, so the bar
                         // still reaches the end when reads fail.
@@ -114,7 +114,7 @@ namespace SettingsValuesExchange
                         }
 
                         if (!_doWork) return;
-                        if (flag == true)
+                        if (success == true)
                             _successCounter++;
 
                         // This is called directly from the worker thread and not through
@@ -337,27 +337,27 @@ namespace SettingsValuesExchange
                     return false;
                 }
 
-            bool attmep = true;
+            bool success = true;
             // Parts are read in order and the loop stops at the first part that fails, so a failed
             // array read can leave later elements unread while earlier parts already hold new
             // values.
             int partsAmount = GetPartsAmount(arraySetting.Length, Array16Partition);
-            int partLength = GetElementsAmountInLastPart(arraySetting.Length, Array16Partition);
+            int lastPartLength = GetElementsAmountInLastPart(arraySetting.Length, Array16Partition);
 
             for (int i = 0; i < partsAmount; ++i)
             {
-                if (attmep == true)
+                if (success == true)
                 {
                     Thread.Sleep(ReadTimeout);
 
                     // Only the last part uses the remainder length; every other part is a full
                     // Array16Partition. For example, with Length 25 and a partition of 10, the
                     // parts are 0..9, 10..19 and 20..24, provided the helpers return 3 and 5.
-                    ushort length = (i == (partsAmount - 1) ? (ushort)partLength : (ushort)Array16Partition);
+                    ushort length = (i == (partsAmount - 1) ? (ushort)lastPartLength : (ushort)Array16Partition);
                     ushort startIndex = (ushort)(i * Array16Partition);
                     ushort stopIndex = (ushort)(i * Array16Partition + length - 1);
 
-                    attmep = GetPartOfArray16Setting(ref arraySetting, startIndex, stopIndex);
+                    success = GetPartOfArray16Setting(ref arraySetting, startIndex, stopIndex);
                 }
                 else
                 {
@@ -365,7 +365,7 @@ namespace SettingsValuesExchange
                 }
             }
 
-            return attmep;
+            return success;
         }
 
         //--------------------------------------------------------------------------------
@@ -474,22 +474,22 @@ namespace SettingsValuesExchange
                     return false;
                 }
 
-            bool attmep = true;
+            bool success = true;
             int partsAmount = GetPartsAmount(arraySetting.Length, Array8Partition);
-            int partLength = GetElementsAmountInLastPart(arraySetting.Length, Array8Partition);
+            int lastPartLength = GetElementsAmountInLastPart(arraySetting.Length, Array8Partition);
 
             for (int i = 0; i < partsAmount; ++i)
             {
-                if (attmep == true)
+                if (success == true)
                 {
                     // The wait before each part keeps consecutive requests apart on the line.
                     Thread.Sleep(ReadTimeout);
 
-                    ushort length = (i == (partsAmount - 1) ? (ushort)partLength : (ushort)Array8Partition);
+                    ushort length = (i == (partsAmount - 1) ? (ushort)lastPartLength : (ushort)Array8Partition);
                     ushort startIndex = (ushort)(i * Array8Partition);
                     ushort stopIndex = (ushort)(i * Array8Partition + length - 1);
 
-                    attmep = GetPartOfArray8Setting(ref arraySetting, startIndex, stopIndex);
+                    success = GetPartOfArray8Setting(ref arraySetting, startIndex, stopIndex);
                 }
                 else
                 {
@@ -497,7 +497,7 @@ namespace SettingsValuesExchange
                 }
             }
 
-            return attmep;
+            return success;
         }
 
         //--------------------------------------------------------------------------------
@@ -609,26 +609,26 @@ namespace SettingsValuesExchange
                     return false;
                 }
 
-            bool attmep = true;
+            bool success = true;
             // A string is split by MaxLength, not by its current length, because the real length
             // is known only once a null symbol has been found.
             int partsAmount = GetPartsAmount(stringSetting.MaxLength, StringPartition);
-            int partLength = GetElementsAmountInLastPart(stringSetting.MaxLength, StringPartition);
+            int lastPartLength = GetElementsAmountInLastPart(stringSetting.MaxLength, StringPartition);
 
             for (int i = 0; i < partsAmount; ++i)
             {
-                if (attmep == true)
+                if (success == true)
                 {
                     Thread.Sleep(ReadTimeout);
 
-                    ushort length = (i == (partsAmount - 1) ? (ushort)partLength : (ushort)StringPartition);
+                    ushort length = (i == (partsAmount - 1) ? (ushort)lastPartLength : (ushort)StringPartition);
                     ushort startIndex = (ushort)(i * StringPartition);
                     ushort stopIndex = (ushort)(i * StringPartition + length - 1);
 
                     bool hasNullSymbol = false;
                     // Reading stops at the first part that reports a null symbol, so the remaining
                     // parts up to MaxLength are never requested.
-                    attmep = GetPartOfStringSetting(ref stringSetting, startIndex, stopIndex, out hasNullSymbol);
+                    success = GetPartOfStringSetting(ref stringSetting, startIndex, stopIndex, out hasNullSymbol);
                     if (hasNullSymbol == true)
                     {
                         break;
@@ -640,7 +640,7 @@ namespace SettingsValuesExchange
                 }
             }
 
-            return attmep;
+            return success;
         }
 
         //--------------------------------------------------------------------------------
