@@ -134,7 +134,7 @@ namespace SettingsValuesExchange
                     // validated again as a whole after each new piece.
                     var bytes = new Byte[0];
                     //делаем количество попыток оценки полученных данных, проверяя на новые поступления
-                    for (int byteAmount = 0; byteAmount < ReadAttempts; byteAmount++)
+                    for (int attempt = 0; attempt < ReadAttempts; attempt++)
                     {
                         Thread.Sleep(ReadTimeout);
                         if (_com.BytesToRead != 0)
@@ -315,7 +315,7 @@ namespace SettingsValuesExchange
 
                     var bytes = new Byte[0];
                     //делаем количество попыток оценки полученных данных, проверяя на новые поступления
-                    for (int byteAmount = 0; byteAmount < ReadAttempts; byteAmount++)
+                    for (int attempt = 0; attempt < ReadAttempts; attempt++)
                     {
                         Thread.Sleep(ReadTimeout);
                         if (_com.BytesToRead != 0)
@@ -480,7 +480,7 @@ namespace SettingsValuesExchange
 
                     var bytes = new Byte[0];
                     //делаем несколько попыток оценки полученных данных, проверяя на новые поступления
-                    for (int byteAmount = 0; byteAmount < ReadAttempts; byteAmount++)
+                    for (int attempt = 0; attempt < ReadAttempts; attempt++)
                     {
                         Thread.Sleep(ReadTimeout);
                         if (_com.BytesToRead != 0)
@@ -653,7 +653,7 @@ namespace SettingsValuesExchange
 
                     var bytes = new Byte[0];
                     //делаем несколько попыток оценки полученных данных, проверяя на новые поступления
-                    for (int byteAmount = 0; byteAmount < ReadAttempts; byteAmount++)
+                    for (int attempt = 0; attempt < ReadAttempts; attempt++)
                     {
                         Thread.Sleep(ReadTimeout);
                         if (_com.BytesToRead != 0)
