@@ -830,12 +830,12 @@ namespace SettingsValuesExchange
                     // Two array bytes share one register, so byte indexes are halved to get
                     // register offsets. Example: bytes 8..15 become registers 4..7, which is four
                     // words.
-                    int slaveLoByteIndex = startIndex / 2;
-                    int slaveHiByteIndex = stopIndex / 2;
+                    int firstRegisterIndex = startIndex / 2;
+                    int lastRegisterIndex = stopIndex / 2;
 
                     // The buffer starts at zero, and each register is filled byte by byte from the
                     // default value.
-                    var wordsArray = new ushort[slaveHiByteIndex - slaveLoByteIndex + 1];
+                    var wordsArray = new ushort[lastRegisterIndex - firstRegisterIndex + 1];
                     for (int i = startIndex; i <= stopIndex; i++)
                     {
                         // Word slot inside the request: i % Array8Partition / 2. This relies on
@@ -856,7 +856,7 @@ namespace SettingsValuesExchange
                     // byte in the chunk.
                     var writeCommand = new WriteMultipleRegistersCommand(
                             _slaveId,
-                            (ushort) (arraySetting.ModbusAddress + slaveLoByteIndex)
+                            (ushort) (arraySetting.ModbusAddress + firstRegisterIndex)
                             );
 
                     for (int i = 0; i < wordsArray.Length; i++)
@@ -1084,10 +1084,10 @@ namespace SettingsValuesExchange
                 {
                     // Two string bytes share one register. Example: bytes 16..23 become registers
                     // 8..11, so the request starts at ModbusAddress + 8.
-                    int slaveLoByteIndex = startIndex / 2;
-                    int slaveHiByteIndex = stopIndex / 2;
+                    int firstRegisterIndex = startIndex / 2;
+                    int lastRegisterIndex = stopIndex / 2;
 
-                    var wordsArray = new ushort[slaveHiByteIndex - slaveLoByteIndex + 1];
+                    var wordsArray = new ushort[lastRegisterIndex - firstRegisterIndex + 1];
                     for (int i = startIndex; i <= stopIndex; i++)
                     {
                         // Same slot rule as for byte arrays: i % StringPartition / 2 assumes each
@@ -1107,7 +1107,7 @@ namespace SettingsValuesExchange
                     var writeCommand
                         = new WriteMultipleRegistersCommand(
                             _slaveId,
-                            (ushort)(stringSetting.ModbusAddress + slaveLoByteIndex)
+                            (ushort)(stringSetting.ModbusAddress + firstRegisterIndex)
                             );
 
                     for (int i = 0; i < wordsArray.Length; i++)
