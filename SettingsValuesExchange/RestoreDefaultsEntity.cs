@@ -88,9 +88,9 @@ namespace SettingsValuesExchange
                         if (!_doWork)
                             return;
 
-                        bool readOk = RestoreSingleSettingDefaultValue(_lstSettings[i]);
+                        bool restored = RestoreSingleSettingDefaultValue(_lstSettings[i]);
 
-                        if (!readOk)
+                        if (!restored)
                         {
                             // Code 4 sends the setting's status text to the auxiliary form's log.
                             _worker.ReportProgress(4, _lstSettings[i].ValueStatus); //Обновление статуса операции
