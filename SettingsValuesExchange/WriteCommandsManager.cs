@@ -330,9 +330,9 @@ namespace SettingsValuesExchange
             // The two 16-bit halves are swapped, so the lower half of the packed value goes into
             // the first register and the upper half into the second. This matches the
             // low-word-first order of the 32-bit and float writers.
-            String piece6 = bits.Substring(0, 16);
-            String piece4 = bits.Substring(16, 16);
-            bits = piece4 + piece6;
+            String upperHalf = bits.Substring(0, 16);
+            String lowerHalf = bits.Substring(16, 16);
+            bits = lowerHalf + upperHalf;
 
             Byte value1 = Extensions.ConvertStringOf8BitsIntoByte(bits.Substring(0, 8));
             Byte value2 = Extensions.ConvertStringOf8BitsIntoByte(bits.Substring(8, 8));
