@@ -248,10 +248,10 @@ namespace SettingsValuesExchange.FormsForValuesSet
                 builder.Append(value.SecondsBitString);
                 // Padding assumes the joined field strings total at most 32 characters. Each
                 // character needs its own row.
-                string s = builder.ToString().PadLeft(32, '0');
-                for (int i = 0; i < s.Length; i++)
+                string binaryString = builder.ToString().PadLeft(32, '0');
+                for (int i = 0; i < binaryString.Length; i++)
                 {
-                    dgvBitValues.Rows[dgvBitValues.Rows.Count - i - 1].Cells[1].Value = s[i] == '1'
+                    dgvBitValues.Rows[dgvBitValues.Rows.Count - i - 1].Cells[1].Value = binaryString[i] == '1'
                         ? "1"
                         : "0";
                 }
@@ -285,8 +285,8 @@ namespace SettingsValuesExchange.FormsForValuesSet
                 // This reinterprets the IEEE 754 bits rather than converting the number. For
                 // example, 1.0f gives 0x3F800000, which sets bits 23 to 29.
                 byte[] bytes = BitConverter.GetBytes(((FloatSetting)setting).CurrentValue);
-                int num2 = BitConverter.ToInt32(bytes, 0);
-                string binaryString = Convert.ToString(num2, 2);
+                int floatBits = BitConverter.ToInt32(bytes, 0);
+                string binaryString = Convert.ToString(floatBits, 2);
                 binaryString = binaryString.PadLeft(32, '0');
                 for (int i = 0; i < binaryString.Length; i++)
                 {
