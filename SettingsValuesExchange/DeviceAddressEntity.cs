@@ -87,10 +87,10 @@ namespace SettingsValuesExchange
                         if (!String.IsNullOrEmpty(response))
                             continue;
 
-                        var deviceAddress = (ushort)((ModbusRtuReadCommand)command).GetValue(totalBytes, 0);
+                        var registerValue = (ushort)((ModbusRtuReadCommand)command).GetValue(totalBytes, 0);
                         // Only the low byte of the register is taken as the address; a high byte
                         // that is not zero is dropped.
-                        var loByte = deviceAddress.GetLoByte();
+                        var loByte = registerValue.GetLoByte();
                         _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                             new ComLogArguments(LogEntryType.ReadFromCom,
                                 totalBytes.ConvertBytesIntoString(String.Empty, ModbusRtuDriver.EncodingType.Hex),
