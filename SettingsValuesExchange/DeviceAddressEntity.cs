@@ -87,7 +87,7 @@ namespace SettingsValuesExchange
                         if (!String.IsNullOrEmpty(response))
                             continue;
 
-                        var registerValue = (ushort)((ModbusRtuReadCommand)command).GetValue(totalBytes, 0);
+                        var registerValue = (ushort)command.GetValue(totalBytes, 0);
                         // Only the low byte of the register is taken as the address; a high byte
                         // that is not zero is dropped.
                         var loByte = registerValue.GetLoByte();

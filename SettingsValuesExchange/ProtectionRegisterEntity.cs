@@ -81,7 +81,7 @@ namespace SettingsValuesExchange
                         if (!String.IsNullOrEmpty(response))
                             continue;
 
-                        var isFlagSet = (bool)((ModbusRtuReadCommand)command).GetValue(totalBytes, 0);
+                        var isFlagSet = (bool)command.GetValue(totalBytes, 0);
                         _worker.ReportProgress((int)ExchangeType.WriteToComPortLine,
                             new ComLogArguments(LogEntryType.ReadFromCom,
                                 totalBytes.ConvertBytesIntoString(String.Empty, ModbusRtuDriver.EncodingType.Hex),

@@ -342,7 +342,7 @@ namespace SettingsValuesExchange.ExchangeEntities
 				
 					// The register address is the setting's base address plus half the starting
 					// byte offset.
-					WriteMultipleRegistersCommand command = new WriteMultipleRegistersCommand((byte)_slaveId, (ushort)(stringSetting.ModbusAddress + startIndex / 2));
+					WriteMultipleRegistersCommand command = new WriteMultipleRegistersCommand(_slaveId, (ushort)(stringSetting.ModbusAddress + startIndex / 2));
 					for (int i = 0; i < arrayForWriting.Length; i++)
 					{
 						command.AddValue(arrayForWriting[i]);
