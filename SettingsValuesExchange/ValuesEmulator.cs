@@ -103,7 +103,7 @@ namespace SettingsValuesExchange
                 UInt32 buf = (UInt32)setting.CurrentValue;
                 // Unchecked arithmetic wraps silently, so 4294967292 + 4 gives 0 rather than
                 // throwing.
-                setting.SetCurrentValue((UInt32)(buf + 4));
+                setting.SetCurrentValue(buf + 4);
             }
             setting.LastTimeUpdate = DateTime.Now;
         }
@@ -117,7 +117,7 @@ namespace SettingsValuesExchange
             else
             {
                 UInt64 buf = (UInt64)setting.CurrentValue;
-                setting.SetCurrentValue((UInt64)(buf + 8));
+                setting.SetCurrentValue(buf + 8);
             }
             setting.LastTimeUpdate = DateTime.Now;
         }
@@ -155,12 +155,12 @@ namespace SettingsValuesExchange
         {
             if (setting.CurrentValue == null)
             {
-                setting.SetCurrentValue((Int32)0);
+                setting.SetCurrentValue(0);
             }
             else
             {
                 Int32 buf = (Int32)setting.CurrentValue;
-                setting.SetCurrentValue((Int32)(buf + 4));
+                setting.SetCurrentValue(buf + 4);
             }
             setting.LastTimeUpdate = DateTime.Now;
         }
@@ -174,7 +174,7 @@ namespace SettingsValuesExchange
             else
             {
                 Int64 buf = (Int64)setting.CurrentValue;
-                setting.SetCurrentValue((Int64)(buf + 8));
+                setting.SetCurrentValue(buf + 8);
             }
             setting.LastTimeUpdate = DateTime.Now;
         }
@@ -198,14 +198,14 @@ namespace SettingsValuesExchange
         {
             if (setting.CurrentValue == null)
             {
-                setting.SetCurrentValue((Single)0.0f);
+                setting.SetCurrentValue(0.0f);
             }
             else
             {
                 Single buf = (Single)setting.CurrentValue;
                 // Adding 0.1f accumulates float rounding, so values drift from exact tenths after
                 // a few steps.
-                setting.SetCurrentValue((Single)(buf + 0.1f));
+                setting.SetCurrentValue(buf + 0.1f);
             }
             setting.LastTimeUpdate = DateTime.Now;
         }
