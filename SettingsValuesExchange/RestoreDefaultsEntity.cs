@@ -1022,8 +1022,6 @@ namespace SettingsValuesExchange
             Array.Resize(ref rawValue, rawValue.Length + 1);
             rawValue[rawValue.Length - 1] = 0;
 
-            byte[] rusString = rawValue;
-
             // Chunk count is based on the encoded length including the terminator, not on the
             // character count.
             int arraysPartsCount = GetPartsAmount(rawValue.Length, StringPartition);
@@ -1042,7 +1040,7 @@ namespace SettingsValuesExchange
                     ushort startIndex = (ushort)(i * StringPartition);
                     ushort stopIndex = (ushort)(i * StringPartition + len - 1);
                     //Попытка записи нового значения
-                    successAll = RestorePartOfStringSetting(ref stringSetting, startIndex, stopIndex, rusString);
+                    successAll = RestorePartOfStringSetting(ref stringSetting, startIndex, stopIndex, rawValue);
 
                 }
                 else
@@ -1056,7 +1054,7 @@ namespace SettingsValuesExchange
             {
                 // The stored value is the encoded bytes with the terminator, not the source
                 // string.
-                stringSetting.SetCurrentValue(rusString);
+                stringSetting.SetCurrentValue(rawValue);
                 stringSetting.LastTimeUpdate = DateTime.Now;
                 _successfulWritesCounter++;
             }

@@ -154,7 +154,7 @@ namespace SettingsValuesExchange
                                     {
 										if (_worker.CancellationPending || !_doWork)
 											return;
-                                        bool getValueResult = GetSettingValue(ref setting);
+                                        GetSettingValue(ref setting);
                                         // Progress 2 hands the updated setting to the UI thread.
                                         // Progress 1 carries port log entries and progress 0
                                         // carries event log entries.
@@ -175,7 +175,7 @@ namespace SettingsValuesExchange
                                     {
 										if (_worker.CancellationPending || !_doWork)
 											return;
-                                        bool getValueResult = GetSettingValue(ref setting);
+                                        GetSettingValue(ref setting);
                                         _worker.ReportProgress(2, setting);
                                     }
 								});

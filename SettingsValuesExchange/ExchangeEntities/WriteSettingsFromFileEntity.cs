@@ -279,11 +279,10 @@ namespace SettingsValuesExchange.ExchangeEntities
 			Array.Resize(ref valueBytes, valueBytes.Length + 1);
 			valueBytes[valueBytes.Length - 1] = 0;
 
-			byte[] newValueBytes = valueBytes; // строка для записи
 			// For example, 10 text bytes plus the terminator give 11 bytes; with a StringPartition
 			// of 8 that is one full block of 8 and a last block of 3.
-			int partsAmount = GetPartsAmount(newValueBytes.Length, StringPartition);
-			int elementsAmountInLastPart = GetElementsAmountInLastPart(newValueBytes.Length, StringPartition);
+			int partsAmount = GetPartsAmount(valueBytes.Length, StringPartition);
+			int elementsAmountInLastPart = GetElementsAmountInLastPart(valueBytes.Length, StringPartition);
 			ushort startIndex, endIndex, length;
 			
 			for (int i = 0; i < partsAmount; i++)
@@ -296,7 +295,7 @@ namespace SettingsValuesExchange.ExchangeEntities
 					// Inclusive end index; with the example above the blocks are 0..7 and 8..10.
 					endIndex = (ushort)(i * StringPartition + length - 1);
 					bool hasNullSymbol;
-					success = SetPartOfStringSetting(ref stringSetting, startIndex, endIndex, newValueBytes, out hasNullSymbol);
+					success = SetPartOfStringSetting(ref stringSetting, startIndex, endIndex, valueBytes, out hasNullSymbol);
 				}
 				else
 				{
@@ -320,7 +319,6 @@ namespace SettingsValuesExchange.ExchangeEntities
 			
 			try
 			{
-				byte[] writeBytes = valueForWrite;
 				lock(_locker)
 				{
 					// Two bytes go into each register, so bytes 8..10 take registers 4 to 5, which
@@ -335,9 +333,9 @@ namespace SettingsValuesExchange.ExchangeEntities
 						// Even byte positions fill the low byte of a register and odd ones the
 						// high byte; a block with an odd length leaves the last high byte zero.
 						if (i.IsEven())
-							arrayForWriting[arrayIndex] = arrayForWriting[arrayIndex].SetLoByte(writeBytes[i]);
+							arrayForWriting[arrayIndex] = arrayForWriting[arrayIndex].SetLoByte(valueForWrite[i]);
 						else
-							arrayForWriting[arrayIndex] = arrayForWriting[arrayIndex].SetHiByte(writeBytes[i]);
+							arrayForWriting[arrayIndex] = arrayForWriting[arrayIndex].SetHiByte(valueForWrite[i]);
 					}
 				
 					// The register address is the setting's base address plus half the starting
