@@ -30,8 +30,8 @@ namespace SettingsValuesExchange
                 case SettingValueType.Bit16MaskType:
                 case SettingValueType.Uint8ArrayType:
                     {
-                        if (setting.ReadModbusCommand == 4) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 1);
-                        else if (setting.ReadModbusCommand == 3) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 1);
+                        if (setting.ReadModbusCommand == (int)ModbusCommandType.ReadInputRegisters) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 1);
+                        else if (setting.ReadModbusCommand == (int)ModbusCommandType.ReadHoldingRegisters) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 1);
                         return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 1);//0
                     }
                 // Every type in this group fits in two 16-bit registers (32 bits).
@@ -41,37 +41,37 @@ namespace SettingsValuesExchange
                 case SettingValueType.UnixTimestamp:
                 case SettingValueType.IpType:
                     {
-                        if (setting.ReadModbusCommand == 4) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 2);
-                        else if (setting.ReadModbusCommand == 3) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 2);
+                        if (setting.ReadModbusCommand == (int)ModbusCommandType.ReadInputRegisters) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 2);
+                        else if (setting.ReadModbusCommand == (int)ModbusCommandType.ReadHoldingRegisters) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 2);
                         return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 2);//0
                     }
                 case SettingValueType.DateTimeType:
                     {
-                        if (setting.ReadModbusCommand == 4) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 2);
-                        else if (setting.ReadModbusCommand == 3) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 2);
+                        if (setting.ReadModbusCommand == (int)ModbusCommandType.ReadInputRegisters) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 2);
+                        else if (setting.ReadModbusCommand == (int)ModbusCommandType.ReadHoldingRegisters) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 2);
                         return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 2);//0
                     }
                 // Four registers, which is 64 bits.
                 case SettingValueType.Uint64Type:
                 case SettingValueType.Sint64Type:
                     {
-                        if (setting.ReadModbusCommand == 4) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 4);
-                        else if (setting.ReadModbusCommand == 3) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 4);
+                        if (setting.ReadModbusCommand == (int)ModbusCommandType.ReadInputRegisters) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 4);
+                        else if (setting.ReadModbusCommand == (int)ModbusCommandType.ReadHoldingRegisters) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 4);
                         return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 4);//0
                     }
                 // Six registers, which is 96 bits.
                 case SettingValueType.Uint96Type:
                     {
-                        if (setting.ReadModbusCommand == 4) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 6);
-                        else if (setting.ReadModbusCommand == 3) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 6);
+                        if (setting.ReadModbusCommand == (int)ModbusCommandType.ReadInputRegisters) return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 6);
+                        else if (setting.ReadModbusCommand == (int)ModbusCommandType.ReadHoldingRegisters) return new ReadHoldingRegistersCommand(slaveId, setting.ModbusAddress, 6);
                         return new ReadInputRegistersCommand(slaveId, setting.ModbusAddress, 6);//0
                     }
                 // Bool reads bits rather than registers. Code 1 gives coils, 2 gives discrete
                 // inputs, and any other code falls back to coils.
                 case SettingValueType.BoolType:
                     {
-                        if (setting.ReadModbusCommand == 1) return new ReadCoilsCommand(slaveId, setting.ModbusAddress, 1);
-                        else if (setting.ReadModbusCommand == 2) return new ReadDiscreteInputsCommand(slaveId, setting.ModbusAddress, 1);
+                        if (setting.ReadModbusCommand == (int)ModbusCommandType.ReadCoils) return new ReadCoilsCommand(slaveId, setting.ModbusAddress, 1);
+                        else if (setting.ReadModbusCommand == (int)ModbusCommandType.ReadDiscreteInputs) return new ReadDiscreteInputsCommand(slaveId, setting.ModbusAddress, 1);
                         return new ReadCoilsCommand(slaveId, setting.ModbusAddress, 1);//0
                     }
                 // The caller gets null here, not an exception, and has to check for it.

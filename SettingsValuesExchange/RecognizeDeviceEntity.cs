@@ -59,7 +59,7 @@ namespace SettingsValuesExchange
 				_dataBits = 8;
 				_parity = Parity.None;
 				_stopBits = StopBits.One;
-				_commandCode = 4;
+				_commandCode = (int)ModbusCommandType.ReadInputRegisters;
 				_registerForCheck = 0xE022;
 			}
 			if (recognizingType == DeviceRecognizingType.KipProfLpg)
@@ -68,7 +68,7 @@ namespace SettingsValuesExchange
 				_dataBits = 8;
 				_parity = Parity.None;
 				_stopBits = StopBits.One;
-				_commandCode = 4;            // для читання типу пристрою код - 4
+				_commandCode = (int)ModbusCommandType.ReadInputRegisters;            // для читання типу пристрою код - 4
 				_registerForCheck = 0xE022;
 			}
 			if (recognizingType == DeviceRecognizingType.Igm10x20)
@@ -77,7 +77,7 @@ namespace SettingsValuesExchange
 				_dataBits = 8;
 				_parity = Parity.Even;
 				_stopBits = StopBits.One;
-				_commandCode = 3;
+				_commandCode = (int)ModbusCommandType.ReadHoldingRegisters;
 				_registerForCheck = 1;
 			}
 			if (recognizingType == DeviceRecognizingType.Lookout)
@@ -86,7 +86,7 @@ namespace SettingsValuesExchange
 				_dataBits = 8;
 				_parity = Parity.None;
 				_stopBits = StopBits.One;
-				_commandCode = 4;
+				_commandCode = (int)ModbusCommandType.ReadInputRegisters;
 				_registerForCheck = 257;
 			}
 			if (recognizingType == DeviceRecognizingType.SolarCharge)
@@ -95,7 +95,7 @@ namespace SettingsValuesExchange
 				_dataBits = 8;
 				_parity = Parity.None;
 				_stopBits = StopBits.One;
-				_commandCode = 4;
+				_commandCode = (int)ModbusCommandType.ReadInputRegisters;
 				_registerForCheck = 1;
 			}
 			// For OtherDevice all line and check settings come from extraSettings, which must not
@@ -392,7 +392,7 @@ namespace SettingsValuesExchange
 				ModbusRtuCommand command = null;
 				// Only code 4 selects input registers; every other value, including invalid ones,
 				// falls back to holding registers.
-				if (_commandCode == 4)
+				if (_commandCode == (int)ModbusCommandType.ReadInputRegisters)
 					command = new ReadInputRegistersCommand(slaveId, _registerForCheck, 1);
 				else
 					command = new ReadHoldingRegistersCommand(slaveId, _registerForCheck, 1);
@@ -436,7 +436,7 @@ namespace SettingsValuesExchange
 							ushort value;
 							// The value read from the check register is reported as the device
 							// type, shown as four hex digits.
-							if (_commandCode == 4)
+							if (_commandCode == (int)ModbusCommandType.ReadInputRegisters)
 								value = (ushort)(command as ReadInputRegistersCommand).GetValue(answerBytes, 0);
 							else
 								value = (ushort)(command as ReadHoldingRegistersCommand).GetValue(answerBytes, 0);
@@ -487,7 +487,7 @@ namespace SettingsValuesExchange
 			try
 			{
 				ModbusRtuCommand command = null;
-				if (_commandCode == 4)
+				if (_commandCode == (int)ModbusCommandType.ReadInputRegisters)
 					command = new ReadInputRegistersCommand(slaveId, _registerForCheck, 1);
 				else
 					command = new ReadHoldingRegistersCommand(slaveId, _registerForCheck, 1);
