@@ -38,9 +38,9 @@ namespace SettingsValuesExchange
 				return string.Empty;
 
 			// FirstOrDefault means the first map wins when two share a name.
-			MapOfRegisters args = LstFoundMapsOfRegisters.FirstOrDefault(t => t.MapOfRegistersName == filePath);
+			MapOfRegisters map = LstFoundMapsOfRegisters.FirstOrDefault(t => t.MapOfRegistersName == filePath);
 
-			return args == null ? string.Empty : args.DeviceName;
+			return map == null ? string.Empty : map.DeviceName;
 		}
 	}
 
