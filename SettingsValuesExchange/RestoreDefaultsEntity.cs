@@ -88,9 +88,9 @@ namespace SettingsValuesExchange
                         if (!_doWork)
                             return;
 
-                        bool readOk = RestoreSingleSettingDefaultValue(_lstSettings[i]);
+                        bool restored = RestoreSingleSettingDefaultValue(_lstSettings[i]);
 
-                        if (!readOk)
+                        if (!restored)
                         {
                             // Code 4 sends the setting's status text to the auxiliary form's log.
                             _worker.ReportProgress(4, _lstSettings[i].ValueStatus); //Обновление статуса операции
@@ -830,12 +830,12 @@ namespace SettingsValuesExchange
                     // Two array bytes share one register, so byte indexes are halved to get
                     // register offsets. Example: bytes 8..15 become registers 4..7, which is four
                     // words.
-                    int slaveLoByteIndex = startIndex / 2;
-                    int slaveHiByteIndex = stopIndex / 2;
+                    int firstRegisterIndex = startIndex / 2;
+                    int lastRegisterIndex = stopIndex / 2;
 
                     // The buffer starts at zero, and each register is filled byte by byte from the
                     // default value.
-                    var wordsArray = new ushort[slaveHiByteIndex - slaveLoByteIndex + 1];
+                    var wordsArray = new ushort[lastRegisterIndex - firstRegisterIndex + 1];
                     for (int i = startIndex; i <= stopIndex; i++)
                     {
                         // Word slot inside the request: i % Array8Partition / 2. This relies on
@@ -856,7 +856,7 @@ namespace SettingsValuesExchange
                     // byte in the chunk.
                     var writeCommand = new WriteMultipleRegistersCommand(
                             _slaveId,
-                            (ushort) (arraySetting.ModbusAddress + slaveLoByteIndex)
+                            (ushort) (arraySetting.ModbusAddress + firstRegisterIndex)
                             );
 
                     for (int i = 0; i < wordsArray.Length; i++)
@@ -1022,8 +1022,6 @@ namespace SettingsValuesExchange
             Array.Resize(ref rawValue, rawValue.Length + 1);
             rawValue[rawValue.Length - 1] = 0;
 
-            byte[] rusString = rawValue;
-
             // Chunk count is based on the encoded length including the terminator, not on the
             // character count.
             int arraysPartsCount = GetPartsAmount(rawValue.Length, StringPartition);
@@ -1042,7 +1040,7 @@ namespace SettingsValuesExchange
                     ushort startIndex = (ushort)(i * StringPartition);
                     ushort stopIndex = (ushort)(i * StringPartition + len - 1);
                     //Попытка записи нового значения
-                    successAll = RestorePartOfStringSetting(ref stringSetting, startIndex, stopIndex, rusString);
+                    successAll = RestorePartOfStringSetting(ref stringSetting, startIndex, stopIndex, rawValue);
 
                 }
                 else
@@ -1056,7 +1054,7 @@ namespace SettingsValuesExchange
             {
                 // The stored value is the encoded bytes with the terminator, not the source
                 // string.
-                stringSetting.SetCurrentValue(rusString);
+                stringSetting.SetCurrentValue(rawValue);
                 stringSetting.LastTimeUpdate = DateTime.Now;
                 _successfulWritesCounter++;
             }
@@ -1084,10 +1082,10 @@ namespace SettingsValuesExchange
                 {
                     // Two string bytes share one register. Example: bytes 16..23 become registers
                     // 8..11, so the request starts at ModbusAddress + 8.
-                    int slaveLoByteIndex = startIndex / 2;
-                    int slaveHiByteIndex = stopIndex / 2;
+                    int firstRegisterIndex = startIndex / 2;
+                    int lastRegisterIndex = stopIndex / 2;
 
-                    var wordsArray = new ushort[slaveHiByteIndex - slaveLoByteIndex + 1];
+                    var wordsArray = new ushort[lastRegisterIndex - firstRegisterIndex + 1];
                     for (int i = startIndex; i <= stopIndex; i++)
                     {
                         // Same slot rule as for byte arrays: i % StringPartition / 2 assumes each
@@ -1107,7 +1105,7 @@ namespace SettingsValuesExchange
                     var writeCommand
                         = new WriteMultipleRegistersCommand(
                             _slaveId,
-                            (ushort)(stringSetting.ModbusAddress + slaveLoByteIndex)
+                            (ushort)(stringSetting.ModbusAddress + firstRegisterIndex)
                             );
 
                     for (int i = 0; i < wordsArray.Length; i++)
