@@ -19,7 +19,7 @@ namespace ConfiguratorXmlData
             // По умолчанию создаём одну ячейку
             _charCurrentValues = new char[1];
             _hasValues = false;
-            IsPlсCode = false;
+            IsPlcCode = false;
         }
 
         public ushort MaxLength
@@ -49,7 +49,7 @@ namespace ConfiguratorXmlData
             }
         }
 
-        public Boolean IsPlсCode { get; set; }
+        public Boolean IsPlcCode { get; set; }
 
         public bool HasCurrentValue
         {
@@ -106,7 +106,7 @@ namespace ConfiguratorXmlData
                     // A leading 0 char means the string is empty.
                     if (_charCurrentValues[0] == 0)
                         return string.Empty;
-                    else if (IsPlсCode)
+                    else if (IsPlcCode)
                     {
                         // Line ending is detected in order CRLF, then CR, then LF, so a CRLF text
                         // is not split into separate CR and LF tokens.
@@ -152,7 +152,7 @@ namespace ConfiguratorXmlData
                 UpdateInterval = UpdateInterval,
                 MaxLength = MaxLength,
                 NoDefaultValue = NoDefaultValue,
-                IsPlсCode = IsPlсCode,
+                IsPlcCode = IsPlcCode,
                 ReadModbusCommand = ReadModbusCommand
             };
             return copy;
@@ -168,7 +168,7 @@ namespace ConfiguratorXmlData
                     return "Нет значения";
                 else if (_charCurrentValues[0] == 0)
                     return "[Пустая строка]";
-                else if (IsPlсCode == false)
+                else if (IsPlcCode == false)
                 {
                     StringBuilder builder = new StringBuilder();
                     for (int i = 0; i < _charCurrentValues.Length; i++)

@@ -254,7 +254,7 @@ namespace SettingsValuesExchange.ExchangeEntities
 			
 			// формируем массив из значения настройки, переданного как параметр
 			// (преобразованного в байты в кодировке Windows-1251 и с \0 в конце)
-			if (stringSetting.IsPlсCode)
+			if (stringSetting.IsPlcCode)
 			{
 				// In the file, PLC code stores line breaks as the "!_newline_!" marker; they are
 				// turned back into CR LF before encoding.
